@@ -1,0 +1,34 @@
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Autodesk.Revit.UI.Selection;
+using Revit2GFCCore.GQI;
+using ModelCheck.Report;
+using ModelCheck;
+using Revit2GFCModel.GQI;
+
+namespace Revit2GFCControls
+{
+    [Transaction(TransactionMode.Manual)]
+    [Regeneration(RegenerationOption.Manual)]
+    [Journaling(JournalingMode.NoCommandData)]
+    public class ShowReport : IExternalCommand
+    {
+        public Result Execute(
+          ExternalCommandData commandData,
+          ref string message,
+          ElementSet elements)
+        {
+
+            UIApplication uiapp = commandData.Application;
+            Application app = uiapp.Application;
+            Document document = uiapp.ActiveUIDocument.Document;
+            // An open model is needed only because ActiveUIDocument is read above; with none,
+            // reading Document throws before the report is shown.
+            ExportReportUtil.ShowReport();
+
+            return Result.Succeeded;
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Structure;
+using Autodesk.Revit.UI;
+using Autodesk.Revit.UI.Selection;
+using Revit2GFCCore;
+using Revit2GFCCore.GQI;
+using Revit2GFCModel.GQI;
+using Revit2GFCModel.GQI.Drawing.Geometry;
+using NORMERIX_RevitAPI.GQI;
+using NORMERIX.General;
+using ModelCheck;
+using Revit2GFCControls.ModelCheck.ViewModels;
+
+namespace Revit2GFCControls
+{
+    [Transaction(TransactionMode.Manual)]
+    [Regeneration(RegenerationOption.Manual)]
+    [Journaling(JournalingMode.NoCommandData)]
+    public class TestModelCheckForm : IExternalCommand
+    {
+        /// <summary>
+        /// Requires an open model: with none, ActiveUIDocument is null and reading Document throws.
+        /// </summary>
+        public Result Execute(
+          ExternalCommandData commandData,
+          ref string message,
+          ElementSet elements)
+        {
+
+            UIApplication uiapp = commandData.Application;
+            Application app = uiapp.Application;
+            Document document = uiapp.ActiveUIDocument.Document;
+
+            string path = "E:\\Work\\Branch\\4.2.1_GMP\\Revit_AddIn_For_GMP_4.0.0\\Revit2GFC\\build\\disk";
+            // Runs before RevitController.Start, so anything Start reads from Global already sees
+            // this folder.
+            Global.Current().Init(path);
+            RevitController.Start(document);
+
+            return Result.Succeeded;
+        }
+    }
+}
