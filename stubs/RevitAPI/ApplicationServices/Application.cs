@@ -1,0 +1,118 @@
+// Stand-in for Autodesk.Revit.ApplicationServices.Application and ControlledApplication (Revit API):
+// opens model files and raises the document events the add-in joins.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Events;
+
+namespace Autodesk.Revit.ApplicationServices
+{
+    public class Application
+    {
+        private readonly List<Document> documents = new List<Document>();
+
+        public Application() { }
+
+        public string VersionNumber => "2020";
+
+        public string VersionName => "Revit stand-in 2020";
+
+        public string VersionBuild => "20200101_0000(x64)";
+
+        public string Username => Environment.UserName;
+
+        public IEnumerable<Document> Documents => documents.ToList();
+
+        public event EventHandler<DocumentOpenedEventArgs> DocumentOpened;
+
+        public event EventHandler<DocumentSavingEventArgs> DocumentSaving;
+
+        public event EventHandler<DocumentSavedEventArgs> DocumentSaved;
+
+        public event EventHandler<DocumentClosingEventArgs> DocumentClosing;
+
+        public event EventHandler<DocumentChangedEventArgs> DocumentChanged;
+
+        /// <summary>Opens a model file of the stand-in's format and raises DocumentOpened.</summary>
+        public Document OpenDocumentFile(string fileName)
+        {
+            var doc = Load(fileName, false);
+            DocumentOpened?.Invoke(this, new DocumentOpenedEventArgs(doc));
+            return doc;
+        }
+
+        internal Document Load(string fileName, bool linked)
+        {
+            string full = Path.GetFullPath(fileName);
+            var existing = documents.FirstOrDefault(d => string.Equals(d.PathName, full, StringComparison.Ordinal) && d.IsLinked == linked);
+            if (existing != null) return existing;
+            var root = XDocument.Load(full).Root;
+            var doc = new Document(this)
+            {
+                PathName = full,
+                IsLinked = linked,
+                Title = (string)root.Attribute("title") ?? Path.GetFileNameWithoutExtension(full),
+            };
+            documents.Add(doc);
+            ModelFile.Read(doc, root);
+            return doc;
+        }
+
+        internal void CloseDocument(Document doc)
+        {
+            DocumentClosing?.Invoke(this, new DocumentClosingEventArgs(doc));
+            documents.Remove(doc);
+        }
+
+        internal void RaiseDocumentSaving(Document doc) => DocumentSaving?.Invoke(this, new DocumentSavingEventArgs(doc));
+
+        internal void RaiseDocumentSaved(Document doc) => DocumentSaved?.Invoke(this, new DocumentSavedEventArgs(doc));
+
+        internal void RaiseDocumentChanged(DocumentChangedEventArgs args) => DocumentChanged?.Invoke(this, args);
+    }
+
+    /// <summary>The application as an add-in sees it at start-up: the same events.</summary>
+    public class ControlledApplication
+    {
+        internal ControlledApplication(Application application) { Application = application; }
+
+        internal Application Application { get; }
+
+        public string VersionNumber => Application.VersionNumber;
+
+        public string VersionName => Application.VersionName;
+
+        public event EventHandler<DocumentOpenedEventArgs> DocumentOpened
+        {
+            add => Application.DocumentOpened += value;
+            remove => Application.DocumentOpened -= value;
+        }
+
+        public event EventHandler<DocumentSavingEventArgs> DocumentSaving
+        {
+            add => Application.DocumentSaving += value;
+            remove => Application.DocumentSaving -= value;
+        }
+
+        public event EventHandler<DocumentSavedEventArgs> DocumentSaved
+        {
+            add => Application.DocumentSaved += value;
+            remove => Application.DocumentSaved -= value;
+        }
+
+        public event EventHandler<DocumentClosingEventArgs> DocumentClosing
+        {
+            add => Application.DocumentClosing += value;
+            remove => Application.DocumentClosing -= value;
+        }
+
+        public event EventHandler<DocumentChangedEventArgs> DocumentChanged
+        {
+            add => Application.DocumentChanged += value;
+            remove => Application.DocumentChanged -= value;
+        }
+    }
+}

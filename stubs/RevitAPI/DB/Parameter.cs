@@ -1,0 +1,132 @@
+// Stand-in for Autodesk.Revit.DB.Parameter, Definition and ParameterSet (Revit API): a named value
+// of an element, with its storage type; setting it goes through the document's transaction.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+
+namespace Autodesk.Revit.DB
+{
+    public enum StorageType
+    {
+        None,
+        Integer,
+        Double,
+        String,
+        ElementId
+    }
+
+    public class Definition
+    {
+        internal Definition(string name) { Name = name; }
+
+        public string Name { get; }
+    }
+
+    public class Parameter
+    {
+        private object value;
+
+        internal Parameter(Element owner, string name, BuiltInParameter builtIn, StorageType storage, object value, bool readOnly)
+        {
+            Element = owner;
+            Definition = new Definition(name);
+            BuiltIn = builtIn;
+            StorageType = storage;
+            IsReadOnly = readOnly;
+            this.value = value;
+        }
+
+        public Element Element { get; }
+
+        public Definition Definition { get; }
+
+        internal BuiltInParameter BuiltIn { get; }
+
+        public ElementId Id => new ElementId((int)BuiltIn);
+
+        public StorageType StorageType { get; }
+
+        public bool IsReadOnly { get; internal set; }
+
+        public bool HasValue => value != null;
+
+        public bool IsShared => false;
+
+        public double AsDouble() => StorageType == StorageType.Double && value != null ? Convert.ToDouble(value, CultureInfo.InvariantCulture) : 0.0;
+
+        public int AsInteger() => StorageType == StorageType.Integer && value != null ? Convert.ToInt32(value, CultureInfo.InvariantCulture) : 0;
+
+        public string AsString() => StorageType == StorageType.String ? value as string : null;
+
+        public ElementId AsElementId() => StorageType == StorageType.ElementId ? (value as ElementId ?? ElementId.InvalidElementId) : ElementId.InvalidElementId;
+
+        public string AsValueString()
+        {
+            switch (StorageType)
+            {
+                case StorageType.Double: return AsDouble().ToString(CultureInfo.InvariantCulture);
+                case StorageType.Integer: return AsInteger().ToString(CultureInfo.InvariantCulture);
+                case StorageType.ElementId:
+                    var elem = Element?.Document?.GetElement(AsElementId());
+                    return elem != null ? elem.Name : AsElementId().ToString();
+                default: return AsString();
+            }
+        }
+
+        public bool Set(double v) => Assign(StorageType.Double, v);
+
+        public bool Set(int v) => Assign(StorageType.Integer, v);
+
+        public bool Set(string v) => Assign(StorageType.String, v);
+
+        public bool Set(ElementId v) => Assign(StorageType.ElementId, v);
+
+        public bool SetValueString(string text)
+        {
+            switch (StorageType)
+            {
+                case StorageType.Double:
+                    return double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out double d) && Set(d);
+                case StorageType.Integer:
+                    return int.TryParse(text, out int i) && Set(i);
+                case StorageType.String:
+                    return Set(text);
+                default:
+                    return false;
+            }
+        }
+
+        private bool Assign(StorageType storage, object v)
+        {
+            if (storage != StorageType)
+                throw new ArgumentException($"The parameter {Definition.Name} holds {StorageType}, not {storage}.");
+            if (IsReadOnly)
+                throw new InvalidOperationException($"The parameter {Definition.Name} is read-only.");
+            object old = value;
+            Element?.Document?.Change(Element, () => value = old, ChangeKey);
+            value = v;
+            return true;
+        }
+
+        /// <summary>How a change of this parameter is recorded: the built-in name, else the parameter name.</summary>
+        internal string ChangeKey => BuiltIn != BuiltInParameter.INVALID ? BuiltIn.ToString() : Definition.Name;
+
+        internal object RawValue => value;
+
+        internal void SetSilently(object v) => value = v;
+    }
+
+    public class ParameterSet : IEnumerable
+    {
+        private readonly List<Parameter> items;
+
+        internal ParameterSet(IEnumerable<Parameter> parameters) { items = new List<Parameter>(parameters); }
+
+        public int Size => items.Count;
+
+        public bool IsEmpty => items.Count == 0;
+
+        public IEnumerator GetEnumerator() => items.GetEnumerator();
+    }
+}

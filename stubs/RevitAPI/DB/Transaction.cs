@@ -1,0 +1,215 @@
+// Stand-in for Autodesk.Revit.DB.Transaction, TransactionGroup and FailureHandlingOptions (Revit
+// API): a transaction records every change made while it is open; RollBack undoes them, Commit keeps
+// them and raises the document-changed event. A group's RollBack undoes its committed transactions.
+using System;
+using System.Collections.Generic;
+using Autodesk.Revit.DB.Events;
+
+namespace Autodesk.Revit.DB
+{
+    public enum TransactionStatus
+    {
+        Uninitialized,
+        Started,
+        RolledBack,
+        Committed,
+        Pending,
+        Error,
+        Proceed
+    }
+
+    public class FailureHandlingOptions
+    {
+        internal bool clearAfterRollback;
+        internal bool delayedMiniWarnings;
+
+        public FailureHandlingOptions SetClearAfterRollback(bool clear) { clearAfterRollback = clear; return this; }
+
+        public FailureHandlingOptions SetDelayedMiniWarnings(bool delayed) { delayedMiniWarnings = delayed; return this; }
+
+        public bool GetClearAfterRollback() => clearAfterRollback;
+
+        public bool GetDelayedMiniWarnings() => delayedMiniWarnings;
+    }
+
+    public class Transaction : IDisposable
+    {
+        private readonly Document document;
+        private TransactionStatus status = TransactionStatus.Uninitialized;
+        private FailureHandlingOptions options = new FailureHandlingOptions();
+        private ChangeRecord record;
+
+        public Transaction(Document document) : this(document, "") { }
+
+        public Transaction(Document document, string name)
+        {
+            this.document = document ?? throw new ArgumentNullException(nameof(document));
+            Name = name;
+        }
+
+        public string Name { get; private set; }
+
+        public void SetName(string name) => Name = name;
+
+        public string GetName() => Name;
+
+        public TransactionStatus Start(string name)
+        {
+            Name = name;
+            return Start();
+        }
+
+        public TransactionStatus Start()
+        {
+            if (status == TransactionStatus.Started)
+                throw new InvalidOperationException("The transaction has already been started.");
+            if (document.openTransaction != null)
+                throw new InvalidOperationException("Another transaction is already open in the document.");
+            if (document.IsLinked)
+                throw new InvalidOperationException("A linked document cannot be modified.");
+            record = new ChangeRecord { Name = Name };
+            record.Names.Add(Name ?? "");
+            document.openTransaction = this;
+            document.current = record;
+            status = TransactionStatus.Started;
+            return status;
+        }
+
+        public TransactionStatus Commit()
+        {
+            if (status != TransactionStatus.Started)
+                throw new InvalidOperationException("The transaction has not been started.");
+            Close();
+            status = TransactionStatus.Committed;
+            if (document.openGroups.Count > 0)
+                document.openGroups[document.openGroups.Count - 1].records.Add(record);
+            else
+                document.undoStack.Push(record);
+            document.RaiseChanged(record, UndoOperation.TransactionCommitted, false);
+            return status;
+        }
+
+        public TransactionStatus RollBack()
+        {
+            if (status != TransactionStatus.Started)
+                throw new InvalidOperationException("The transaction has not been started.");
+            Close();
+            record.Undo();
+            status = TransactionStatus.RolledBack;
+            return status;
+        }
+
+        private void Close()
+        {
+            document.openTransaction = null;
+            document.current = null;
+        }
+
+        public TransactionStatus GetStatus() => status;
+
+        public bool HasStarted() => status == TransactionStatus.Started;
+
+        public bool HasEnded() => status == TransactionStatus.Committed || status == TransactionStatus.RolledBack;
+
+        public bool IsValidObject => true;
+
+        public FailureHandlingOptions GetFailureHandlingOptions() => options;
+
+        public void SetFailureHandlingOptions(FailureHandlingOptions options) => this.options = options;
+
+        public void Dispose()
+        {
+            if (status == TransactionStatus.Started) RollBack();
+        }
+    }
+
+    public class TransactionGroup : IDisposable
+    {
+        private readonly Document document;
+        private TransactionStatus status = TransactionStatus.Uninitialized;
+        internal readonly List<ChangeRecord> records = new List<ChangeRecord>();
+
+        public TransactionGroup(Document document) : this(document, "") { }
+
+        public TransactionGroup(Document document, string name)
+        {
+            this.document = document ?? throw new ArgumentNullException(nameof(document));
+            Name = name;
+        }
+
+        public string Name { get; private set; }
+
+        public TransactionStatus Start(string name)
+        {
+            Name = name;
+            return Start();
+        }
+
+        public TransactionStatus Start()
+        {
+            if (status == TransactionStatus.Started)
+                throw new InvalidOperationException("The transaction group has already been started.");
+            if (document.openTransaction != null)
+                throw new InvalidOperationException("A transaction is open in the document.");
+            document.openGroups.Add(this);
+            status = TransactionStatus.Started;
+            return status;
+        }
+
+        private ChangeRecord Merged()
+        {
+            var merged = new ChangeRecord { Name = Name };
+            foreach (var r in records) merged.Merge(r);
+            return merged;
+        }
+
+        private void Close()
+        {
+            if (document.openGroups.Count == 0 || document.openGroups[document.openGroups.Count - 1] != this)
+                throw new InvalidOperationException("Only the innermost transaction group can be closed.");
+            if (document.openTransaction != null)
+                throw new InvalidOperationException("A transaction is still open in the group.");
+            document.openGroups.RemoveAt(document.openGroups.Count - 1);
+        }
+
+        public TransactionStatus Commit()
+        {
+            if (status != TransactionStatus.Started)
+                throw new InvalidOperationException("The transaction group has not been started.");
+            Close();
+            var merged = Merged();
+            if (document.openGroups.Count > 0)
+                document.openGroups[document.openGroups.Count - 1].records.Add(merged);
+            else if (records.Count > 0)
+                document.undoStack.Push(merged);
+            status = TransactionStatus.Committed;
+            return status;
+        }
+
+        public TransactionStatus Assimilate() => Commit();
+
+        public TransactionStatus RollBack()
+        {
+            if (status != TransactionStatus.Started)
+                throw new InvalidOperationException("The transaction group has not been started.");
+            Close();
+            var merged = Merged();
+            merged.Undo();
+            status = TransactionStatus.RolledBack;
+            if (records.Count > 0)
+                document.RaiseChanged(merged, UndoOperation.TransactionGroupRolledBack, true);
+            return status;
+        }
+
+        public TransactionStatus GetStatus() => status;
+
+        public bool HasStarted() => status == TransactionStatus.Started;
+
+        public bool HasEnded() => status == TransactionStatus.Committed || status == TransactionStatus.RolledBack;
+
+        public void Dispose()
+        {
+            if (status == TransactionStatus.Started) RollBack();
+        }
+    }
+}

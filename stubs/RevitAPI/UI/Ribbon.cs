@@ -1,0 +1,217 @@
+// Stand-in for the ribbon, dockable panes and external events of Autodesk.Revit.UI (Revit API):
+// ribbon items record their state; panes are registered and shown by id; raising an external event
+// runs its handler at once.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+
+namespace Autodesk.Revit.UI
+{
+    public abstract class RibbonItemData
+    {
+        protected RibbonItemData(string name) { Name = name; }
+
+        public string Name { get; }
+
+        public string Text { get; set; }
+
+        public string ToolTip { get; set; }
+    }
+
+    public class PushButtonData : RibbonItemData
+    {
+        public PushButtonData(string name, string text, string assemblyName, string className) : base(name)
+        {
+            Text = text;
+            AssemblyName = assemblyName;
+            ClassName = className;
+        }
+
+        public string AssemblyName { get; set; }
+
+        public string ClassName { get; set; }
+    }
+
+    public class RibbonItem
+    {
+        internal RibbonItem(string name, string text) { Name = name; ItemText = text; }
+
+        public string Name { get; }
+
+        public string ItemText { get; set; }
+
+        public string ToolTip { get; set; }
+
+        public bool Enabled { get; set; } = true;
+
+        public bool Visible { get; set; } = true;
+
+        public override string ToString() => $"{Name} '{ItemText}' {(Enabled ? "enabled" : "disabled")}{(Visible ? "" : " hidden")}";
+    }
+
+    public class RibbonButton : RibbonItem
+    {
+        internal RibbonButton(string name, string text) : base(name, text) { }
+    }
+
+    public class PushButton : RibbonButton
+    {
+        internal PushButton(PushButtonData data) : base(data.Name, data.Text)
+        {
+            ClassName = data.ClassName;
+            AssemblyName = data.AssemblyName;
+            ToolTip = data.ToolTip;
+        }
+
+        public string ClassName { get; }
+
+        public string AssemblyName { get; }
+    }
+
+    public class RibbonPanel
+    {
+        private readonly List<RibbonItem> items = new List<RibbonItem>();
+
+        internal RibbonPanel(string tab, string name) { Tab = tab; Name = name; }
+
+        internal string Tab { get; }
+
+        public string Name { get; set; }
+
+        public string Title { get => Name; set => Name = value; }
+
+        public bool Enabled { get; set; } = true;
+
+        public bool Visible { get; set; } = true;
+
+        public RibbonItem AddItem(RibbonItemData itemData)
+        {
+            if (items.Any(i => i.Name == itemData.Name))
+                throw new ArgumentException($"The panel {Name} already has an item named {itemData.Name}.");
+            RibbonItem item = itemData is PushButtonData pb ? new PushButton(pb) : new RibbonItem(itemData.Name, itemData.Text);
+            items.Add(item);
+            return item;
+        }
+
+        public void AddSeparator() { }
+
+        public IList<RibbonItem> GetItems() => items.ToList();
+    }
+
+    public class DockablePaneId
+    {
+        public DockablePaneId(Guid guid) { Guid = guid; }
+
+        public Guid Guid { get; }
+
+        public override bool Equals(object obj) => obj is DockablePaneId other && other.Guid == Guid;
+
+        public override int GetHashCode() => Guid.GetHashCode();
+    }
+
+    public enum DockPosition
+    {
+        Top = 56321,
+        Left = 59420,
+        Right = 59422,
+        Bottom = 59423,
+        Floating = 59424,
+        Tabbed = 59425,
+        Unknown = 59426
+    }
+
+    public class DockablePaneState
+    {
+        public DockablePaneState() { }
+
+        public DockPosition DockPosition { get; set; } = DockPosition.Floating;
+
+        public DockablePaneId TabBehind { get; set; }
+    }
+
+    public class DockablePaneProviderData
+    {
+        public FrameworkElement FrameworkElement { get; set; }
+
+        public DockablePaneState InitialState { get; set; } = new DockablePaneState();
+
+        public bool VisibleByDefault { get; set; } = true;
+    }
+
+    public interface IDockablePaneProvider
+    {
+        void SetupDockablePane(DockablePaneProviderData data);
+    }
+
+    public class DockablePane
+    {
+        private readonly DockablePaneProviderData data;
+
+        internal DockablePane(DockablePaneId id, string title, DockablePaneProviderData data)
+        {
+            Id = id;
+            this.data = data;
+            Title = title;
+            Shown = data.VisibleByDefault;
+        }
+
+        public DockablePaneId Id { get; }
+
+        public string Title { get; }
+
+        internal bool Shown { get; private set; }
+
+        public string GetTitle() => Title;
+
+        public bool IsShown() => Shown;
+
+        public void Show()
+        {
+            Shown = true;
+            Console.WriteLine($"[DockablePane] show {Title}");
+        }
+
+        public void Hide()
+        {
+            Shown = false;
+            Console.WriteLine($"[DockablePane] hide {Title}");
+        }
+    }
+
+    public interface IExternalEventHandler
+    {
+        void Execute(UIApplication app);
+
+        string GetName();
+    }
+
+    public enum ExternalEventRequest
+    {
+        Accepted,
+        Pending,
+        Denied,
+        TimedOut
+    }
+
+    /// <summary>An external event: Raise runs the handler at once, with the session's application.</summary>
+    public class ExternalEvent : IDisposable
+    {
+        private readonly IExternalEventHandler handler;
+
+        private ExternalEvent(IExternalEventHandler handler) { this.handler = handler; }
+
+        public static ExternalEvent Create(IExternalEventHandler handler) => new ExternalEvent(handler ?? throw new ArgumentNullException(nameof(handler)));
+
+        public bool IsPending => false;
+
+        public ExternalEventRequest Raise()
+        {
+            var session = HostSession.Current ?? throw new InvalidOperationException("No host session is running.");
+            handler.Execute(new UIApplication(session));
+            return ExternalEventRequest.Accepted;
+        }
+
+        public void Dispose() { }
+    }
+}

@@ -1,0 +1,176 @@
+// The runner that plays Revit's part (not Revit): reads the add-in manifest, loads the add-in, calls
+// its application's OnStartup, opens the model (raising the opened event), runs each named command as
+// a ribbon click would, and on "save" raises the saving event and writes the model back.
+// Usage: RevitHost.exe <model file> <command> [more commands] [--addin <manifest>]
+// A command is a command class (full or short name) from the manifest or the ribbon, "save" or "undo".
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+
+namespace RevitHost
+{
+    public static class Program
+    {
+        [STAThread]
+        public static int Main(string[] args)
+        {
+            try
+            {
+                return Run(args);
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine($"[RevitHost] error: {ex.Message}");
+                return 1;
+            }
+        }
+
+        public static int Run(string[] args)
+        {
+            var rest = new List<string>(args);
+            string manifest = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Revit2GFC.addin");
+            int at = rest.IndexOf("--addin");
+            if (at >= 0 && at + 1 < rest.Count)
+            {
+                manifest = rest[at + 1];
+                rest.RemoveRange(at, 2);
+            }
+            if (rest.Count < 1)
+            {
+                Console.WriteLine("usage: RevitHost.exe <model file> <command> [more commands] [--addin <manifest>]");
+                return 1;
+            }
+            var host = new Host(manifest);
+            host.Start();
+            host.Open(rest[0]);
+            bool allSucceeded = true;
+            foreach (var command in rest.Skip(1))
+                allSucceeded &= host.Run(command) == Result.Succeeded;
+            host.Shutdown();
+            return allSucceeded ? 0 : 2;
+        }
+    }
+
+    /// <summary>One host session: the add-in's applications and commands over one open model.</summary>
+    public class Host
+    {
+        private readonly string manifestPath;
+        private readonly Dictionary<string, (Assembly assembly, string className)> commands = new Dictionary<string, (Assembly, string)>();
+        private readonly List<IExternalApplication> applications = new List<IExternalApplication>();
+        private HostSession session;
+
+        public Host(string manifestPath)
+        {
+            this.manifestPath = Path.GetFullPath(manifestPath);
+        }
+
+        public Application Application => session.Application;
+
+        public Document Document => session.ActiveUIDocument?.Document;
+
+        public UIApplication UIApplication => new UIApplication(session);
+
+        public void Start()
+        {
+            session = new HostSession(new Application());
+            HostSession.Current = session;
+            var root = XDocument.Load(manifestPath).Root;
+            string folder = Path.GetDirectoryName(manifestPath);
+            foreach (var addIn in root.Elements("AddIn"))
+            {
+                var assembly = Assembly.LoadFrom(Path.Combine(folder, (string)addIn.Element("Assembly")));
+                string className = (string)addIn.Element("FullClassName");
+                if ((string)addIn.Attribute("Type") == "Application")
+                {
+                    var app = (IExternalApplication)assembly.CreateInstance(className, false) ?? throw new TypeLoadException($"{className} is not in the add-in.");
+                    applications.Add(app);
+                    var result = Call(() => app.OnStartup(session.Controlled));
+                    Console.WriteLine($"[RevitHost] startup {className}: {result}");
+                }
+                else
+                {
+                    commands[className] = (assembly, className);
+                }
+            }
+            foreach (var panel in session.Panels)
+                foreach (var item in panel.GetItems())
+                    Console.WriteLine($"[RevitHost] ribbon {panel.Name}: {item}");
+            foreach (var pane in session.Panes.Values)
+                Console.WriteLine($"[RevitHost] dockable pane {pane.Title} ({pane.Id.Guid})");
+        }
+
+        public Document Open(string modelPath)
+        {
+            var doc = session.Application.OpenDocumentFile(modelPath);
+            session.ActiveUIDocument = new UIDocument(doc);
+            Console.WriteLine($"[RevitHost] opened {doc.Title}: {doc.elements.Count} elements");
+            return doc;
+        }
+
+        public Result Run(string command)
+        {
+            var doc = Document;
+            if (command == "save")
+            {
+                doc.Save();
+                Console.WriteLine($"[RevitHost] saved {doc.PathName}");
+                return Result.Succeeded;
+            }
+            if (command == "undo")
+            {
+                bool undone = doc.Undo();
+                Console.WriteLine($"[RevitHost] undo: {(undone ? "done" : "nothing to undo")}");
+                return undone ? Result.Succeeded : Result.Failed;
+            }
+            var button = session.Panels.SelectMany(p => p.GetItems()).OfType<PushButton>()
+                .FirstOrDefault(b => b.Name == command || b.ClassName == command || b.ClassName.EndsWith("." + command));
+            string className = button?.ClassName ?? commands.Keys.FirstOrDefault(k => k == command || k.EndsWith("." + command));
+            if (className == null)
+            {
+                Console.WriteLine($"[RevitHost] {command}: no such command");
+                return Result.Failed;
+            }
+            if (button != null && (!button.Enabled || !button.Visible))
+            {
+                Console.WriteLine($"[RevitHost] {className}: the ribbon button is disabled");
+                return Result.Cancelled;
+            }
+            var assembly = commands.TryGetValue(className, out var entry) ? entry.assembly
+                : Assembly.LoadFrom(Path.Combine(Path.GetDirectoryName(manifestPath), button.AssemblyName));
+            string message = "";
+            var result = Call(() =>
+            {
+                var cmd = (IExternalCommand)assembly.CreateInstance(className, false) ?? throw new TypeLoadException($"{className} is not in the add-in.");
+                return cmd.Execute(new ExternalCommandData(new UIApplication(session)), ref message, new ElementSet());
+            });
+            Console.WriteLine($"[RevitHost] {className}: {result}{(string.IsNullOrEmpty(message) ? "" : " - " + message)}");
+            return result;
+        }
+
+        private static Result Call(Func<Result> action)
+        {
+            try
+            {
+                return action();
+            }
+            catch (Exception ex)
+            {
+                var inner = ex is TargetInvocationException && ex.InnerException != null ? ex.InnerException : ex;
+                Console.WriteLine($"[RevitHost] exception {inner.GetType().FullName}: {inner.Message}");
+                return Result.Failed;
+            }
+        }
+
+        public void Shutdown()
+        {
+            foreach (var app in applications)
+                Call(() => app.OnShutdown(session.Controlled));
+        }
+    }
+}
