@@ -2,6 +2,7 @@
 // its application's OnStartup, opens the model (raising the opened event), runs each named command as
 // a ribbon click would, and on "save" raises the saving event and writes the model back.
 // Usage: RevitHost.exe <model file> <command> [more commands] [--addin <manifest>]
+// The manifest is Revit2GFC.addin beside the runner or in the folder above it.
 // A command is a command class (full or short name) from the manifest or the ribbon, "save" or "undo".
 using System;
 using System.Collections.Generic;
@@ -34,7 +35,10 @@ namespace RevitHost
         public static int Run(string[] args)
         {
             var rest = new List<string>(args);
-            string manifest = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Revit2GFC.addin");
+            string exeDir = AppDomain.CurrentDomain.BaseDirectory;
+            string manifest = File.Exists(Path.Combine(exeDir, "Revit2GFC.addin"))
+                ? Path.Combine(exeDir, "Revit2GFC.addin")
+                : Path.Combine(exeDir, "..", "Revit2GFC.addin");
             int at = rest.IndexOf("--addin");
             if (at >= 0 && at + 1 < rest.Count)
             {
@@ -84,7 +88,7 @@ namespace RevitHost
             string folder = Path.GetDirectoryName(manifestPath);
             foreach (var addIn in root.Elements("AddIn"))
             {
-                var assembly = Assembly.LoadFrom(Path.Combine(folder, (string)addIn.Element("Assembly")));
+                var assembly = Load(Path.Combine(folder, (string)addIn.Element("Assembly")));
                 string className = (string)addIn.Element("FullClassName");
                 if ((string)addIn.Attribute("Type") == "Application")
                 {
@@ -142,7 +146,7 @@ namespace RevitHost
                 return Result.Cancelled;
             }
             var assembly = commands.TryGetValue(className, out var entry) ? entry.assembly
-                : Assembly.LoadFrom(Path.Combine(Path.GetDirectoryName(manifestPath), button.AssemblyName));
+                : Load(Path.Combine(Path.GetDirectoryName(manifestPath), button.AssemblyName));
             string message = "";
             var result = Call(() =>
             {
@@ -151,6 +155,13 @@ namespace RevitHost
             });
             Console.WriteLine($"[RevitHost] {className}: {result}{(string.IsNullOrEmpty(message) ? "" : " - " + message)}");
             return result;
+        }
+
+        /// <summary>Loads an add-in assembly once: one already loaded under the same name is reused.</summary>
+        private static Assembly Load(string path)
+        {
+            string name = AssemblyName.GetAssemblyName(path).Name;
+            return AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name == name) ?? Assembly.LoadFrom(path);
         }
 
         private static Result Call(Func<Result> action)

@@ -11,7 +11,10 @@ namespace Revit2GFC.Tests
     {
         public static string BaseDir => AppDomain.CurrentDomain.BaseDirectory;
 
-        public static string Sample(string name) => Path.Combine(BaseDir, "samples", name);
+        /// <summary>The add-in folder: the manifest, the data files and the samples.</summary>
+        public static string AddinDir => Path.GetFullPath(Path.Combine(BaseDir, ".."));
+
+        public static string Sample(string name) => Path.Combine(AddinDir, "samples", name);
 
         /// <summary>Copies a sample model to a fresh temporary file, so a save does not touch the original.</summary>
         public static string CopyOfSample(string name)
@@ -24,7 +27,7 @@ namespace Revit2GFC.Tests
         public static Host StartHost(string model, StringWriter output)
         {
             Console.SetOut(output);
-            var host = new Host(Path.Combine(BaseDir, "Revit2GFC.addin"));
+            var host = new Host(Path.Combine(AddinDir, "Revit2GFC.addin"));
             host.Start();
             host.Open(model);
             return host;
