@@ -61,6 +61,8 @@ namespace Autodesk.Revit.ApplicationServices
             return doc;
         }
 
+        internal void AddDocument(Document doc) => documents.Add(doc);
+
         internal void CloseDocument(Document doc)
         {
             DocumentClosing?.Invoke(this, new DocumentClosingEventArgs(doc));

@@ -10,7 +10,7 @@ using Autodesk.Revit.DB.Events;
 
 namespace Autodesk.Revit.DB
 {
-    public class Document : IDisposable
+    public partial class Document : IDisposable
     {
         internal readonly SortedDictionary<int, Element> elements = new SortedDictionary<int, Element>();
         internal int nextId = 1;
@@ -33,7 +33,7 @@ namespace Autodesk.Revit.DB
 
         public bool IsLinked { get; internal set; }
 
-        public bool IsFamilyDocument => false;
+        public bool IsFamilyDocument { get; internal set; }
 
         public bool IsModified { get; internal set; }
 
@@ -84,6 +84,7 @@ namespace Autodesk.Revit.DB
             if (!elements.TryGetValue(id, out Element e)) return;
             elements.Remove(id);
             e.IsValidObject = false;
+            Touch();
             deleted.Add(e.Id);
             current.undo.Add(() => { elements[id] = e; e.IsValidObject = true; });
             if (!current.added.Remove(id)) current.deleted.Add(id);
@@ -101,6 +102,7 @@ namespace Autodesk.Revit.DB
             nextId = Math.Max(nextId, element.Id.IntegerValue + 1);
             if (element.UniqueId == null) element.UniqueId = DefaultUniqueId(element.Id.IntegerValue);
             elements[element.Id.IntegerValue] = element;
+            Touch();
             if (!loading)
             {
                 int id = element.Id.IntegerValue;
@@ -127,6 +129,7 @@ namespace Autodesk.Revit.DB
         {
             if (loading || element == null || !elements.ContainsKey(element.Id?.IntegerValue ?? int.MinValue)) return;
             RequireTransaction();
+            Touch();
             current.undo.Add(undo);
             int id = element.Id.IntegerValue;
             if (!current.added.Contains(id)) current.modified.Add(id);
@@ -154,6 +157,7 @@ namespace Autodesk.Revit.DB
             if (undoStack.Count == 0 || openTransaction != null) return false;
             var record = undoStack.Pop();
             record.Undo();
+            Touch();
             RaiseChanged(record, UndoOperation.TransactionUndone, true);
             return true;
         }

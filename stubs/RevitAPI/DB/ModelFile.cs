@@ -11,7 +11,7 @@ using Autodesk.Revit.DB.ExtensibleStorage;
 
 namespace Autodesk.Revit.DB
 {
-    internal static class ModelFile
+    internal static partial class ModelFile
     {
         private static Dictionary<string, Type> classes;
 
@@ -20,7 +20,12 @@ namespace Autodesk.Revit.DB
             if (classes == null)
             {
                 classes = new Dictionary<string, Type>();
-                foreach (var t in typeof(Element).Assembly.GetTypes())
+                Type[] types;
+                // A type that derives from WPF (PreviewControl) cannot load under Mono; the element
+                // classes are among the types that do.
+                try { types = typeof(Element).Assembly.GetTypes(); }
+                catch (ReflectionTypeLoadException ex) { types = ex.Types.Where(t => t != null).ToArray(); }
+                foreach (var t in types)
                     if (t.Namespace != null && t.Namespace.StartsWith("Autodesk.Revit.DB") && typeof(Element).IsAssignableFrom(t) && !t.IsAbstract
                         && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
                         classes[t.Name] = t;
@@ -112,6 +117,7 @@ namespace Autodesk.Revit.DB
                 }
                 e.AddParameter(name, bip, storage, value, (bool?)p.Attribute("readonly") ?? false);
             }
+            e.ReadCommon(node);
             foreach (var en in node.Elements("Entity"))
             {
                 var fields = en.Elements("Field").Select(f => ((string)f.Attribute("name"), TypeOf((string)f.Attribute("type")))).ToList();
@@ -163,6 +169,7 @@ namespace Autodesk.Revit.DB
                     en.Add(new XElement("Field", new XAttribute("name", kv.Key), new XAttribute("type", kv.Value.GetType().Name), Entity.Format(kv.Value)));
                 node.Add(en);
             }
+            e.WriteCommon(node);
             e.WriteData(node);
             return node;
         }

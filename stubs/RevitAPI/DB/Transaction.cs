@@ -95,6 +95,7 @@ namespace Autodesk.Revit.DB
                 throw new InvalidOperationException("The transaction has not been started.");
             Close();
             record.Undo();
+            document.Touch();
             status = TransactionStatus.RolledBack;
             return status;
         }
@@ -195,6 +196,7 @@ namespace Autodesk.Revit.DB
             Close();
             var merged = Merged();
             merged.Undo();
+            document.Touch();
             status = TransactionStatus.RolledBack;
             if (records.Count > 0)
                 document.RaiseChanged(merged, UndoOperation.TransactionGroupRolledBack, true);

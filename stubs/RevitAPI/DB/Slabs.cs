@@ -1,0 +1,141 @@
+// Stand-in for Autodesk.Revit.DB.Floor, FloorType, Ceiling, CeilingType, CeilingAndFloor,
+// SlabShapeEditor, RoofBase, FootPrintRoof, ExtrusionRoof, RoofType, SlabEdge and HostedSweep
+// (Revit API). A floor is its profile at its level (plus offset) swept down by its type's
+// thickness; a footprint roof and a ceiling are swept up; openings hosted on them are cut through.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public class FloorType : HostObjAttributes
+    {
+        public bool IsFoundationSlab { get; internal set; }
+
+        internal override void ReadData(XElement node)
+        {
+            base.ReadData(node);
+            IsFoundationSlab = (bool?)node.Attribute("foundation") ?? false;
+        }
+
+        internal override void WriteData(XElement node)
+        {
+            if (IsFoundationSlab) node.Add(new XAttribute("foundation", "true"));
+            base.WriteData(node);
+        }
+    }
+
+    public class CeilingType : HostObjAttributes
+    {
+    }
+
+    public class RoofType : HostObjAttributes
+    {
+    }
+
+    /// <summary>Whether a floor's shape was edited point by point (attribute "shapeEdited").</summary>
+    public class SlabShapeEditor
+    {
+        internal SlabShapeEditor(bool enabled) { IsEnabled = enabled; }
+
+        public bool IsEnabled { get; }
+    }
+
+    public abstract class CeilingAndFloor : HostObject
+    {
+        internal override List<Solid> BuildSolids() => ExplicitSolids() ?? ProfileSolids();
+
+        internal override IEnumerable<XYZ> ExtentPoints() => ProfilePoints();
+
+        internal override void ReadData(XElement node) => ReadProfile(node);
+
+        internal override void WriteData(XElement node) => WriteProfile(node);
+    }
+
+    public class Floor : CeilingAndFloor
+    {
+        private bool shapeEdited;
+
+        public FloorType FloorType
+        {
+            get => Document?.GetElement(GetTypeId()) as FloorType;
+            set => ChangeTypeId(value.Id);
+        }
+
+        public SlabShapeEditor SlabShapeEditor => new SlabShapeEditor(shapeEdited);
+
+        /// <summary>The top: the level plus FLOOR_HEIGHTABOVELEVEL_PARAM.</summary>
+        internal override double ProfileElevation => LevelElevation(levelId) + Size(BuiltInParameter.FLOOR_HEIGHTABOVELEVEL_PARAM, 0);
+
+        internal override double Sweep => -(FloorType?.LayerWidth(BuiltInParameter.FLOOR_ATTR_THICKNESS_PARAM) is double w && w > 0 ? w : Size(BuiltInParameter.FLOOR_ATTR_THICKNESS_PARAM, 0));
+
+        internal override void ReadData(XElement node)
+        {
+            base.ReadData(node);
+            shapeEdited = (bool?)node.Attribute("shapeEdited") ?? false;
+        }
+
+        internal override void WriteData(XElement node)
+        {
+            if (shapeEdited) node.Add(new XAttribute("shapeEdited", "true"));
+            base.WriteData(node);
+        }
+    }
+
+    public class Ceiling : CeilingAndFloor
+    {
+        /// <summary>The underside: the level plus CEILING_HEIGHTABOVELEVEL_PARAM.</summary>
+        internal override double ProfileElevation => LevelElevation(levelId) + Size(BuiltInParameter.CEILING_HEIGHTABOVELEVEL_PARAM, 0);
+
+        internal override double Sweep =>
+            (Document?.GetElement(GetTypeId()) as CeilingType)?.LayerWidth(BuiltInParameter.CEILING_THICKNESS) is double w && w > 0 ? w : Size(BuiltInParameter.CEILING_THICKNESS, 0);
+    }
+
+    public abstract class RoofBase : HostObject
+    {
+        internal override List<Solid> BuildSolids() => ExplicitSolids() ?? ProfileSolids();
+
+        internal override IEnumerable<XYZ> ExtentPoints() => ProfilePoints();
+
+        internal override void ReadData(XElement node) => ReadProfile(node);
+
+        internal override void WriteData(XElement node) => WriteProfile(node);
+
+        public RoofType RoofType
+        {
+            get => Document?.GetElement(GetTypeId()) as RoofType;
+            set
+            {
+                if (value == null) throw new ArgumentNullException(nameof(value));
+                ChangeTypeId(value.Id);
+            }
+        }
+
+        /// <summary>The base: the level plus ROOF_LEVEL_OFFSET_PARAM.</summary>
+        internal override double ProfileElevation => LevelElevation(levelId) + Size(BuiltInParameter.ROOF_LEVEL_OFFSET_PARAM, 0);
+
+        internal override double Sweep =>
+            RoofType?.LayerWidth(BuiltInParameter.ROOF_ATTR_THICKNESS_PARAM) is double w && w > 0 ? w : Size(BuiltInParameter.ROOF_ATTR_THICKNESS_PARAM, 0);
+    }
+
+    /// <summary>A roof on a footprint: the footprint at the base swept up by the thickness (a
+    /// sloped roof gives its faces as explicit geometry).</summary>
+    public class FootPrintRoof : RoofBase
+    {
+    }
+
+    /// <summary>A roof extruded from a profile; its geometry comes from the model file.</summary>
+    public class ExtrusionRoof : RoofBase
+    {
+    }
+
+    /// <summary>A profile swept along host edges; geometry from the model file.</summary>
+    public class HostedSweep : HostObject
+    {
+    }
+
+    public class SlabEdge : HostedSweep
+    {
+    }
+}
