@@ -27,9 +27,10 @@ namespace Autodesk.Revit.DB
 
         public bool IsValidObject { get; internal set; } = true;
 
+        /// <summary>The element's name; an instance without a name of its own has its type's name.</summary>
         public virtual string Name
         {
-            get => name;
+            get => name.Length > 0 || this is ElementType ? name : Document?.GetElement(typeId)?.Name ?? name;
             set
             {
                 if (value == name) return;
@@ -40,6 +41,8 @@ namespace Autodesk.Revit.DB
         }
 
         internal void SetNameSilently(string value) => name = value ?? "";
+
+        internal string OwnName => name;
 
         public ElementId LevelId => levelId;
 
@@ -95,8 +98,9 @@ namespace Autodesk.Revit.DB
 
         public IList<Guid> GetEntitySchemaGuids() => entities.Keys.ToList();
 
-        /// <summary>True when deleting the element with this id deletes this element too.</summary>
-        internal virtual bool DependsOn(ElementId id) => typeId == id;
+        /// <summary>True when deleting the element with this id deletes this element too (its
+        /// type or its level).</summary>
+        internal virtual bool DependsOn(ElementId id) => typeId == id || levelId == id;
 
         /// <summary>Reads the class-specific part of the element from its model-file node.</summary>
         internal virtual void ReadData(XElement node) { }

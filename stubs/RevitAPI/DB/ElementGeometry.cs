@@ -153,7 +153,7 @@ namespace Autodesk.Revit.DB
             {
                 var joined = Document.JoinedWith(this);
                 if (joined.Count > 0) node.Add(new XAttribute("joined", ModelFile.Ids(joined)));
-                var cutBy = Document.cuts.Where(c => c.Item2 == Id.IntegerValue).Select(c => new ElementId(c.Item1)).ToList();
+                var cutBy = SolidSolidCutUtils.GetCuttingSolids(this);
                 if (cutBy.Count > 0) node.Add(new XAttribute("cutBy", ModelFile.Ids(cutBy)));
             }
             switch (location)

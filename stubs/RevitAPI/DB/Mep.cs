@@ -88,7 +88,8 @@ namespace Autodesk.Revit.DB
         {
             var indexes = connectorDefs.Select(d => d.Index).ToList();
             int id = Id.IntegerValue;
-            foreach (var k in Document.connections)
+            var live = Document.connections.Where(k => Document.elements.ContainsKey(k.Item1) && Document.elements.ContainsKey(k.Item3)).ToList();
+            foreach (var k in live)
             {
                 if (k.Item1 == id && !indexes.Contains(k.Item2)) indexes.Add(k.Item2);
                 if (k.Item3 == id && !indexes.Contains(k.Item4)) indexes.Add(k.Item4);
@@ -104,7 +105,7 @@ namespace Autodesk.Revit.DB
                     if (def.Width > 0) c.Add(new XAttribute("width", ModelFile.F(def.Width)));
                     if (def.Height > 0) c.Add(new XAttribute("height", ModelFile.F(def.Height)));
                 }
-                var links = Document.connections.Where(k => (k.Item1 == id && k.Item2 == index) || (k.Item3 == id && k.Item4 == index))
+                var links = live.Where(k => (k.Item1 == id && k.Item2 == index) || (k.Item3 == id && k.Item4 == index))
                     .Select(k => k.Item1 == id && k.Item2 == index ? $"{k.Item3}:{k.Item4}" : $"{k.Item1}:{k.Item2}").ToList();
                 if (links.Count > 0) c.Add(new XAttribute("connectedTo", string.Join(",", links)));
                 node.Add(c);

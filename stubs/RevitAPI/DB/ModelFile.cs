@@ -146,7 +146,7 @@ namespace Autodesk.Revit.DB
             var node = new XElement("Element",
                 new XAttribute("id", e.Id.IntegerValue),
                 new XAttribute("class", e.GetType().Name));
-            if (!string.IsNullOrEmpty(e.Name)) node.Add(new XAttribute("name", e.Name));
+            if (!string.IsNullOrEmpty(e.OwnName)) node.Add(new XAttribute("name", e.OwnName));
             if (e.Category != null) node.Add(new XAttribute("category", e.Category.BuiltInCategory.ToString()));
             if (e.typeId != ElementId.InvalidElementId) node.Add(new XAttribute("type", e.typeId.IntegerValue));
             if (e.levelId != ElementId.InvalidElementId) node.Add(new XAttribute("level", e.levelId.IntegerValue));
