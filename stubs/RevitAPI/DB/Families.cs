@@ -204,7 +204,9 @@ namespace Autodesk.Revit.DB
                     return SolidBuilder.Extrude(new List<List<ProfileCurve>> { loop }, XYZ.BasisZ, h);
                 }
                 SectionPlace(b, h, out double y0, out double z0);
-                return SolidBuilder.Box(t, new XYZ(0, y0, z0), new XYZ(lc.curve.Length, y0 + b, z0 + h));
+                // A straight beam is lengthened at its ends by START_EXTENSION and END_EXTENSION.
+                double x0 = -Size(BuiltInParameter.START_EXTENSION, 0), x1 = lc.curve.Length + Size(BuiltInParameter.END_EXTENSION, 0);
+                return SolidBuilder.Box(t, new XYZ(x0, y0, z0), new XYZ(x1, y0 + b, z0 + h));
             }
             if (!(location is LocationPoint lp)) return null;
             if (structuralType == StructuralType.Column || IsKind(BuiltInCategory.OST_Columns, BuiltInCategory.OST_StructuralColumns))

@@ -87,6 +87,20 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        /// <summary>The solid with its points moved (planar faces of lines; faces stay planar when
+        /// the points of each move within its plane or the face's shape allows).</summary>
+        public static Solid MapPoints(Solid solid, Func<XYZ, XYZ> map)
+        {
+            var faces = solid.faces.Select(f =>
+            {
+                var loops = f.loops.Select(l => l.Select(e => (Curve)Line.CreateBound(map(e.Curve.GetEndPoint(0)), map(e.Curve.GetEndPoint(1)))).ToList()).ToList();
+                var face = PlanarFace.Create(loops, Polygon.Newell(loops[0].Select(c => c.GetEndPoint(0)).ToList()).Normalize());
+                face.GeneratingId = f.GeneratingId;
+                return (Face)face;
+            });
+            return new Solid(faces);
+        }
+
         /// <summary>A box from its corners in a frame.</summary>
         public static Solid Box(Transform frame, XYZ min, XYZ max)
         {

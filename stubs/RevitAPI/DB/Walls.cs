@@ -177,8 +177,56 @@ namespace Autodesk.Revit.DB
             var loops = new List<List<ProfileCurve>> { Tagged(outer) };
             foreach (var h in holes.Where(h => h.v0 > eps && h.v1 < height - eps))
                 loops.Add(SolidBuilder.PolyLoop(new[] { P(h.u0, h.v0), P(h.u0, h.v1), P(h.u1, h.v1), P(h.u1, h.v0) }, h.id));
-            return SolidBuilder.Extrude(loops, side.Negate(), width);
+            var solid = SolidBuilder.Extrude(loops, side.Negate(), width);
+            // Ends joined to other walls are cut along the join (moved along the wall).
+            var ends = new[] { EndCut(start, dir, side, 0), EndCut(end, dir.Negate(), side, 1) };
+            if (ends[0] == null && ends[1] == null) return solid;
+            return SolidBuilder.MapPoints(solid, p =>
+            {
+                double u = (p - origin).DotProduct(dir), v = (p - start).DotProduct(side);
+                if (Math.Abs(u) < 1e-6 && ends[0] != null) return p + dir * ends[0](v);
+                if (Math.Abs(u - length) < 1e-6 && ends[1] != null) return p - dir * ends[1](v);
+                return p;
+            });
         }
+
+        /// <summary>How far (into the wall, along a) the end at e moves at the offset v along side
+        /// (across the wall), when it is joined to another straight basic wall: at a corner (the other wall ends
+        /// there too) the end is mitred; at a tee (e lies along the other wall) it stops at the
+        /// other wall's face. Null when the end is free or its join is disallowed.</summary>
+        private Func<double, double> EndCut(XYZ e, XYZ a, XYZ side, int endIndex)
+        {
+            if (!joinAllowed[endIndex]) return null;
+            double Cross(XYZ p, XYZ q) => p.X * q.Y - p.Y * q.X;
+            foreach (var other in Document.elements.Values.OfType<Wall>())
+            {
+                if (other == this || other.WallType?.Kind != WallKind.Basic || !((other.location as LocationCurve)?.curve is Line ol)) continue;
+                if (other.TopElevation <= BaseElevation || other.BaseElevation >= TopElevation) continue;
+                XYZ o0 = Flat(ol.GetEndPoint(0)), o1 = Flat(ol.GetEndPoint(1)), ef = Flat(e);
+                XYZ od = (o1 - o0).Normalize();
+                for (int k = 0; k < 2; k++)
+                {
+                    XYZ oe = k == 0 ? o0 : o1;
+                    if (oe.DistanceTo(ef) > 1e-4 || !other.joinAllowed[k]) continue;
+                    XYZ b = k == 0 ? od : od.Negate();
+                    XYZ m = new XYZ(a.X + b.X, a.Y + b.Y, 0);
+                    if (m.GetLength() < 1e-6 || Math.Abs(Cross(a, b)) < 1e-6) return null;
+                    m = m.Normalize();
+                    return v => -v * Cross(side, m) / Cross(a, m);
+                }
+                double along = (ef - o0).DotProduct(od);
+                XYZ n2 = XYZ.BasisZ.CrossProduct(od);
+                double across = (ef - o0).DotProduct(n2);
+                if (along <= 1e-4 || along >= o0.DistanceTo(o1) - 1e-4 || Math.Abs(across) > other.Width / 2 + 1e-4) continue;
+                double an = a.DotProduct(n2);
+                if (Math.Abs(an) < 1e-6) continue;
+                double face = (an > 0 ? 1 : -1) * other.Width / 2;
+                return v => (face - across - v * side.DotProduct(n2)) / an;
+            }
+            return null;
+        }
+
+        private static XYZ Flat(XYZ p) => new XYZ(p.X, p.Y, 0);
 
         /// <summary>Lines between the points; each line made by the element noted at its start.</summary>
         private static List<ProfileCurve> Tagged(List<(XYZ p, ElementId id)> pts)
