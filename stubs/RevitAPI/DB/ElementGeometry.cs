@@ -86,8 +86,8 @@ namespace Autodesk.Revit.DB
             return result;
         }
 
-        /// <summary>Model elements can be hidden in a view; types, views and levels' own data cannot.</summary>
-        public bool CanBeHidden(View view) => !(this is ElementType) && !(this is View) && Category != null && view != null && !view.IsElementHidden(Id);
+        /// <summary>Elements of a category can be hidden in a view; types and views cannot.</summary>
+        public bool CanBeHidden(View view) => view != null && !(this is ElementType) && !(this is View) && Category != null;
 
         public bool IsHidden(View view) => view != null && view.IsElementHidden(Id);
 
