@@ -543,10 +543,6 @@ namespace Autodesk.Revit.DB
 
         public int Degree { get; }
 
-        public IList<XYZ> CtrlPoints => points.ToList();
-
-        public IList<double> Weights => weights.ToList();
-
         public static NurbSpline CreateCurve(IList<XYZ> controlPoints, IList<double> weights)
         {
             if (controlPoints == null || controlPoints.Count < 2) throw new ArgumentException("A spline needs two control points.");
@@ -622,10 +618,6 @@ namespace Autodesk.Revit.DB
         }
 
         public IList<XYZ> ControlPoints => points.ToList();
-
-        public IList<XYZ> Tangents => tangents.ToList();
-
-        public DoubleArray Parameters => new DoubleArray(parameters);
 
         public bool IsPeriodic { get; }
 
@@ -725,30 +717,6 @@ namespace Autodesk.Revit.DB
                 transform.OfVector(ZVector).Normalize(), Pitch * transform.OfVector(ZVector).GetLength(), p0, p1) { IsBound = IsBound };
     }
 
-    public class DoubleArray : IEnumerable
-    {
-        private readonly List<double> items;
-
-        public DoubleArray() { items = new List<double>(); }
-
-        internal DoubleArray(IEnumerable<double> values) { items = values.ToList(); }
-
-        public int Size => items.Count;
-
-        public bool IsEmpty => items.Count == 0;
-
-        public double get_Item(int index) => items[index];
-
-        /// <summary>The same as get_Item (an indexer under another name, so that both compile).</summary>
-
-        [System.Runtime.CompilerServices.IndexerName("ItemAt")]
-
-        public double this[int index] => items[index];
-
-        public void Append(double value) => items.Add(value);
-
-        public IEnumerator GetEnumerator() => items.GetEnumerator();
-    }
 
     public class CurveArray : IEnumerable
     {
@@ -866,27 +834,8 @@ namespace Autodesk.Revit.DB
             curves = curves.Select(c => c.CreateTransformed(transform)).ToList();
         }
 
-        public CurveLoopIterator GetCurveLoopIterator() => new CurveLoopIterator(curves);
-
         public IEnumerator<Curve> GetEnumerator() => curves.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => curves.GetEnumerator();
-    }
-
-    public class CurveLoopIterator : IEnumerator<Curve>
-    {
-        private readonly IEnumerator<Curve> inner;
-
-        internal CurveLoopIterator(List<Curve> curves) { inner = curves.GetEnumerator(); }
-
-        public Curve Current => inner.Current;
-
-        object IEnumerator.Current => inner.Current;
-
-        public bool MoveNext() => inner.MoveNext();
-
-        public void Reset() => inner.Reset();
-
-        public void Dispose() => inner.Dispose();
     }
 }

@@ -104,17 +104,6 @@ namespace Autodesk.Revit.DB
                 current = value;
             }
         }
-
-        public FamilyType NewType(string typeName)
-        {
-            document.RequireTransaction();
-            if (types.Any(t => t.Name == typeName)) throw new ArgumentException("The type name is in use.");
-            var type = new FamilyType(typeName);
-            types.Add(type);
-            document.current.undo.Add(() => types.Remove(type));
-            current = type;
-            return type;
-        }
     }
 
     public class FamilyType

@@ -53,16 +53,12 @@ namespace Autodesk.Revit.DB
     {
         public LogicalAndFilter(IList<ElementFilter> filters) : base(filters) { }
 
-        public LogicalAndFilter(ElementFilter filter1, ElementFilter filter2) : base(new[] { filter1, filter2 }) { }
-
         internal override bool Passes(Element element) => filters.All(f => f.PassesFilter(element));
     }
 
     public class LogicalOrFilter : ElementLogicalFilter
     {
         public LogicalOrFilter(IList<ElementFilter> filters) : base(filters) { }
-
-        public LogicalOrFilter(ElementFilter filter1, ElementFilter filter2) : base(new[] { filter1, filter2 }) { }
 
         internal override bool Passes(Element element) => filters.Any(f => f.PassesFilter(element));
     }
@@ -175,18 +171,6 @@ namespace Autodesk.Revit.DB
             element.Solids().Any(s => solids.Any(t => SolidMath.Intersects(s, t)));
     }
 
-    /// <summary>Elements whose solids share volume with the solid.</summary>
-    public class ElementIntersectsSolidFilter : ElementSlowFilter
-    {
-        private readonly Solid solid;
-
-        public ElementIntersectsSolidFilter(Solid solid) : this(solid, false) { }
-
-        public ElementIntersectsSolidFilter(Solid solid, bool inverted) : base(inverted) { this.solid = solid; }
-
-        internal override bool Passes(Element element) => element.Solids().Any(s => SolidMath.Intersects(s, solid));
-    }
-
     public class FilteredElementCollector : IEnumerable<Element>, IDisposable
     {
         private readonly Document document;
@@ -244,43 +228,18 @@ namespace Autodesk.Revit.DB
         {
             var union = new HashSet<int>(Evaluate().Select(e => e.Id.IntegerValue));
             union.UnionWith(other.Evaluate().Select(e => e.Id.IntegerValue));
-            Reset(union);
-            return this;
-        }
-
-        /// <summary>From now on the collector holds the elements of both collectors.</summary>
-        public FilteredElementCollector IntersectWith(FilteredElementCollector other)
-        {
-            var both = new HashSet<int>(Evaluate().Select(e => e.Id.IntegerValue));
-            both.IntersectWith(other.Evaluate().Select(e => e.Id.IntegerValue));
-            Reset(both);
-            return this;
-        }
-
-        public FilteredElementCollector Excluding(ICollection<ElementId> idsToExclude)
-        {
-            var rest = new HashSet<int>(Evaluate().Select(e => e.Id.IntegerValue));
-            rest.ExceptWith(idsToExclude.Select(i => i.IntegerValue));
-            Reset(rest);
-            return this;
-        }
-
-        private void Reset(HashSet<int> set)
-        {
-            ids = set;
+            ids = union;
             view = null;
             filters.Clear();
+            return this;
         }
+
 
         public IList<Element> ToElements() => Evaluate().ToList();
 
         public ICollection<ElementId> ToElementIds() => Evaluate().Select(e => e.Id).ToList();
 
         public Element FirstElement() => Evaluate().FirstOrDefault();
-
-        public ElementId FirstElementId() => Evaluate().FirstOrDefault()?.Id ?? ElementId.InvalidElementId;
-
-        public int GetElementCount() => Evaluate().Count();
 
         public IEnumerator<Element> GetEnumerator() => Evaluate().GetEnumerator();
 

@@ -70,16 +70,6 @@ namespace Autodesk.Revit.DB
             return t;
         }
 
-        /// <summary>The mirror in a plane.</summary>
-        public static Transform CreateReflection(Plane plane)
-        {
-            XYZ n = plane.Normal.Normalize();
-            XYZ Reflect(XYZ v) => v - n * (2 * v.DotProduct(n));
-            var t = new Transform(XYZ.Zero, Reflect(XYZ.BasisX), Reflect(XYZ.BasisY), Reflect(XYZ.BasisZ));
-            t.Origin = plane.Origin - t.OfVector(plane.Origin);
-            return t;
-        }
-
         public XYZ OfPoint(XYZ point) => Origin + OfVector(point);
 
         public XYZ OfVector(XYZ vec) => BasisX * vec.X + BasisY * vec.Y + BasisZ * vec.Z;
@@ -88,22 +78,10 @@ namespace Autodesk.Revit.DB
 
         public bool HasReflection => Determinant < 0;
 
-        public double Scale => Math.Pow(Math.Abs(Determinant), 1.0 / 3.0);
-
         public bool IsIdentity => Origin.IsAlmostEqualTo(XYZ.Zero) && IsTranslation;
 
         public bool IsTranslation =>
             BasisX.IsAlmostEqualTo(XYZ.BasisX) && BasisY.IsAlmostEqualTo(XYZ.BasisY) && BasisZ.IsAlmostEqualTo(XYZ.BasisZ);
-
-        public bool IsConformal
-        {
-            get
-            {
-                double s = BasisX.GetLength();
-                return Math.Abs(BasisY.GetLength() - s) < 1e-9 && Math.Abs(BasisZ.GetLength() - s) < 1e-9
-                    && Math.Abs(BasisX.DotProduct(BasisY)) < 1e-9 && Math.Abs(BasisY.DotProduct(BasisZ)) < 1e-9 && Math.Abs(BasisZ.DotProduct(BasisX)) < 1e-9;
-            }
-        }
 
         /// <summary>The inverse map (the inverse of the 3x3 part, by its adjugate).</summary>
         public Transform Inverse
@@ -127,10 +105,6 @@ namespace Autodesk.Revit.DB
             new Transform(OfPoint(right.Origin), OfVector(right.BasisX), OfVector(right.BasisY), OfVector(right.BasisZ));
 
         public static Transform operator *(Transform left, Transform right) => left.Multiply(right);
-
-        public Transform ScaleBasis(double scale) => new Transform(Origin, BasisX * scale, BasisY * scale, BasisZ * scale);
-
-        public Transform ScaleBasisAndOrigin(double scale) => new Transform(Origin * scale, BasisX * scale, BasisY * scale, BasisZ * scale);
 
         public bool AlmostEqual(Transform right) =>
             Origin.IsAlmostEqualTo(right.Origin) && BasisX.IsAlmostEqualTo(right.BasisX) && BasisY.IsAlmostEqualTo(right.BasisY) && BasisZ.IsAlmostEqualTo(right.BasisZ);
@@ -173,15 +147,6 @@ namespace Autodesk.Revit.DB
             return new Plane(point1, x, n.CrossProduct(x));
         }
 
-        /// <summary>The signed distance of a point from the plane, along its normal.</summary>
-        internal double SignedDistanceTo(XYZ point) => (point - Origin).DotProduct(Normal);
-
-        public void Project(XYZ point, out UV uv, out double distance)
-        {
-            XYZ d = point - Origin;
-            uv = new UV(d.DotProduct(XVec), d.DotProduct(YVec));
-            distance = Math.Abs(d.DotProduct(Normal));
-        }
     }
 
     public class BoundingBoxXYZ
@@ -264,14 +229,6 @@ namespace Autodesk.Revit.DB
         }
 
         public double GetDiagonalLength() => MinimumPoint.DistanceTo(MaximumPoint);
-
-        public void Scale(double scale)
-        {
-            XYZ c = (MinimumPoint + MaximumPoint) / 2;
-            XYZ h = (MaximumPoint - MinimumPoint) / 2 * scale;
-            MinimumPoint = c - h;
-            MaximumPoint = c + h;
-        }
 
         /// <summary>True when the point lies in the box grown by the tolerance.</summary>
         public bool Contains(XYZ point, double tolerance)
