@@ -339,8 +339,8 @@ namespace Revit2GFCCore
         }
 
         /// <summary>
-        /// Builds the RevitData of the document and its loaded links and applies the stored type
-        /// table, then the stored confirmed mappings.
+        /// Builds the RevitData of the document and its loaded links and applies the stored
+        /// confirmed mappings, then the stored type table.
         /// </summary>
         private static void BuildData(Document document, StoragerManager storage)
         {
@@ -358,25 +358,24 @@ namespace Revit2GFCCore
                 }
             }
 
-            Dictionary<int, Dictionary<FamilyTag, string>> storedTypes = storage.GetNORMERIXTypeTable();
             Dictionary<int, Dictionary<FamilyTag, ElementTransInfo>> storedMappings = storage.GetElementTransData();
+            Dictionary<int, Dictionary<FamilyTag, string>> storedTypes = storage.GetNORMERIXTypeTable();
             foreach (RevitData data in model.RevitDataCollection)
             {
-                Dictionary<FamilyTag, string> types;
-                if (storedTypes.TryGetValue(data.UniqueID, out types))
-                {
-                    foreach (var item in types.Where(t => data.SymbolTable.ContainsKey(t.Key)))
-                    {
-                        SetType(data, item.Key, item.Value);
-                    }
-                }
                 Dictionary<FamilyTag, ElementTransInfo> mappings;
                 if (storedMappings.TryGetValue(data.UniqueID, out mappings))
                 {
                     foreach (var item in mappings.Where(m => data.SymbolTable.ContainsKey(m.Key)))
                     {
                         data.ElementTransData[item.Key] = item.Value;
-                        data.NORMERIXTypeTable[item.Key] = item.Value.NormerixType;
+                    }
+                }
+                Dictionary<FamilyTag, string> types;
+                if (storedTypes.TryGetValue(data.UniqueID, out types))
+                {
+                    foreach (var item in types.Where(t => data.SymbolTable.ContainsKey(t.Key)))
+                    {
+                        SetType(data, item.Key, item.Value);
                     }
                 }
             }

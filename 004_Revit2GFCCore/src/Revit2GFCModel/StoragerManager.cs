@@ -294,9 +294,9 @@ namespace Revit2GFCModel
 
         /// <summary>
         /// Takes the open model's settings (first setup done, floor split, elevation type, face
-        /// ranges) and, once the export settings have been confirmed, its confirmed type mappings
-        /// and its floors; then stores all held values in the document, inside a transaction of
-        /// its own when none is open.
+        /// ranges), its type table and, once the export settings have been confirmed, its
+        /// confirmed type mappings and its floors; then stores all held values in the document,
+        /// inside a transaction of its own when none is open.
         /// </summary>
         public void WriteUniversalExtendData()
         {
@@ -309,6 +309,7 @@ namespace Revit2GFCModel
                 values[FloorTypeKey] = FloorModel.Current().CurFloorType;
                 values[WallFaceSetValKey] = Format(model.WallRefValue);
                 values[FloorFaceSetValKey] = Format(model.GroundRefValue);
+                SetNORMERIXTypeTable();
                 if (!model.IsFirstSetProject)
                 {
                     SetDocumentRows(ElementTransDataKey, data => data.ElementTransData.Where(item => item.Value.IsTrans)
