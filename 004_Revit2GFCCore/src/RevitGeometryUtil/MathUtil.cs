@@ -1,0 +1,78 @@
+using System;
+using Autodesk.Revit.DB;
+
+namespace RevitGeometryUtil
+{
+    /// <summary>
+    /// Comparisons of numbers with a tolerance, and angles of lines in plan.
+    /// </summary>
+    public static class MathUtil
+    {
+        /// <summary>
+        /// Tolerance of CompareValue and of the two-argument IsAlmostEqual.
+        /// </summary>
+        internal const double Epsilon = 1e-6;
+
+        /// <summary>
+        /// 1 when the first value is greater, -1 when it is smaller, 0 when the two differ by no
+        /// more than the tolerance.
+        /// </summary>
+        public static int CompareValue(double value1, double value2)
+        {
+            if (Math.Abs(value1 - value2) <= Epsilon)
+            {
+                return 0;
+            }
+            return value1 > value2 ? 1 : -1;
+        }
+
+        /// <summary>
+        /// Whether two values differ by no more than the default tolerance.
+        /// </summary>
+        public static bool IsAlmostEqual(this double value1, double value2)
+        {
+            return IsAlmostEqual(value1, value2, Epsilon);
+        }
+
+        /// <summary>
+        /// Whether two values differ by no more than the given tolerance.
+        /// </summary>
+        public static bool IsAlmostEqual(double value1, double value2, double tolerance)
+        {
+            return Math.Abs(value1 - value2) <= tolerance;
+        }
+
+        /// <summary>
+        /// The value rounded to three decimals (a millimetre when the value is in metres), so
+        /// that rounding noise does not show in an exported number.
+        /// </summary>
+        public static double GetLessPrecisionValue(double value)
+        {
+            return Math.Round(value, 3, MidpointRounding.AwayFromZero);
+        }
+
+        /// <summary>
+        /// The angle in plan (XY) from the direction of the second line to the direction of the
+        /// first, counter-clockwise positive, in (-π, π]. For a first line along +Y and a second
+        /// along +X it is π/2.
+        /// </summary>
+        public static double GetTwoLineAngle(Line line1, Line line2)
+        {
+            XYZ dir1 = line1.Direction;
+            XYZ dir2 = line2.Direction;
+            double cross = dir2.X * dir1.Y - dir2.Y * dir1.X;
+            double dot = dir2.X * dir1.X + dir2.Y * dir1.Y;
+            return Math.Atan2(cross, dot);
+        }
+
+        /// <summary>
+        /// The rotation in plan of the line's direction from +Y, counter-clockwise positive, in
+        /// [-π, π]: 0 for a line drawn upwards, ±π for one drawn downwards, π/2 for one along -X.
+        /// </summary>
+        public static double GetLineRotationAngle(Line line)
+        {
+            XYZ dir = line.Direction;
+            return Math.Atan2(-dir.X, dir.Y);
+        }
+    }
+}
