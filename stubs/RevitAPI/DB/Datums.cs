@@ -1,4 +1,4 @@
-// Stand-in for Autodesk.Revit.DB.Grid, GridType, DatumPlane, Material, RevitLinkInstance and
+// Stand-in for Autodesk.Revit.DB.Grid, GridType, DatumPlane, Material, ImportInstance, RevitLinkInstance and
 // RevitLinkType (Revit API): grid lines and arcs, materials, and links to other model files that
 // open as linked documents.
 using System;
@@ -61,6 +61,11 @@ namespace Autodesk.Revit.DB
 
     /// <summary>A link to another model file ("path", relative to this one), placed at "origin"
     /// turned by "rotation" about Z; its document opens as a linked (read-only) document.</summary>
+    /// <summary>An imported or linked CAD drawing; the stand-in holds no drawing, only the element.</summary>
+    public class ImportInstance : Instance
+    {
+    }
+
     public class RevitLinkInstance : Instance
     {
         private string path;
