@@ -10,7 +10,6 @@ using Autodesk.Revit.UI;
 using Revit2GFCCore;
 using RevitGeometryUtil;
 using libxl;
-using Revit2GFCModel.Customize;
 using System.IO;
 
 namespace ModelCheck

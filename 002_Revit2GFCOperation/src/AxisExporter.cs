@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using gFactory.GDL.Revit;
 using Autodesk.Revit.DB;
 using Autodesk.AutoCAD.Geometry;
 using RevitGeometryUtil;
-using GDL;
 using NORMERIXRevitAPI;
-using Log = NORMERIXRevitAPI.Log;
 using Revit2GFCModel;
 
 namespace Revit2GFCOperation

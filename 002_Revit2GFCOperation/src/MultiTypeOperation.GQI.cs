@@ -5,17 +5,9 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using RevitGeometryUtil;
 using Revit2GFCModel;
-using Revit2GFCModel.Objects;
-using static Revit2GFCCore.GlobalConst.ProxyType;
-using Unit;
-using GFCConversionConst;
 using Revit2GFCCore;
 
-using ProxyType = GFCConversionConst.GFCSubTypeProxy;
-using GFCPsetModel;
-using Revit2GFCCore.PSetVlaueReader;
 using GLDRevitAPI;
-using static Revit2GFCCore.GlobalConst.MaterialLayerType;
 
 namespace Revit2GFCOperation
 {

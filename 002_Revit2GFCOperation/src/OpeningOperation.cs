@@ -4,7 +4,6 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using RevitGeometryUtil;
 using NORMERIXRevitAPI;
-using Autodesk.Revit.DB.Analysis;
 
 namespace Revit2GFCOperation
 {

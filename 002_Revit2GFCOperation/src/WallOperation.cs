@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
-using GLDREVIT2GFC;
 using NORMERIXRevitAPI;
-using NORMERIXRevitBIMModel;
 using RevitGeometryUtil;
 using GeometryUtil = RevitGeometryUtil.GeometryUtil;
 

@@ -3,10 +3,7 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
-using Revit2GFCCore.GQI;
-using ModelCheck.Report;
 using ModelCheck;
-using Revit2GFCModel.GQI;
 
 namespace Revit2GFCControls
 {

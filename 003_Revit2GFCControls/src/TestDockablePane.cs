@@ -1,5 +1,3 @@
-using NORMERIX_RevitAPI.GQI;
-using NORMERIX.General;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
@@ -8,8 +6,6 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using Revit2GFCControls.ModelCheckReport.ViewModels;
 using Revit2GFCControls.ModelCheckReport.Views;
-using Revit2GFCModel.GQI.Drawing.Geometry;
-using ModelCheck.Report;
 using ModelCheck;
 
 

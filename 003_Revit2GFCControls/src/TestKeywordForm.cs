@@ -4,14 +4,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
-using Revit2GFCModel.GQI.Drawing.Geometry;
-using NORMERIX_RevitAPI.GQI;
-using NORMERIX.General;
-using Revit2GFCCore.GQI;
 using Revit2GFCModel;
-using Revit2GFCModel.GQI;
-using Revit2GFCModel.GQI.Utility;
-using Revit2GFCOperation.GQI;
 using ModelCheck;
 
 namespace Revit2GFCControls

@@ -5,13 +5,7 @@ using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using Revit2GFCCore;
-using Revit2GFCCore.GQI;
-using Revit2GFCModel.GQI;
-using Revit2GFCModel.GQI.Drawing.Geometry;
-using NORMERIX_RevitAPI.GQI;
-using NORMERIX.General;
 using ModelCheck;
-using Revit2GFCControls.ModelCheck.ViewModels;
 
 namespace Revit2GFCControls
 {

@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Analysis;
 using Autodesk.Revit.UI;
 using Revit2GFCCore;
 using Revit2GFCModel;
@@ -12,8 +11,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Forms;
 using System.Windows.Input;
-using Autodesk.Revit.Exceptions;
-using Autodesk.Revit.UI.Events;
 using Floor = Revit2GFCModel.Floor;
 
 namespace Revit2GFCControls.ElementVisibility

@@ -1,11 +1,9 @@
-using Revit2GFCOperation.GQI;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Revit2GFCModel;
-using Revit2GFCCore.GQI;
 
 namespace Revit2GFCControls.NavigationPage
 {

@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using Revit2GFCCore;
 using Revit2GFCModel.Floor;
 using Revit2GFCModel;
-using Revit2GFCModel.WBS;
 using System.Drawing.Text;
 
 namespace Revit2GFCControls.NavigationPage

@@ -8,7 +8,6 @@ using Revit2GFCModel;
 using Autodesk.Revit.DB;
 using RevitExport.GMP;
 using Autodesk.Revit.UI;
-using Revit2GFCOperation.GQI;
 using Revit2GFCCore;
 using Revit2GFCControls.NavigationPage;
 

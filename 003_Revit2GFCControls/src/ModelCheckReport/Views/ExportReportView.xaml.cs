@@ -12,7 +12,6 @@ using System.Windows.Controls;
 using System.Windows.Interop;
 using ModelCheck;
 using Revit2GFCControls.ModelCheckReport.Models;
-using Revit2GFCControls.ModelCheckReport.Utility.Globals;
 using System.Windows.Forms;
 using System.Drawing;
 
