@@ -71,11 +71,11 @@ namespace ModelCheck
              *  1、首先，需要根据gld类型匹配到同类族；
              *  2、从同类族中寻找和designatedElement完全相同的族
             */
-			string gdlType = RevitController.GetGLDType(element, curData);
+			string gdlType = RevitController.GetNORMERIXType(element, curData);
 			if (string.IsNullOrEmpty(gdlType)) { return null; }
 			// Candidates are the elements of the same type plus every type listed as identical to
 			// it, so duplicates across equivalent types are found too.
-			List<Element> elements = RevitController.FilterElementByGLDType(gdlType, curData);
+			List<Element> elements = RevitController.FilterElementByNORMERIXType(gdlType, curData);
 			List<ElementId> ids = new List<ElementId>();
 			foreach (Element el in elements) ids.Add(el.Id);
 			List<string> sameKindGldTypes = EdoCommonOperation.GetIdenticalGldTypes(gdlType);
@@ -83,7 +83,7 @@ namespace ModelCheck
 			{
 				foreach (string gldTpye in sameKindGldTypes)
 				{
-					List<Element> sameElements = RevitController.FilterElementByGLDType(gldTpye, curData);
+					List<Element> sameElements = RevitController.FilterElementByNORMERIXType(gldTpye, curData);
 					foreach (Element el in sameElements)
 					{
 						ids.Add(el.Id);
@@ -99,7 +99,7 @@ namespace ModelCheck
 			result.AddRange(relationElementIds);
 			result.Perfect = false;
 			result.Content = CheckKindUtil.ToString(CheckKind);
-            result.GLDType = gdlType;
+            result.NORMERIXType = gdlType;
             // Marked Auto because Repair can remove the duplicates without user input.
             result.State = RepairState.Auto;
             result.Descript = ErrInfo(result, "完全重叠");

@@ -102,7 +102,7 @@ namespace ModelCheck
              *  1、首先，需要根据gld类型匹配到同类族；
              *  2、从同类族中寻找和designatedElement部分重叠的族
             */
-			string gdlType = RevitController.GetGLDType(element, curData);
+			string gdlType = RevitController.GetNORMERIXType(element, curData);
 			if (string.IsNullOrEmpty(gdlType)) return null;
 			IntersectCheckType intersectType = IntersectCheckType.IntersectCheck;
 			// The type decides whether overlaps are checked at all and which relation rule applies
@@ -112,7 +112,7 @@ namespace ModelCheck
 			{
 				return null;
 			}
-			List<Element> elements = RevitController.FilterElementByGLDType(gdlType, curData);
+			List<Element> elements = RevitController.FilterElementByNORMERIXType(gdlType, curData);
 			List<ElementId> ids = new List<ElementId>();
 			foreach (Element el in elements) ids.Add(el.Id);
 
@@ -126,7 +126,7 @@ namespace ModelCheck
 			result.AddRange(realRelationIds);
 			result.Content = CheckKindUtil.ToString(CheckKind);
 			result.CurElement = element.Id.IntegerValue;
-            result.GLDType =  gdlType;
+            result.NORMERIXType =  gdlType;
 			result.State = RepairState.Manual;
 			result.Perfect = false;
 			result.Descript = ErrInfo(result, "部分重叠");
@@ -138,7 +138,7 @@ namespace ModelCheck
 			//刷新后判断是否无显示
 			IntersectCheckType intersectType = IntersectCheckType.IntersectCheck;
 			// If the type no longer needs this check, the result is treated as resolved.
-			if (!EdoCommonOperation.IsIntersectCheckNeeded(result.GLDType, ref intersectType))
+			if (!EdoCommonOperation.IsIntersectCheckNeeded(result.NORMERIXType, ref intersectType))
 			{
 				return true;
 			}

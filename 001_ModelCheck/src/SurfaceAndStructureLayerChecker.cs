@@ -25,7 +25,7 @@ namespace ModelCheck
 
         public override CheckResult Check(Element element)
         {
-            string gldType = RevitController.GetGLDType(element, curData);
+            string gldType = RevitController.GetNORMERIXType(element, curData);
             // The type name is matched case-insensitively against the fixed keyword lists; other
             // types are not checked.
             if (WALLSURFACE.ToList().Exists(e => string.Compare(e, gldType,true) == 0))
@@ -44,7 +44,7 @@ namespace ModelCheck
         {
             BoundingBoxXYZ box = element.get_BoundingBox(null);
             Outline outline = new Outline(box.Min, box.Max);
-            List<Element> elems = RevitController.FilterElementByGLDType(gldType, curData);
+            List<Element> elems = RevitController.FilterElementByNORMERIXType(gldType, curData);
             List<ElementId> ids = new List<ElementId>();
             foreach (Element e in elems) ids.Add(e.Id);
             //构件是否在参考构件内部
@@ -67,7 +67,7 @@ namespace ModelCheck
             CheckResult result = new CheckResult();
             result.State = RepairState.Manual;
             result.CurElement = element.Id.IntegerValue;
-            result.GLDType = RevitController.GetGLDType(element, curData);
+            result.NORMERIXType = RevitController.GetNORMERIXType(element, curData);
             result.Perfect = false;
             result.Content = CheckKindUtil.ToString(CheckKind);
             result.Descript = ErrInfo(result,"无主体,或者算量模型关键字匹配错误");

@@ -12,7 +12,7 @@ namespace ModelCheck
         public WallMaterialIsNullChecker(RevitData data) : base(data) { }
         public override CheckResult Check(Element element)
         {
-            string gldType = RevitController.GetGLDType(element, curData);
+            string gldType = RevitController.GetNORMERIXType(element, curData);
             Wall w = element as Wall;
             if (w == null) return null;
             WallType type = w.WallType;
@@ -27,7 +27,7 @@ namespace ModelCheck
             result.CheckKind = CheckKind;
             result.CurElement = element.Id.IntegerValue;
             result.State = RepairState.Manual;
-            result.GLDType = gldType;
+            result.NORMERIXType = gldType;
             result.Perfect = false;
             result.Content = CheckKindUtil.ToString(CheckKind);
             result.Descript = ErrInfo(result, "无结构材质信息");

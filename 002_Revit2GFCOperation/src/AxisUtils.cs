@@ -4,7 +4,7 @@ using System.Linq;
 
 using Autodesk.Revit.DB;
 using Autodesk.AutoCAD.Geometry;
-using GLDRevitAPI;
+using NORMERIXRevitAPI;
 using RevitGeometryUtil;
 using Revit2GFCModel;
 
@@ -129,8 +129,8 @@ namespace Revit2GFCOperation
             // Sorting first makes index 0 and Last() the outer grid lines on each side. Both lists
             // must be non-empty and every curve a Line, or indexing and Intersect will throw.
             axis.SortAxisLines();
-            List<Grid> axisVer = axis.GetAxisByType(GridArrayType.eVertical);
-            List<Grid> axisHor = axis.GetAxisByType(GridArrayType.eHorizontal);
+            List<Grid> axisVer = axis.GetAxisByType(0);
+            List<Grid> axisHor = axis.GetAxisByType(1);
 
             Grid axisVerFirst = axisVer[0];
             Grid axisHorFirst = axisHor[0];
@@ -179,8 +179,8 @@ namespace Revit2GFCOperation
             // Only the first vertical and first horizontal line are used as the reference pair for
             // angle, insert point and spacing measurements.
             axis.SortAxisLines();
-            List<Grid> vers = axis.GetAxisByType(GridArrayType.eVertical);
-            List<Grid> hors = axis.GetAxisByType(GridArrayType.eHorizontal);
+            List<Grid> vers = axis.GetAxisByType(0);
+            List<Grid> hors = axis.GetAxisByType(1);
 
             Grid axisVer = vers[0];
             Grid axisHor = hors[0];

@@ -8,7 +8,7 @@ using Revit2GFCModel;
 
 namespace Revit2GFCOperation
 { 
-	public class FaceUtils
+	public static class FaceUtils
 	{
         /// <summary>
         /// 获取相邻面垂直重叠长度
@@ -296,7 +296,7 @@ namespace Revit2GFCOperation
         /// This overload does not reject elements that have non-planar faces; curved faces are
         /// simply skipped by OfType. That differs from the ref-Transform overload.
         /// </summary>
-        public static List<Face> GetTopFaces(Element elem, bool bColumnCap=false) {
+        public static List<Face> GetTopFaces(this Element elem, bool bColumnCap=false) {
             List<Face> listFaces = new List<Face>();
             try {
                 if (elem is Autodesk.Revit.DB.Floor || elem is Autodesk.Revit.DB.RoofBase || elem is Autodesk.Revit.DB.Ceiling) {
@@ -452,7 +452,7 @@ namespace Revit2GFCOperation
         /// <summary>
         /// 判断版厚度是否统一
         /// </summary>
-        public static bool IsEqualThick(Element element) {
+        public static bool IsEqualThick(this Element element) {
             try {
                 List<Face> listAllFaces = new List<Face>();
                 List<Face> listTopFaces = FaceUtils.GetTopFaces(element);
@@ -747,7 +747,7 @@ namespace Revit2GFCOperation
         /// <summary>
         /// 计算墙外部层厚度
         /// </summary>
-        public static double GetExteriorLayersThickness(Element elem) {
+        public static double GetExteriorLayersThickness(this Element elem) {
             ElementType etype = (elem.Document).GetElement(elem.GetTypeId()) as ElementType;
             if (etype == null)
                 return 0;
@@ -771,7 +771,7 @@ namespace Revit2GFCOperation
         /// <summary>
         /// 获取计算墙内部层厚度
         /// </summary>
-        public static double GetInteriorLayersThickness(Element elem) {
+        public static double GetInteriorLayersThickness(this Element elem) {
             ElementType etype = (elem.Document).GetElement(elem.GetTypeId()) as ElementType;
             if (etype == null)
                 return 0;
@@ -826,7 +826,7 @@ namespace Revit2GFCOperation
         /// <summary>
         /// 获取板面上一点
         /// </summary>
-        public static XYZ GetSlabFacePoint(Element ele,bool bTop=true) {
+        public static XYZ GetSlabFacePoint(this Element ele,bool bTop=true) {
             XYZ pt = null;
             if (ele == null) return pt;
             if (!(ele is Autodesk.Revit.DB.Floor) && !(ele is Autodesk.Revit.DB.RoofBase) && !(ele is Autodesk.Revit.DB.Ceiling)) return pt;
@@ -867,7 +867,7 @@ namespace Revit2GFCOperation
         /// <summary>
         /// 判断板，洞口面是否投影重叠
         /// </summary>
-        public static bool JudgeSurfaceAndFloorProject(Element surface,Element element) {
+        public static bool JudgeSurfaceAndFloorProject(this Element surface,Element element) {
             if (surface == null) return false;
             if (!(surface is Autodesk.Revit.DB.Floor) && !(surface is Autodesk.Revit.DB.SlabEdge)
                 && !(surface is Autodesk.Revit.DB.RoofBase)&& !(surface is Autodesk.Revit.DB.Ceiling)) return false;

@@ -1,6 +1,6 @@
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.Revit.DB;
-using GLDRevitAPI;
+using NORMERIXRevitAPI;
 using RevitGeometryUtil;
 using System;
 using System.Collections.Generic;

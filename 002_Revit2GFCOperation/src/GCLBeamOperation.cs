@@ -34,7 +34,7 @@ namespace Revit2GFCOperation
         {
             // Gathers the candidate host elements by their GLD type. If none exist, nothing can
             // host the lintel, so the method returns null.
-            IList<Element> eleClist = data.FilterElementByGLDType(new string[] { "门", "窗", "墙洞" });
+            IList<Element> eleClist = data.FilterElementByNORMERIXType(new string[] { "门", "窗", "墙洞" });
             IList<ElementId> eleHosts = new List<ElementId>();
             foreach (Element house in eleClist)
             {
@@ -106,7 +106,7 @@ namespace Revit2GFCOperation
 
             foreach (RevitData data in listData)
             {
-                eleClist.AddRange(data.FilterElementByGLDType_All(gldTypes));
+                eleClist.AddRange(data.FilterElementByNORMERIXType_All(gldTypes));
             }
 
             IList<ElementId> eleHosts = new List<ElementId>();
@@ -372,7 +372,7 @@ namespace Revit2GFCOperation
                 CurveLoop newloop = new CurveLoop();
                 foreach (Curve curve in loop)
                 {
-                    Curve cu = GLDRevitAPI.MultiVersionFunctions.ReverseCurve(curve);
+                    Curve cu = NORMERIXRevitAPI.MultiVersionFunctions.ReverseCurve(curve);
                     newloop.Append(cu);
                 }
                 newLoops.Add(newloop);
@@ -390,7 +390,7 @@ namespace Revit2GFCOperation
             // 01 position
             Autodesk.Revit.DB.XYZ center = face.Origin;
             // 02 direction
-            Autodesk.Revit.DB.XYZ normal = GLDRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(face).Normalize();
+            Autodesk.Revit.DB.XYZ normal = NORMERIXRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(face).Normalize();
             Autodesk.Revit.DB.XYZ refer = location.ComputeDerivatives(location.GetEndParameter(0), false).BasisX;
 
             // The normal is flipped so it points against the curve's start tangent. This gives
@@ -451,7 +451,7 @@ namespace Revit2GFCOperation
             // 01 position
             Autodesk.Revit.DB.XYZ center = face.Origin;
             // 02 direction
-            Autodesk.Revit.DB.XYZ normal = GLDRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(face).Normalize();
+            Autodesk.Revit.DB.XYZ normal = NORMERIXRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(face).Normalize();
 
             if (normal.IsAlmostEqualTo(new XYZ(0, 0, 1)) || normal.IsAlmostEqualTo(new XYZ(0, 0, -1)))
                 return Autodesk.Revit.DB.Transform.Identity;
@@ -605,8 +605,8 @@ namespace Revit2GFCOperation
             {
                 // A face counts as an end face when its normal lies within 3 degrees of the
                 // tangent at either end of the curve. All other faces are treated as sides.
-                if (GeometryUtil.IsParallel(GLDRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(face), start, 3 * Math.PI / 180) ||
-                    GeometryUtil.IsParallel(GLDRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(face), end, 3 * Math.PI / 180))
+                if (GeometryUtil.IsParallel(NORMERIXRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(face), start, 3 * Math.PI / 180) ||
+                    GeometryUtil.IsParallel(NORMERIXRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(face), end, 3 * Math.PI / 180))
                 {
                     xyFaces.Add(face);
                 }
@@ -624,8 +624,8 @@ namespace Revit2GFCOperation
             // Foundation beams are checked against their bottom face and other beams against their
             // top face. Both end faces must be perpendicular to that face.
             PlanarFace topXzFace = bFDBeam ? GetBottomPlanarFace(xzFaces) : GetTopPlanarFace(xzFaces);
-            if (!GeometryUtil.IsPerpendicular(GLDRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(xyFaces.First()), GLDRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(topXzFace)) ||
-                !GeometryUtil.IsPerpendicular(GLDRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(xyFaces.Last()), GLDRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(topXzFace)))
+            if (!GeometryUtil.IsPerpendicular(NORMERIXRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(xyFaces.First()), NORMERIXRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(topXzFace)) ||
+                !GeometryUtil.IsPerpendicular(NORMERIXRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(xyFaces.Last()), NORMERIXRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(topXzFace)))
             {
                 return true;
             }
@@ -843,12 +843,12 @@ namespace Revit2GFCOperation
             List<PlanarFace> listFaces = FaceUtils.GetElementFaces(element).Cast<PlanarFace>().ToList();
             // The section face must be perpendicular to the bottom face for foundation beams, or
             // to the top face for other beams. Otherwise the shape counts as abnormal.
-            if (!GeometryUtil.IsPerpendicular(GLDRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(GetBottomPlanarFace(listFaces)), GLDRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(edoProperty.SectionFace)) && bFDBeam)
+            if (!GeometryUtil.IsPerpendicular(NORMERIXRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(GetBottomPlanarFace(listFaces)), NORMERIXRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(edoProperty.SectionFace)) && bFDBeam)
             {
                 return true;
             }
 
-            if (!GeometryUtil.IsPerpendicular(GLDRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(GetTopPlanarFace(listFaces)), GLDRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(edoProperty.SectionFace)) && !bFDBeam)
+            if (!GeometryUtil.IsPerpendicular(NORMERIXRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(GetTopPlanarFace(listFaces)), NORMERIXRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(edoProperty.SectionFace)) && !bFDBeam)
             {
                 return true;
             }
@@ -899,10 +899,10 @@ namespace Revit2GFCOperation
                         PlanarFace face2 = faces[j];
                         // Unlike SetFacesGroupEx, a pair must also have equal areas. This means
                         // only faces of equal size are paired, as in a uniform box.
-                        if (GeometryUtil.IsParallel(GLDRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(face1), GLDRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(face2), 3 * Math.PI / 180) && MathUtil.CompareValue(face1.Area, face2.Area) == 0)
+                        if (GeometryUtil.IsParallel(NORMERIXRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(face1), NORMERIXRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(face2), 3 * Math.PI / 180) && MathUtil.CompareValue(face1.Area, face2.Area) == 0)
                         {
                             KeyValuePair<PlanarFace, PlanarFace> kvp = new KeyValuePair<PlanarFace, PlanarFace>(face1, face2);
-                            if (GeometryUtil.IsPerpendicular(GLDRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(face1), Autodesk.Revit.DB.XYZ.BasisZ))
+                            if (GeometryUtil.IsPerpendicular(NORMERIXRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(face1), Autodesk.Revit.DB.XYZ.BasisZ))
                             {
                                 if (group.ContainsKey(1))
                                 {
@@ -943,10 +943,10 @@ namespace Revit2GFCOperation
                     for (int j = faces.Count - 2; j >= 0; j--)
                     {
                         PlanarFace face2 = faces[j];
-                        if (GeometryUtil.IsParallel(GLDRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(face1), GLDRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(face2), 3 * Math.PI / 180))
+                        if (GeometryUtil.IsParallel(NORMERIXRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(face1), NORMERIXRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(face2), 3 * Math.PI / 180))
                         {
                             KeyValuePair<PlanarFace, PlanarFace> kvp = new KeyValuePair<PlanarFace, PlanarFace>(face1, face2);
-                            if (GeometryUtil.IsPerpendicular(GLDRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(face1), Autodesk.Revit.DB.XYZ.BasisZ))
+                            if (GeometryUtil.IsPerpendicular(NORMERIXRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(face1), Autodesk.Revit.DB.XYZ.BasisZ))
                             {
                                 if (group.ContainsKey(1))
                                 {
@@ -1035,7 +1035,7 @@ namespace Revit2GFCOperation
 
 
                 PlanarFace baseFace = listFace.FirstOrDefault(face =>
-                     MathUtil.IsAlmostEqual(GLDRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(face).Z, 1, 1e-6));
+                     MathUtil.IsAlmostEqual(NORMERIXRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(face).Z, 1, 1e-6));
 
                 int width1 = 0, height1 = 0;
 
@@ -1048,7 +1048,7 @@ namespace Revit2GFCOperation
                 int nSideHeight = 0;
 
                 List<PlanarFace> sideFaces = listFace.Where(face =>
-                 MathUtil.IsAlmostEqual(GLDRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(face).Z, 0, 1e-6)).ToList();
+                 MathUtil.IsAlmostEqual(NORMERIXRevitAPI.MultiVersionFunctions.GetPlanceFaceNormal(face).Z, 0, 1e-6)).ToList();
                 PlanarFace selectedFace = null;
                 // If several side faces are rectangular, the last one is the one kept.
                 foreach (PlanarFace sideFace in sideFaces.Where(face => GeometryUtil.IsRect(face, ref nSideWidth, ref nSideHeight)))

@@ -7,7 +7,7 @@ using RevitGeometryUtil;
 using Revit2GFCModel;
 using Revit2GFCCore;
 
-using GLDRevitAPI;
+using NORMERIXRevitAPI;
 
 namespace Revit2GFCOperation
 {

@@ -6,7 +6,6 @@ using RevitGeometryUtil;
 using Revit2GFCModel;
 using Revit2GFCCore;
 
-using GLDRevitAPI;
 
 namespace Revit2GFCOperation
 {
@@ -15,7 +14,7 @@ namespace Revit2GFCOperation
         public static Element GetSumpHost(Element element,RevitData data)
         {
            // Only rafts and pile caps can hold a pit; candidate ids are limited to these types.
-           var slabs=data.FilterElementByGLDType(new string[] { "筏板基础", "桩承台" });
+           var slabs=data.FilterElementByNORMERIXType(new string[] { "筏板基础", "桩承台" });
             IList<ElementId> ids=new List<ElementId>();
             foreach(Element e in slabs)
             {

@@ -167,7 +167,7 @@ namespace Revit2GFCOperation
                     if(!revitData.ExistInDocument(element)) continue;
                     IList<WallExtend> data = new List<WallExtend>();
                     //默认的墙体信息
-                    if (WallExtendUtils.BeNomal(element, out data))
+                    if (WallExtendUtils.BeNomal(element, ref data))
                     {
                         GlobalDocumentVar.curWallExtendTable[element.Id.IntegerValue] = data;
                         continue;
@@ -364,7 +364,7 @@ namespace Revit2GFCOperation
                             if(!revitData.ExistInDocument(element)) continue;
                             IList<WallExtend> data4Two = new List<WallExtend>();
                             //默认的墙体信息
-                            if (WallExtendUtils.BeNomal(element, out data4Two))
+                            if (WallExtendUtils.BeNomal(element, ref data4Two))
                             {
                                 GlobalDocumentVar.curWallExtendTable[element.Id.IntegerValue] = data4Two;
                                 continue;
@@ -419,7 +419,7 @@ namespace Revit2GFCOperation
             foreach (Element element in needHandleElements)
             {
                 SumpExtend tSumpExtend = new SumpExtend();
-                SumpExtend.GetSumpHostCurves(element, out tSumpExtend);
+                SumpExtend.GetSumpHostCurves(element, ref tSumpExtend);
                 GlobalDocumentVar.curSumpHostExtendTable[element.Id.IntegerValue] = tSumpExtend;
             }
         }

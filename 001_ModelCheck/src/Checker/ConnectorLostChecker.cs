@@ -117,7 +117,7 @@ namespace ModelCheck.Checker
         {
             CheckResult checkResult = null;
 
-            string gldType = RevitController.GetGLDType(element, curData);
+            string gldType = RevitController.GetNORMERIXType(element, curData);
             if (string.IsNullOrEmpty(gldType))
             {
                 return null;
@@ -192,7 +192,7 @@ namespace ModelCheck.Checker
             if (!bOk)
             {
                 checkResult = new CheckResult();
-                checkResult.GLDType = gldType;
+                checkResult.NORMERIXType = gldType;
                 checkResult.State = RepairState.Manual;
                 checkResult.Perfect = false;
                 checkResult.CurElement = element.Id.IntegerValue;

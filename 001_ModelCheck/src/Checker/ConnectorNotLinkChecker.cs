@@ -21,7 +21,7 @@ namespace ModelCheck.Checker
         {
             CheckResult checkResult = null;
 
-            string gldType = RevitController.GetGLDType(element, curData);
+            string gldType = RevitController.GetNORMERIXType(element, curData);
             if (string.IsNullOrEmpty(gldType))
             {
                 return null;
@@ -50,7 +50,7 @@ namespace ModelCheck.Checker
             }
 
             checkResult = new CheckResult();
-            checkResult.GLDType = gldType;
+            checkResult.NORMERIXType = gldType;
             // Marked for manual repair because the missing link cannot be created automatically.
             checkResult.State = RepairState.Manual;
             checkResult.Perfect = false;

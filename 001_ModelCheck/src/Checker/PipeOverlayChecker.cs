@@ -70,7 +70,7 @@ namespace ModelCheck.Checker
         {
             CheckResult checkResult = null;
 
-            string gldType = RevitController.GetGLDType(element, curData);
+            string gldType = RevitController.GetNORMERIXType(element, curData);
             if (string.IsNullOrEmpty(gldType))
             {
                 return checkResult;
@@ -81,7 +81,7 @@ namespace ModelCheck.Checker
             {
                 // Every element of the same type is a candidate, so each overlapping pair is
                 // reported once from each side.
-                var elements = RevitController.FilterElementByGLDType(gldType, curData);
+                var elements = RevitController.FilterElementByNORMERIXType(gldType, curData);
                 List<ElementId> lstId = new List<ElementId>();
                 foreach (var item in elements)
                 {
@@ -96,7 +96,7 @@ namespace ModelCheck.Checker
                     checkResult.AddRange(ret);
                     checkResult.Content = CheckKindUtil.ToString(this.CheckKind);
                     checkResult.CurElement = element.Id.IntegerValue;
-                    checkResult.GLDType = gldType;
+                    checkResult.NORMERIXType = gldType;
                     // Marked for automatic repair because Repair can delete the duplicates.
                     checkResult.State = RepairState.Auto;
                     checkResult.Perfect = false;

@@ -10,7 +10,6 @@ using Autodesk.Revit.UI;
 using Revit2GFCCore;
 using Revit2GFCModel;
 using Revit2GFCModel.Floor;
-using GLDRevitAPI;
 using Revit2GFCCore.ElementTransformation;
 
 using System.Drawing;

@@ -142,27 +142,11 @@ namespace Revit2GFCCore
         }
 
         /// <summary>
-        /// The same as GetNORMERIXType.
-        /// </summary>
-        public static string GetGLDType(Element element, RevitData data)
-        {
-            return GetNORMERIXType(element, data);
-        }
-
-        /// <summary>
         /// The elements of the data whose cost-model type (or its category) is the given one.
         /// </summary>
         public static List<Element> FilterElementByNORMERIXType(string normerixType, RevitData data)
         {
             return data.FilterElementByNORMERIXType(normerixType);
-        }
-
-        /// <summary>
-        /// The same as FilterElementByNORMERIXType.
-        /// </summary>
-        public static List<Element> FilterElementByGLDType(string gldType, RevitData data)
-        {
-            return FilterElementByNORMERIXType(gldType, data);
         }
 
         /// <summary>

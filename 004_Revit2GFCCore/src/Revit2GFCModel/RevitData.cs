@@ -153,22 +153,6 @@ namespace Revit2GFCModel
         }
 
         /// <summary>
-        /// The same as FilterElementByNORMERIXType.
-        /// </summary>
-        public List<Element> FilterElementByGLDType(params string[] gldTypes)
-        {
-            return FilterElementByNORMERIXType(gldTypes);
-        }
-
-        /// <summary>
-        /// The same as FilterElementByNORMERIXType_All.
-        /// </summary>
-        public List<Element> FilterElementByGLDType_All(params string[] gldTypes)
-        {
-            return FilterElementByNORMERIXType_All(gldTypes);
-        }
-
-        /// <summary>
         /// Files added elements of the converted categories (with their type, mapping and floors)
         /// and added annotation and link elements; an added link instance brings in the data of
         /// its document.
