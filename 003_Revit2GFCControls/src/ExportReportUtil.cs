@@ -147,7 +147,7 @@ namespace Revit2GFCControls
             int totalCount = ResourceManager.ExportModel().Total.Count;
             // The failed totals are matched by name against the entries built in GetAnalysisData.
             // A failure group whose name has no matching entry is not counted in any per-type row.
-            List<CheckClassify> results = ResourceManager.ExportModel().FilterResultByGLDType(ResourceManager.ExportModel().FilterGLDType().ToArray());
+            List<CheckClassify> results = ResourceManager.ExportModel().FilterResultByNORMERIXType(ResourceManager.ExportModel().FilterNORMERIXType().ToArray());
             if (results != null)
             {
                 foreach (CheckClassify classify in results)
@@ -213,7 +213,7 @@ namespace Revit2GFCControls
             List<CheckClassify> items = null;
             if (bGLDType)
             {
-                items = ResourceManager.ExportModel().FilterResultByGLDType(ResourceManager.ExportModel().FilterGLDType().ToArray());
+                items = ResourceManager.ExportModel().FilterResultByNORMERIXType(ResourceManager.ExportModel().FilterNORMERIXType().ToArray());
             }
             else
             {
@@ -413,7 +413,7 @@ namespace Revit2GFCControls
         private static void SendExportFailureInfo()
         {
             CheckResultModel model = ResourceManager.ExportModel();
-            List<CheckClassify> results = model.FilterResultByGLDType(ResourceManager.ExportModel().FilterGLDType().ToArray());
+            List<CheckClassify> results = model.FilterResultByNORMERIXType(ResourceManager.ExportModel().FilterNORMERIXType().ToArray());
             if (results == null)
                 return;
             // One record id links the summary record to every per-failure detail record sent
@@ -436,7 +436,7 @@ namespace Revit2GFCControls
 
                 foreach (CheckResult result in classify.Results)
                 {
-                    String gldType = result.GLDType;
+                    String gldType = result.NORMERIXType;
                     String content = result.Content;
                     String descritpt = result.Descript;
                     Dictionary<String, String> dict = new Dictionary<string, string>();
@@ -495,7 +495,7 @@ namespace Revit2GFCControls
                 else
                 {
                     bool flag = false;
-                    string category = NavigationPage.Utility.GetGldCategory(gldName, ref flag);
+                    string category = NavigationPage.Utility.GetNormerixCategory(gldName, ref flag);
                     ExportCountInfo info = new ExportCountInfo();
                     info.Category = category;
                     info.Name = gldName;
@@ -519,7 +519,7 @@ namespace Revit2GFCControls
 
             // 统计明细（导出构件类型）
             int totalCount = ResourceManager.ExportModel().Total.Count;
-            List<CheckClassify> results = ResourceManager.ExportModel().FilterResultByGLDType(ResourceManager.ExportModel().FilterGLDType().ToArray());
+            List<CheckClassify> results = ResourceManager.ExportModel().FilterResultByNORMERIXType(ResourceManager.ExportModel().FilterNORMERIXType().ToArray());
             if (results != null)
             {
                 foreach (CheckClassify classify in results)

@@ -23,7 +23,7 @@ namespace Revit2GFCControls
             Document document = uiapp.ActiveUIDocument.Document;
             // An open model is needed only because ActiveUIDocument is read above; with none,
             // reading Document throws before the report is shown.
-            ExportReportUtil.ShowReport();
+            ExportReportUtil.ShowReport(0);
 
             return Result.Succeeded;
         }

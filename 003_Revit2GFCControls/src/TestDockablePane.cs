@@ -32,7 +32,7 @@ namespace Revit2GFCControls
             
             // Opens the report window with an empty check result and fixed sample text, so the
             // window can be shown without running a check.
-            ExportReportView.GetInstance(new CheckResultModel(),"显示我显示我按原因\n显示我显示我按原因\n显示我显示我按原因\n显示我显示我按原因\n显示我显示我按原因\n显示我显示我按原因\n显示我显示我按原因\n显示我显示我按原因\n显示我显示我按原因\n显示我显示我按原因\n", "显示我显示我按构件");
+            ExportReportView.GetInstance(new CheckResultModel(),"显示我显示我按原因\n显示我显示我按原因\n显示我显示我按原因\n显示我显示我按原因\n显示我显示我按原因\n显示我显示我按原因\n显示我显示我按原因\n显示我显示我按原因\n显示我显示我按原因\n显示我显示我按原因\n", "显示我显示我按构件", 0);
             
             return Result.Succeeded;
         }

@@ -109,7 +109,7 @@ namespace Revit2GFCControls.ElementVisibility
 
             // A symbol split into detail symbols is replaced by its parts, so the tree lists the
             // parts rather than the whole.
-            foreach (var item in rdata.GLDTypeTable)
+            foreach (var item in rdata.NORMERIXTypeTable)
             {
                 if (rdata.DetailSymbolTable.ContainsKey(item.Key))
                 {
@@ -125,15 +125,15 @@ namespace Revit2GFCControls.ElementVisibility
                 if (rdata.ElementTransData.ContainsKey(symbol))
                 {
                     var transData = rdata.ElementTransData[symbol];
-                    if (gldClassTable.ContainsKey(transData.GldCategory))
+                    if (gldClassTable.ContainsKey(transData.NormerixCategory))
                     {
-                        gldClassTable[transData.GldCategory].Add(transData.GldType);
+                        gldClassTable[transData.NormerixCategory].Add(transData.NormerixType);
                     }
                     else
                     {
                         HashSet<string> cSet = new HashSet<string>();
-                        cSet.Add(transData.GldType);
-                        gldClassTable.Add(transData.GldCategory, cSet);
+                        cSet.Add(transData.NormerixType);
+                        gldClassTable.Add(transData.NormerixCategory, cSet);
                     }
                 }
             }
@@ -238,7 +238,7 @@ namespace Revit2GFCControls.ElementVisibility
                     HashSet<FamilyTag> tagSet = new HashSet<FamilyTag>(FamilyTagComparer.Comparer);
                     foreach (var tagItem in rdata.ElementTransData)
                     {
-                        if (tagItem.Value.GldCategory == item.Key && tagItem.Value.GldType == typeNode.Text)
+                        if (tagItem.Value.NormerixCategory == item.Key && tagItem.Value.NormerixType == typeNode.Text)
                         {
                             tagSet.Add(tagItem.Key);
                         }
@@ -284,7 +284,7 @@ namespace Revit2GFCControls.ElementVisibility
             //未映射构件
             HashSet<FamilyTag> unTransTags = new HashSet<FamilyTag>(FamilyTagComparer.Comparer);
 
-            var emptyCategoryItems = from item in rdata.GLDTypeTable
+            var emptyCategoryItems = from item in rdata.NORMERIXTypeTable
                                      where string.IsNullOrEmpty(item.Value)  //为空的未映射构件
                                      select item;
 
@@ -659,7 +659,7 @@ namespace Revit2GFCControls.ElementVisibility
             RevitData rdata = RevitModel.Current().RevitDataCollection[0];
             Dictionary<string, HashSet<string>> gldClassTable = new Dictionary<string, HashSet<string>>(); // 种类-类型
             HashSet<FamilyTag> mergeSymbols = new HashSet<FamilyTag>(FamilyTagComparer.Comparer);  //所有可见构件类型集合，构件类型既可能是分解构件的，也可能是整体构件的
-            foreach (var item in rdata.GLDTypeTable)
+            foreach (var item in rdata.NORMERIXTypeTable)
             {
                 if (rdata.DetailSymbolTable.ContainsKey(item.Key))
                 {
@@ -675,15 +675,15 @@ namespace Revit2GFCControls.ElementVisibility
                 if (rdata.ElementTransData.ContainsKey(symbol))
                 {
                     var transData = rdata.ElementTransData[symbol];
-                    if (gldClassTable.ContainsKey(transData.GldCategory))
+                    if (gldClassTable.ContainsKey(transData.NormerixCategory))
                     {
-                        gldClassTable[transData.GldCategory].Add(transData.GldType);
+                        gldClassTable[transData.NormerixCategory].Add(transData.NormerixType);
                     }
                     else
                     {
                         HashSet<string> cSet = new HashSet<string>();
-                        cSet.Add(transData.GldType);
-                        gldClassTable.Add(transData.GldCategory, cSet);
+                        cSet.Add(transData.NormerixType);
+                        gldClassTable.Add(transData.NormerixCategory, cSet);
                     }
                 }
             }
@@ -702,11 +702,11 @@ namespace Revit2GFCControls.ElementVisibility
                         {
                             continue;
                         }
-                        if (rdata.ElementTransData[symbol].GldCategory != category.Key)
+                        if (rdata.ElementTransData[symbol].NormerixCategory != category.Key)
                         {
                             continue;
                         }
-                        if (rdata.ElementTransData[symbol].GldType != type)
+                        if (rdata.ElementTransData[symbol].NormerixType != type)
                         {
                             continue;
                         }
@@ -767,7 +767,7 @@ namespace Revit2GFCControls.ElementVisibility
             //插入未映射构件节点
             HashSet<string> sNames = new HashSet<string>();
             TreeNode unTransNode = gldTypeTreeView.AddNodeEx("未映射构件", true);
-            foreach (var item in rdata.GLDTypeTable)
+            foreach (var item in rdata.NORMERIXTypeTable)
             {
                 if (!string.IsNullOrEmpty(item.Value))
                 {
@@ -1026,7 +1026,7 @@ namespace Revit2GFCControls.ElementVisibility
                 {
                     // CheckedNodes may also return partly checked nodes, so only fully checked
                     // floor nodes count here.
-                    if (TreeViewEx.GetNodeState(node) == System.Windows.Forms.CheckState.Checked
+                    if (TreeViewEx.GetNodeState(node) == CheckState.Checked
                         && node.Tag != null && node.Tag is Floor.GFloor)
                     {
                         foreach (var item in rdata.FloorBelongTable)
@@ -1113,7 +1113,7 @@ namespace Revit2GFCControls.ElementVisibility
 
                 foreach (var node in floorNodes)
                 {
-                    if (TreeViewEx.GetNodeState(node) == System.Windows.Forms.CheckState.Checked
+                    if (TreeViewEx.GetNodeState(node) == CheckState.Checked
                         && node.Tag != null && node.Tag is Floor.GFloor)
                     {
                         foreach (var item in rdata.FloorBelongTable)

@@ -741,7 +741,7 @@ namespace Revit2GFCControls.NavigationPage
 
             foreach (string gldType in gldTypes)
             {
-                string elemType = ElementTransformator.GetSimpleGldTypeName(gldType);
+                string elemType = ElementTransformator.GetSimpleNormerixTypeName(gldType);
                 if (ElementTransformator.NoProfessionElements.Contains(elemType))
                 {
                     return false;
@@ -810,8 +810,8 @@ namespace Revit2GFCControls.NavigationPage
                             if (compareSaveData && curData.ElementTransData.ContainsKey(typeTag))
                             {
                                 ElementTransInfo transInfo = curData.ElementTransData[typeTag];
-                                item.SubItems.Add(transInfo.GldCategory);
-                                item.SubItems.Add(transInfo.GldType);
+                                item.SubItems.Add(transInfo.NormerixCategory);
+                                item.SubItems.Add(transInfo.NormerixType);
                                 item.SubItems.Add(transInfo.OriginalMaterial);
                             }
                             else
@@ -852,9 +852,9 @@ namespace Revit2GFCControls.NavigationPage
 
         public bool GetExsitData(RevitData revitData, ref FamilyTag symbolTag, ref string revitMaterial, ref string gldCategory, ref string gldType, ref string gldMaterial, bool isUpdated)
         {
-            if (revitData.GLDTypeTable.ContainsKey(symbolTag))
+            if (revitData.NORMERIXTypeTable.ContainsKey(symbolTag))
             {
-                gldType = revitData.GLDTypeTable[symbolTag];
+                gldType = revitData.NORMERIXTypeTable[symbolTag];
 
                 if (string.IsNullOrEmpty(gldType) | isUpdated)
                 {
@@ -865,10 +865,10 @@ namespace Revit2GFCControls.NavigationPage
                             Element instance = revitData.SymbolTable[symbolTag].ElementAt(0);
                             ElementTransformator elementTransform = new ElementTransformator(revitData, instance);
                             elementTransform.Transformation(ref gldCategory, ref gldType, ref revitMaterial);
-                            gldType = revitData.GLDTypeTable[elementTransform.ElementTypeNameTag];
+                            gldType = revitData.NORMERIXTypeTable[elementTransform.ElementTypeNameTag];
                             ElementTransInfo transInfo = new ElementTransInfo();
-                            transInfo.GldCategory = gldCategory;
-                            transInfo.GldType = gldType;
+                            transInfo.NormerixCategory = gldCategory;
+                            transInfo.NormerixType = gldType;
                             transInfo.OriginalMaterial = revitMaterial;
                             if (symbolTag.ToString().CompareTo(elementTransform.ElementTypeNameTag.ToString()) != 0) // remove oldTag, and add new tag
                             {
@@ -888,7 +888,7 @@ namespace Revit2GFCControls.NavigationPage
                         {
                             if (revitData.ElementTransData.ContainsKey(symbolTag))
                             {
-                                gldCategory = revitData.ElementTransData[symbolTag].GldCategory;
+                                gldCategory = revitData.ElementTransData[symbolTag].NormerixCategory;
                                 revitMaterial = revitData.ElementTransData[symbolTag].OriginalMaterial;
                             }
                         }
@@ -904,7 +904,7 @@ namespace Revit2GFCControls.NavigationPage
         public void GetRowData(RevitData revitData, ref FamilyTag symbolTag, ref string revitMaterial, ref string gldCategory, ref string gldType, ref string gldMaterial, bool isUpdated)
         {
             GetExsitData(revitData, ref symbolTag, ref revitMaterial, ref gldCategory, ref gldType, ref gldMaterial, isUpdated);
-            string simpleGld = ElementTransformator.GetSimpleGldTypeName(gldType);
+            string simpleGld = ElementTransformator.GetSimpleNormerixTypeName(gldType);
             if (ElementTransformator.NoProfessionElements.Contains(simpleGld))
             {
                 gldCategory = "";

@@ -144,12 +144,12 @@ namespace Revit2GFCControls.NavigationPage
                                         HashSet<MEPCurve> hashConnectEdo = new HashSet<MEPCurve>(ElementComparer.Comparer);
                                         HashSet<FamilyInstance> hashConnectEdoInst = new HashSet<FamilyInstance>(ElementComparer.Comparer);
                                         HashSet<FamilyInstance> hashValidIntesect = new HashSet<FamilyInstance>(ElementComparer.Comparer);
-                                        EdoCommonOperation.GetConnectedEdoByConnector(revitData, hashElems.First(), out hashConnectEdo, out hashConnectEdoInst, out hashValidIntesect);
+                                        EdoCommonOperation.GetConnectedEdoByConnector(revitData, hashElems.First(), ref hashConnectEdo, ref hashConnectEdoInst, ref hashValidIntesect);
                                         // The body-intersection search runs only when the
                                         // connector search found no curves.
                                         if (hashConnectEdo.Count == 0)
                                         {
-                                            EdoCommonOperation.GetConnectedEdoByBodyIntersect(revitData, hashElems.First(), out hashConnectEdo, out hashValidIntesect);
+                                            EdoCommonOperation.GetConnectedEdoByBodyIntersect(revitData, hashElems.First(), ref hashConnectEdo, ref hashValidIntesect);
                                         }
                                         if (hashConnectEdo.Count > 0)
                                         {

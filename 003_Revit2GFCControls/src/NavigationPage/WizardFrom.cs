@@ -10,7 +10,7 @@ namespace Revit2GFCControls.NavigationPage
         private Button cancelBtn;
         private Panel contentPanel;
         private Step0 controlStep0_GMP;
-        private Step0_GQI controlStep0_GQI;
+        private Step0_SYBENEX controlStep0_GQI;
         private Step1 controlStep1;
         private Step2 controlStep2_GMP;
         private Step2_GQI controlStep2_GQI;
@@ -1046,7 +1046,7 @@ namespace Revit2GFCControls.NavigationPage
             // 
             // controlStep0_GQI
             // 
-            this.controlStep0_GQI = new Step0_GQI();
+            this.controlStep0_GQI = new Step0_SYBENEX();
             this.controlStep0_GQI.Anchor = this.contentPanel.Anchor;
             this.controlStep0_GQI.Visible = false;
             this.controlStep0_GQI.Size = this.contentPanel.Size;

@@ -128,7 +128,7 @@ namespace Revit2GFCControls.ElementTransRule.Views
                             {
                         FamilyTag settingA = null;
                         RevitData rvDataA = null;
-                        if (!Utility.GetTreeItemData(child, out settingA, out rvDataA))
+                        if (!Utility.GetTreeItemData(child, ref settingA, ref rvDataA))
                                     continue;
 
                         if (settingA == null)
@@ -143,7 +143,7 @@ namespace Revit2GFCControls.ElementTransRule.Views
                         string layer = "";
                         // GetRowData returns code, component, name and layer in that order, and
                         // they fill sub-items 1 to 4 in the same order.
-                        mainFrm.GetRowData(rvDataA, settingA, out code, out component, out name, out layer, true);
+                        mainFrm.GetRowData(rvDataA, settingA, ref code, ref component, ref name, ref layer, true);
                         child.SubItems[1].Text = code;
                         child.SubItems[2].Text = component;
                         child.SubItems[3].Text = name;

@@ -54,7 +54,7 @@ namespace Revit2GFCControls.ModelCheckReport.Converters
                         ret = currentDirectory + "Refresh.png";
                         break;
 
-                    case ImageSourceCategory.eRefreshCompleted:
+                    case ImageSourceCategory.ePostRefresh:
                         ret = currentDirectory + "PostRefresh.png";
                         break;
 
@@ -62,15 +62,15 @@ namespace Revit2GFCControls.ModelCheckReport.Converters
                         ret = currentDirectory + "Ignore.png";
                         break;
 
-                    case ImageSourceCategory.eIgnoreCompleted:
+                    case ImageSourceCategory.ePostIgnore:
                         ret = currentDirectory + "PostIgnore.png";
                         break;
 
-                    case ImageSourceCategory.eAutoChange:
+                    case ImageSourceCategory.eAutoCorrect:
                         ret = currentDirectory + "AutoCorrect.png";
                         break;
 
-                    case ImageSourceCategory.eAutoChangeCompleted:
+                    case ImageSourceCategory.ePostAutoCorrect:
                         ret = currentDirectory + "PostAutoCorrect.png";
                         break;
                 }

@@ -297,7 +297,7 @@ namespace Revit2GFCControls.ModelCheckReport.ViewModels
                     // gets its refresh button greyed.
                     if (currentResult.Perfect)
                     {
-                        currentResult.RefreshState = ModelCheck.ImageSourceCategory.eRefresh_Gray;
+                        currentResult.RefreshState = ModelCheck.ImageSourceCategory.ePostRefresh;
                         // Colour 1 marks a result that is cleared or ignored. Colour 0 marks a
                         // live error.
                         currentResult.ForegroundColor = 1;
@@ -338,7 +338,7 @@ namespace Revit2GFCControls.ModelCheckReport.ViewModels
                     // call undoes the flags and removes the entry without touching the document.
                     if (!currentResult.Ignore)//忽略当前错误
                     {
-                        currentResult.IgnoreState = ModelCheck.ImageSourceCategory.eIgnore_Unable;
+                        currentResult.IgnoreState = ModelCheck.ImageSourceCategory.ePostIgnore;
                         currentResult.ForegroundColor = 1;
                         currentResult.Ignore = true;
                         int index = ResultInstance.IgnoreResults.FindIndex(e => e.Equals(currentResult));
@@ -360,7 +360,7 @@ namespace Revit2GFCControls.ModelCheckReport.ViewModels
                     }
                     else
                     {
-                        currentResult.IgnoreState = ModelCheck.ImageSourceCategory.eIgnore_Enable;
+                        currentResult.IgnoreState = ModelCheck.ImageSourceCategory.eIgnore;
                         // Un-ignoring restores colour 0 only while the result still has an error.
                         // A result that is already perfect keeps colour 1.
                         if (!currentResult.Perfect)
@@ -398,13 +398,13 @@ namespace Revit2GFCControls.ModelCheckReport.ViewModels
                         CheckResultController.Repair(ResultInstance, currentResult);
                         // Only a successful repair greys the repair button and triggers a re-check
                         // of the element.
-                        if (currentResult.State == RepairState.eSuccessful)
+                        if (currentResult.State == RepairState.OK)
                         {
-                            currentResult.AutoCorrectState = ModelCheck.ImageSourceCategory.eAutoCorrect_Gray;
+                            currentResult.AutoCorrectState = ModelCheck.ImageSourceCategory.ePostAutoCorrect;
                             CheckResultController.Update(ResultInstance, currentResult);
                             if (currentResult.Perfect)
                             {
-                                currentResult.RefreshState = ModelCheck.ImageSourceCategory.eRefresh_Gray;
+                                currentResult.RefreshState = ModelCheck.ImageSourceCategory.ePostRefresh;
                                 currentResult.ForegroundColor = 1;
                             }
                         }
@@ -461,7 +461,7 @@ namespace Revit2GFCControls.ModelCheckReport.ViewModels
                                 executeResult = CheckResultController.Update(ResultInstance, item);
                                 if (item.Perfect)
                                 {
-                                    item.RefreshState = ModelCheck.ImageSourceCategory.eRefresh_Gray;
+                                    item.RefreshState = ModelCheck.ImageSourceCategory.ePostRefresh;
                                     item.ForegroundColor = 1;
                                 }
                             }
@@ -526,15 +526,15 @@ namespace Revit2GFCControls.ModelCheckReport.ViewModels
                                 // Success for an item is Repair's return value. The result of the
                                 // following Update does not change it.
                                 executeResult = CheckResultController.Repair(ResultInstance, item);
-                                if (item.State == (RepairState.eSuccessful))
+                                if (item.State == (RepairState.OK))
                                 {
-                                    item.AutoCorrectState = ModelCheck.ImageSourceCategory.eAutoCorrect_Gray;
+                                    item.AutoCorrectState = ModelCheck.ImageSourceCategory.ePostAutoCorrect;
                                     // Update runs only after a successful repair, so Perfect
                                     // reflects the repaired element.
                                     CheckResultController.Update(ResultInstance, item);
                                     if (item.Perfect)
                                     {
-                                        item.RefreshState = ModelCheck.ImageSourceCategory.eRefresh_Gray;
+                                        item.RefreshState = ModelCheck.ImageSourceCategory.ePostRefresh;
                                         item.ForegroundColor = 1;
                                     }
                                 }
