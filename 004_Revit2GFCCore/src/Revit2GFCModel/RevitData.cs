@@ -84,14 +84,6 @@ namespace Revit2GFCModel
         public Dictionary<FamilyTag, string> NORMERIXTypeTable { get; } = new Dictionary<FamilyTag, string>(FamilyTagComparer.Comparer);
 
         /// <summary>
-        /// The same table as NORMERIXTypeTable.
-        /// </summary>
-        public Dictionary<FamilyTag, string> GLDTypeTable
-        {
-            get { return NORMERIXTypeTable; }
-        }
-
-        /// <summary>
         /// Type → further names its elements are known by (their MEP system), which the keyword
         /// rules match as well.
         /// </summary>

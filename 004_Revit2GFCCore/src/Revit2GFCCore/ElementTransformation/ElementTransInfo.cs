@@ -3,25 +3,13 @@ namespace Revit2GFCCore.ElementTransformation
     /// <summary>
     /// The mapping of one family type to the cost model: category, type, concrete grade and the
     /// Revit material it was read from. IsTrans is set when the user confirmed it in the export
-    /// settings. GldCategory and GldType are other names of NormerixCategory and NormerixType.
+    /// settings.
     /// </summary>
     public class ElementTransInfo
     {
         public string NormerixCategory { get; set; } = "";
 
         public string NormerixType { get; set; } = "";
-
-        public string GldCategory
-        {
-            get { return NormerixCategory; }
-            set { NormerixCategory = value; }
-        }
-
-        public string GldType
-        {
-            get { return NormerixType; }
-            set { NormerixType = value; }
-        }
 
         public string ConcGrade { get; set; } = "";
 

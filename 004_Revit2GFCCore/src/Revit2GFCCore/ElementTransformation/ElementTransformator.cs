@@ -61,14 +61,6 @@ namespace Revit2GFCCore.ElementTransformation
         }
 
         /// <summary>
-        /// The same as GetSimpleNormerixTypeName.
-        /// </summary>
-        public static string GetSimpleGldTypeName(string gldType)
-        {
-            return GetSimpleNormerixTypeName(gldType);
-        }
-
-        /// <summary>
         /// The trade in the type's trailing brackets, or "".
         /// </summary>
         public static string GetProfessionByArbitraryNormerixType(string normerixType)
