@@ -104,7 +104,12 @@ namespace RevitHost
             }
             foreach (var panel in session.Panels)
                 foreach (var item in panel.GetItems())
+                {
                     Console.WriteLine($"[RevitHost] ribbon {panel.Name}: {item}");
+                    if (item is PulldownButton pulldown)
+                        foreach (var sub in pulldown.GetItems())
+                            Console.WriteLine($"[RevitHost] ribbon {panel.Name}: {item.Name} > {sub}");
+                }
             foreach (var pane in session.Panes.Values)
                 Console.WriteLine($"[RevitHost] dockable pane {pane.Title} ({pane.Id.Guid})");
         }
@@ -132,21 +137,23 @@ namespace RevitHost
                 Console.WriteLine($"[RevitHost] undo: {(undone ? "done" : "nothing to undo")}");
                 return undone ? Result.Succeeded : Result.Failed;
             }
-            var button = session.Panels.SelectMany(p => p.GetItems()).OfType<PushButton>()
-                .FirstOrDefault(b => b.Name == command || b.ClassName == command || b.ClassName.EndsWith("." + command));
+            // A push button on a panel, or in a pull-down (which must be usable too).
+            var buttons = session.Panels.SelectMany(p => p.GetItems()).SelectMany(i => i is PulldownButton pd
+                ? pd.GetItems().Select(b => (button: b, parent: (RibbonItem)pd))
+                : i is PushButton b ? new[] { (button: b, parent: (RibbonItem)null) } : new (PushButton, RibbonItem)[0]);
+            var (button, parent) = buttons.FirstOrDefault(x => x.button.Name == command || x.button.ClassName == command || x.button.ClassName.EndsWith("." + command));
             string className = button?.ClassName ?? commands.Keys.FirstOrDefault(k => k == command || k.EndsWith("." + command));
             if (className == null)
             {
                 Console.WriteLine($"[RevitHost] {command}: no such command");
                 return Result.Failed;
             }
-            if (button != null && (!button.Enabled || !button.Visible))
+            if (button != null && (!button.Enabled || !button.Visible || (parent != null && (!parent.Enabled || !parent.Visible))))
             {
                 Console.WriteLine($"[RevitHost] {className}: the ribbon button is disabled");
                 return Result.Cancelled;
             }
-            var assembly = commands.TryGetValue(className, out var entry) ? entry.assembly
-                : Load(Path.Combine(Path.GetDirectoryName(manifestPath), button.AssemblyName));
+            var assembly = commands.TryGetValue(className, out var entry) ? entry.assembly : Load(button.AssemblyName);
             string message = "";
             var result = Call(() =>
             {

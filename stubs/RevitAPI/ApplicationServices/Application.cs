@@ -40,7 +40,7 @@ namespace Autodesk.Revit.ApplicationServices
         public Document OpenDocumentFile(string fileName)
         {
             var doc = Load(fileName, false);
-            DocumentOpened?.Invoke(this, new DocumentOpenedEventArgs(doc));
+            Raise(DocumentOpened, new DocumentOpenedEventArgs(doc));
             return doc;
         }
 
@@ -65,15 +65,35 @@ namespace Autodesk.Revit.ApplicationServices
 
         internal void CloseDocument(Document doc)
         {
-            DocumentClosing?.Invoke(this, new DocumentClosingEventArgs(doc));
+            Raise(DocumentClosing, new DocumentClosingEventArgs(doc));
             documents.Remove(doc);
         }
 
-        internal void RaiseDocumentSaving(Document doc) => DocumentSaving?.Invoke(this, new DocumentSavingEventArgs(doc));
+        internal void RaiseDocumentSaving(Document doc) => Raise(DocumentSaving, new DocumentSavingEventArgs(doc));
 
-        internal void RaiseDocumentSaved(Document doc) => DocumentSaved?.Invoke(this, new DocumentSavedEventArgs(doc));
+        internal void RaiseDocumentSaved(Document doc) => Raise(DocumentSaved, new DocumentSavedEventArgs(doc));
 
-        internal void RaiseDocumentChanged(DocumentChangedEventArgs args) => DocumentChanged?.Invoke(this, args);
+        internal void RaiseDocumentChanged(DocumentChangedEventArgs args) => Raise(DocumentChanged, args);
+
+        /// <summary>
+        /// Calls each handler; as in Revit, a handler that throws does not stop the host or the
+        /// other handlers: the failure is reported and the operation goes on.
+        /// </summary>
+        private void Raise<T>(EventHandler<T> handlers, T args)
+        {
+            if (handlers == null) return;
+            foreach (EventHandler<T> handler in handlers.GetInvocationList())
+            {
+                try
+                {
+                    handler(this, args);
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine($"[Revit] {typeof(T).Name.Replace("EventArgs", "")} handler failed: {ex.GetType().FullName}: {ex.Message}");
+                }
+            }
+        }
     }
 
     /// <summary>The application as an add-in sees it at start-up: the same events.</summary>

@@ -1,4 +1,4 @@
-// Stand-in for the ribbon, dockable panes and external events of Autodesk.Revit.UI (Revit API):
+// Stand-in for the ribbon (panels, push and pull-down buttons), dockable panes and external events of Autodesk.Revit.UI (Revit API):
 // ribbon items record their state; panes are registered and shown by id; raising an external event
 // runs its handler at once.
 using System;
@@ -31,6 +31,11 @@ namespace Autodesk.Revit.UI
         public string AssemblyName { get; set; }
 
         public string ClassName { get; set; }
+    }
+
+    public class PulldownButtonData : RibbonItemData
+    {
+        public PulldownButtonData(string name, string text) : base(name) { Text = text; }
     }
 
     public class RibbonItem
@@ -69,6 +74,23 @@ namespace Autodesk.Revit.UI
         public string AssemblyName { get; }
     }
 
+    /// <summary>A button that drops down a list of push buttons; it runs no command itself.</summary>
+    public class PulldownButton : RibbonButton
+    {
+        private readonly List<PushButton> items = new List<PushButton>();
+
+        internal PulldownButton(PulldownButtonData data) : base(data.Name, data.Text) { ToolTip = data.ToolTip; }
+
+        public PushButton AddPushButton(PushButtonData buttonData)
+        {
+            var button = new PushButton(buttonData);
+            items.Add(button);
+            return button;
+        }
+
+        public IList<PushButton> GetItems() => items.ToList();
+    }
+
     public class RibbonPanel
     {
         private readonly List<RibbonItem> items = new List<RibbonItem>();
@@ -89,7 +111,9 @@ namespace Autodesk.Revit.UI
         {
             if (items.Any(i => i.Name == itemData.Name))
                 throw new ArgumentException($"The panel {Name} already has an item named {itemData.Name}.");
-            RibbonItem item = itemData is PushButtonData pb ? new PushButton(pb) : new RibbonItem(itemData.Name, itemData.Text);
+            RibbonItem item = itemData is PushButtonData pb ? new PushButton(pb)
+                : itemData is PulldownButtonData pd ? new PulldownButton(pd)
+                : new RibbonItem(itemData.Name, itemData.Text);
             items.Add(item);
             return item;
         }
