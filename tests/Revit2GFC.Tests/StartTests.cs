@@ -13,7 +13,7 @@ namespace Revit2GFC.Tests
             var host = HostFixture.StartHost(HostFixture.Sample("sample.xml"), output);
 
             Assert.Equal(Result.Succeeded, host.Run("Revit2GFCControls.TestDock"));
-            Assert.Contains("[RevitHost] startup Revit2GFCControls.Revit2GFCApplication: Succeeded", output.ToString());
+            Assert.Contains("[RevitHost] ribbon GFC: ModelCheck", output.ToString());
             Assert.Contains("[RevitHost] Revit2GFCControls.TestDock: Succeeded", output.ToString());
         }
     }
