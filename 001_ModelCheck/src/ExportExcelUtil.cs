@@ -271,12 +271,10 @@ namespace ModelCheck
                         value = value.ToString().Equals("Auto") ? "自动修复" : "手动修复";
                         break;
                     case "Ignore":
-                        // Only the exact, case-sensitive text "TRUE" maps to 是; every other value
-                        // shows 否.
-                        value = value.ToString().Equals("TRUE") ? "是" : "否";
+                        value = (bool)value ? "是" : "否";
                         break;
                     case "Perfect":
-                        value = value.ToString().Equals("TRUE") ? "是" : "否";
+                        value = (bool)value ? "是" : "否";
                         break;
                     default:
                         return false;

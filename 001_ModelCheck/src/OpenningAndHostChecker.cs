@@ -72,15 +72,12 @@ namespace ModelCheck
 
             try
             {
-                // The result of Handle is thrown away and exceptions are swallowed, so this path
-                // always returns null.
-                Handle(element, host as Wall);
+                return Handle(element, host as Wall);
             }
             catch
             {
                 return null;
             }
-            return null;
         }
 
         public override CheckKind CheckKind

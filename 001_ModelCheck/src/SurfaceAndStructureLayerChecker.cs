@@ -66,6 +66,7 @@ namespace ModelCheck
         {
             CheckResult result = new CheckResult();
             result.State = RepairState.Manual;
+            result.CheckKind = CheckKind;
             result.CurElement = element.Id.IntegerValue;
             result.NORMERIXType = RevitController.GetNORMERIXType(element, curData);
             result.Perfect = false;
