@@ -113,8 +113,6 @@ namespace Revit2GFCOperation
         /// </summary>
         private void OpeningRelation(List<RevitData> listData)
         {
-            List<Element> listElemFit = new List<Element>();
-
             foreach (RevitData data in listData)
             {
                 FilteredElementCollector collector = new FilteredElementCollector(data.Document);
@@ -155,10 +153,7 @@ namespace Revit2GFCOperation
                     }
                 }
 
-                // listElemFit is never reset between documents, so elements from earlier documents
-                // are walked again here with the later document's curtain map and data; Add skips
-                // duplicate children but AddError does not.
-                listElemFit.AddRange(data.FilterElementByNORMERIXType_All(new string[] { "门", "窗", "墙洞" }));
+                List<Element> listElemFit = data.FilterElementByNORMERIXType_All(new string[] { "门", "窗", "墙洞" });
 
                 foreach (Element elem in listElemFit)
                 {
