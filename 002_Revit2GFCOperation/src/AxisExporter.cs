@@ -26,6 +26,8 @@ namespace Revit2GFCOperation
             PolarAxisArray = new List<GfcAxis>();
             LineAxisArray = new List<GfcAxis>();
             GridBuffList = new List<Element>();
+            GridList = new FilteredElementCollector(doc).OfClass(typeof(Grid)).ToList();
+            AnalysisLineAxisGridRawData();
         }
 
         private void AnalysisLineAxisGridRawData()

@@ -52,27 +52,27 @@ namespace RevitGeometryUtil
         }
 
         /// <summary>
-        /// The angle in plan (XY) from the direction of the second line to the direction of the
-        /// first, counter-clockwise positive, in (-π, π]. For a first line along +Y and a second
-        /// along +X it is π/2.
+        /// The angle in plan (XY) from the direction of the first line to the direction of the
+        /// second, counter-clockwise positive, in (-π, π]. For a first line along +X and a second
+        /// along +Y it is π/2 (GfcAxis then takes the first line's group as the lines across).
         /// </summary>
         public static double GetTwoLineAngle(Line line1, Line line2)
         {
             XYZ dir1 = line1.Direction;
             XYZ dir2 = line2.Direction;
-            double cross = dir2.X * dir1.Y - dir2.Y * dir1.X;
-            double dot = dir2.X * dir1.X + dir2.Y * dir1.Y;
+            double cross = dir1.X * dir2.Y - dir1.Y * dir2.X;
+            double dot = dir1.X * dir2.X + dir1.Y * dir2.Y;
             return Math.Atan2(cross, dot);
         }
 
         /// <summary>
-        /// The rotation in plan of the line's direction from +Y, counter-clockwise positive, in
-        /// [-π, π]: 0 for a line drawn upwards, ±π for one drawn downwards, π/2 for one along -X.
+        /// The rotation in plan of the line's direction from +X, counter-clockwise positive, in
+        /// [-π, π]: 0 for a line drawn along +X, ±π for one drawn along -X, π/2 for one along +Y.
         /// </summary>
         public static double GetLineRotationAngle(Line line)
         {
             XYZ dir = line.Direction;
-            return Math.Atan2(-dir.X, dir.Y);
+            return Math.Atan2(dir.Y, dir.X);
         }
     }
 }
