@@ -356,7 +356,7 @@ namespace Revit2GFCOperation
                     }
                     section.Profile = curves;
                     section.BoundaryUV = profile;
-                    section.Edges = boundingOpening.BoundaryCurves;
+                    section.Edges = curveAry;
                 }
             }
             catch (Exception)
