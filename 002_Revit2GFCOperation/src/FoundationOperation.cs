@@ -387,7 +387,7 @@ namespace Revit2GFCOperation
                 // vertical band.
                 for (int idx = down + 1; idx < up; idx++)
                 {
-                    if (faces0.Count <= 4)
+                    if (faces0.Count < 4)
                     {
                         faces0.Add(faces.ElementAt(idx));
                     }
@@ -459,14 +459,15 @@ namespace Revit2GFCOperation
                     double upWidth11 = 0;
                     double upLength11 = 0;
                     height = 0;
-                    // Only height is used from this call. It becomes the plinth height TT.
+                    // The plinth's top and bottom must both match the lowest face; its height becomes
+                    // the plinth height TT.
                     isOk = AnalysisFaces(faces.ElementAt(down), faces.ElementAt(up), faces1, ref downWidth11, ref downLength11, ref upWidth11, ref upLength11, ref height);
                     if (!isOk)
                     {
                         return false;
                     }
-                    res = IsRectOverlap(upWidth2, upLength2, upWidth2, upLength2, upWidth, upLength,
-                downWidth1, downLength1);
+                    res = IsRectOverlap(upWidth2, upLength2, upWidth2, upLength2, downWidth11, downLength11,
+                upWidth11, upLength11);
                     if (!res)
                     {
                         return false;

@@ -75,13 +75,14 @@ namespace RevitGeometryUtil
         }
 
         /// <summary>
-        /// The greatest inner edge loop of the face (a hole), that is the loop of greatest
-        /// perimeter after the outer loop; its perimeter (feet) is written to
-        /// <paramref name="length"/>. Null (and 0) for a face without holes.
+        /// The face's innermost edge loop, taken as the loop of least perimeter: a hole, or the
+        /// outer loop of a face without holes (the lower face of a footing's band is a ring round
+        /// it or the band's own base); its perimeter (feet) is written to
+        /// <paramref name="length"/>. Null (and 0) for a face without edges.
         /// </summary>
         public static EdgeArray GetInLoop(PlanarFace face, ref double length)
         {
-            return GetLongestLoop(face, 1, ref length);
+            return GetLongestLoop(face, face.EdgeLoops.Size - 1, ref length);
         }
 
         /// <summary>
