@@ -95,12 +95,11 @@ namespace Revit2GFCOperation
                 xyzSet.Add(edge.GetEndPoint(1));
             }
 
-            // The loop counter nY never changes the ray, so the same diagonal ray is cast on every
-            // pass.
+            // Each pass casts the ray in another direction, until one passes through no vertex.
             for (double nY = -1.0; nY < 1.1; nY += 0.1)
             {
                 XYZ sPt = pt;
-                XYZ ePt = sPt + new XYZ(1, 1, 0).Normalize() * int.MaxValue;
+                XYZ ePt = sPt + new XYZ(1, nY, 0).Normalize() * int.MaxValue;
                 Line rIne = Line.CreateBound(pt, ePt);
                 bool isInE = false;
                 int interNum = 0;

@@ -74,8 +74,8 @@ namespace Revit2GFC.Tests
 
             Assert.Empty(Split(102).Openings);
             SplitOpening hole = Split(103).Openings.Single();
-            Assert.Equal(10, hole.InsertPt.X, 6);
-            Assert.Equal(3, hole.InsertPt.Z, 6);
+            Assert.Equal(14, hole.InsertPt.X, 6);
+            Assert.Equal(2, hole.InsertPt.Z, 6);
         }
     }
 }
