@@ -26,7 +26,8 @@ namespace Autodesk.Revit.DB
         /// <summary>The family document written inside the family's node.</summary>
         internal XElement InlineDocument { get; private set; }
 
-        public Category FamilyCategory => Category;
+        /// <summary>As in Revit, a family's own Category is null; its category is FamilyCategory.</summary>
+        public Category FamilyCategory { get; private set; }
 
         public bool IsInPlace { get; private set; }
 
@@ -38,6 +39,8 @@ namespace Autodesk.Revit.DB
         internal override void ReadData(XElement node)
         {
             FilePath = (string)node.Attribute("path");
+            FamilyCategory = Category;
+            Category = null;
             IsInPlace = (bool?)node.Attribute("inPlace") ?? false;
             InlineDocument = node.Element("RevitModel") is XElement m ? new XElement(m) : null;
         }
@@ -45,6 +48,7 @@ namespace Autodesk.Revit.DB
         internal override void WriteData(XElement node)
         {
             if (FilePath != null) node.Add(new XAttribute("path", FilePath));
+            if (FamilyCategory != null) node.SetAttributeValue("category", FamilyCategory.BuiltInCategory.ToString());
             if (IsInPlace) node.Add(new XAttribute("inPlace", "true"));
             if (InlineDocument != null) node.Add(new XElement(InlineDocument));
         }
