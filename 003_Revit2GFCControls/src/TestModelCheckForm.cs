@@ -27,7 +27,7 @@ namespace Revit2GFCControls
             Application app = uiapp.Application;
             Document document = uiapp.ActiveUIDocument.Document;
 
-            string path = "E:\\Work\\Branch\\4.2.1_GMP\\Revit_AddIn_For_GMP_4.0.0\\Revit2GFC\\build\\disk";
+            string path = Revit2GFCApplication.AddinFolder;
             // Runs before RevitController.Start, so anything Start reads from Global already sees
             // this folder.
             Global.Current().Init(path);
