@@ -1,14 +1,18 @@
 // The runner that plays Revit's part (not Revit): reads the add-in manifest, loads the add-in, calls
 // its application's OnStartup, opens the model (raising the opened event), runs each named command as
 // a ribbon click would, and on "save" raises the saving event and writes the model back.
-// Usage: RevitHost.exe <model file> <command> [more commands] [--addin <manifest>]
+// Usage: RevitHost.exe <model file> <command> [more commands] [--addin <manifest>] [--close-dialogs <seconds>]
 // The manifest is Revit2GFC.addin beside the runner or in the folder above it.
 // A command is a command class (full or short name) from the manifest or the ribbon, "save" or "undo".
+// --close-dialogs: a modal Windows Forms dialog (ShowDialog, MessageBox) open for that many seconds is
+// closed with Cancel and its title printed, so a run needs nobody at the screen.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Forms = System.Windows.Forms;
 using System.Xml.Linq;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
@@ -45,9 +49,15 @@ namespace RevitHost
                 manifest = rest[at + 1];
                 rest.RemoveRange(at, 2);
             }
+            at = rest.IndexOf("--close-dialogs");
+            if (at >= 0 && at + 1 < rest.Count)
+            {
+                DialogCloser.Start(double.Parse(rest[at + 1], CultureInfo.InvariantCulture));
+                rest.RemoveRange(at, 2);
+            }
             if (rest.Count < 1)
             {
-                Console.WriteLine("usage: RevitHost.exe <model file> <command> [more commands] [--addin <manifest>]");
+                Console.WriteLine("usage: RevitHost.exe <model file> <command> [more commands] [--addin <manifest>] [--close-dialogs <seconds>]");
                 return 1;
             }
             var host = new Host(manifest);
@@ -58,6 +68,50 @@ namespace RevitHost
                 allSucceeded &= host.Run(command) == Result.Succeeded;
             host.Shutdown();
             return allSucceeded ? 0 : 2;
+        }
+    }
+
+    /// <summary>
+    /// Closes the modal Windows Forms dialog on top (a form shown with ShowDialog, a message box) once
+    /// it has been open for the given time, with Cancel, and prints its title. A Windows Forms timer
+    /// of the thread that starts it: it ticks inside the dialog's own message loop.
+    /// </summary>
+    public static class DialogCloser
+    {
+        private static Forms.Timer timer;
+        private static Forms.Form shown;
+        private static DateTime shownSince;
+
+        /// <summary>Raised with the dialog just before it is closed.</summary>
+        public static event Action<Forms.Form> Closing;
+
+        public static void Start(double seconds)
+        {
+            Stop();
+            timer = new Forms.Timer { Interval = 100 };
+            timer.Tick += (sender, e) =>
+            {
+                Forms.Form top = Forms.Application.OpenForms.Cast<Forms.Form>().LastOrDefault(form => form.Modal);
+                if (top != shown)
+                {
+                    shown = top;
+                    shownSince = DateTime.Now;
+                }
+                if (top == null || (DateTime.Now - shownSince).TotalSeconds < seconds)
+                    return;
+                Console.WriteLine($"[RevitHost] dialog '{top.Text}' closed (Cancel)");
+                Closing?.Invoke(top);
+                top.DialogResult = Forms.DialogResult.Cancel;
+                shown = null;
+            };
+            timer.Start();
+        }
+
+        public static void Stop()
+        {
+            timer?.Dispose();
+            timer = null;
+            shown = null;
         }
     }
 
