@@ -30,6 +30,9 @@ namespace Revit2GFCCore
             RevitModel model = RevitModel.Current();
             StoragerManager storage = StoragerManager.GetInstance(document);
             model.LoadKeywords();
+            // The face ranges the rule window kept in the document take the place of the rule file's.
+            model.WallRefValue = storage.GetWallFaceSetVal() > 0 ? storage.GetWallFaceSetVal() : model.WallRefValue;
+            model.GroundRefValue = storage.GetFloorFaceSetVal() > 0 ? storage.GetFloorFaceSetVal() : model.GroundRefValue;
             model.CurDocument = document;
             model.RevitLinks.Clear();
             model.DocumentChanged = false;

@@ -295,8 +295,8 @@ namespace Revit2GFCModel
         /// <summary>
         /// Takes the open model's settings (first setup done, floor split, elevation type, face
         /// ranges), its type table and, once the export settings have been confirmed, its
-        /// confirmed type mappings and its floors; then stores all held values in the document,
-        /// inside a transaction of its own when none is open.
+        /// confirmed type mappings, its project settings and its floors; then stores all held
+        /// values in the document, inside a transaction of its own when none is open.
         /// </summary>
         public void WriteUniversalExtendData()
         {
@@ -314,6 +314,7 @@ namespace Revit2GFCModel
                 {
                     SetDocumentRows(ElementTransDataKey, data => data.ElementTransData.Where(item => item.Value.IsTrans)
                         .Select(item => Row(TagFields(item.Key), TransFields(item.Value))));
+                    SetProjectSetInfo(model.ProjectInfoSettingTable);
                     SetRows(FloorsKey, GFloorManager.Instance().GFloors.Select(FloorFields));
                 }
             }
