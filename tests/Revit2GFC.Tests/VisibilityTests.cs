@@ -26,18 +26,22 @@ namespace Revit2GFC.Tests
             FamilyTag masonry = Symbol(data, "砌体墙"), curtain = Symbol(data, "幕墙");
 
             // What the pane sends when, with only floor 1F checked, the cost-model category 墙 (its
-            // types' elements on the checked floors) and the link node (VisibilityData) are unchecked.
+            // types' elements on the checked floors), the link node and the annotation category
+            // 标高 (VisibilityData) are unchecked.
             var handler = new VisibilityExternalEvent();
             handler.HideElements.UnionWith(data.ElementTransData.Where(item => item.Value.NormerixCategory == "墙")
                 .SelectMany(item => data.SymbolTable[item.Key]).Where(data.FloorBelongTable[floor1].Contains));
-            handler.HideElements.UnionWith(data.VData.FilterElements(data.VData.RevitLinkTable.Keys.Single()));
+            foreach (FamilyTag node in data.VData.RevitLinkTable.Keys.Concat(data.VData.AnnotationCatTable.Keys))
+            {
+                handler.HideElements.UnionWith(data.VData.FilterElements(node));
+            }
             handler.Execute(host.UIApplication);
-            Assert.Equal(new[] { 100, 102, 104, 105, 180 }, Hidden(host.Document));
+            Assert.Equal(new[] { 10, 11, 100, 102, 104, 105, 180 }, Hidden(host.Document));
 
             // The curtain wall's type checked again.
             handler.ShowElements.UnionWith(data.SymbolTable[curtain].Where(data.FloorBelongTable[floor1].Contains));
             handler.Execute(host.UIApplication);
-            Assert.Equal(new[] { 100, 180 }, Hidden(host.Document));
+            Assert.Equal(new[] { 10, 11, 100, 180 }, Hidden(host.Document));
 
             // The node states as the pane uploads them (1 shown, 0 hidden), then the save.
             data.VData.SymbolVisibleTable[masonry] = 0;
@@ -50,7 +54,7 @@ namespace Revit2GFC.Tests
 
             Document reopened = HostFixture.StartHost(path, new StringWriter()).Document;
             File.Delete(path);
-            Assert.Equal(new[] { 100, 180 }, Hidden(reopened));
+            Assert.Equal(new[] { 10, 11, 100, 180 }, Hidden(reopened));
             var symbolStates = StoragerManager.GetInstance(reopened).GetSymbolVisibleTable()[-1];
             var floorStates = StoragerManager.GetInstance(reopened).GetFloorVisibleTable()[-1];
             Assert.Equal(new[] { 0, 1 }, new[] { masonry, curtain }.Select(tag => symbolStates[tag]));

@@ -22,6 +22,8 @@ namespace Autodesk.Revit.DB
             BuiltInCategory = builtIn;
             Id = new ElementId((int)builtIn);
             Name = name;
+            // Of the categories the stand-in knows, levels and grids are annotation categories, as in Revit.
+            CategoryType = builtIn == BuiltInCategory.OST_Levels || builtIn == BuiltInCategory.OST_Grids ? CategoryType.Annotation : CategoryType.Model;
         }
 
         public ElementId Id { get; }
@@ -30,7 +32,7 @@ namespace Autodesk.Revit.DB
 
         public BuiltInCategory BuiltInCategory { get; }
 
-        public CategoryType CategoryType { get; internal set; } = CategoryType.Model;
+        public CategoryType CategoryType { get; }
 
         public Category Parent => null;
 
