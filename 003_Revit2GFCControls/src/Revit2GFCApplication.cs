@@ -109,7 +109,7 @@ namespace Revit2GFCControls
                 factory.CreateResponse(DocumentChangedType.Undo, e.GetModifiedElementIds());
             factory.CreateResponse(DocumentChangedType.Add, e.GetAddedElementIds());
             factory.CreateResponse(DocumentChangedType.Delete, e.GetDeletedElementIds());
-            ChangeType nameChange = Element.GetChangeTypeParameter(BuiltInParameter.SYMBOL_NAME_PARAM);
+            ChangeType nameChange = Element.GetChangeTypeParameter(new ElementId(BuiltInParameter.SYMBOL_NAME_PARAM));
             factory.CreateResponse(DocumentChangedType.NameChanged, e.GetModifiedElementIds().Where(id => e.IsChangeTriggered(id, nameChange)));
             factory.CreateResponse(DocumentChangedType.PropertyChanged, e.GetModifiedElementIds().Where(id => !e.IsChangeTriggered(id, nameChange)));
             factory.Run();

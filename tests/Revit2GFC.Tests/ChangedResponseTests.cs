@@ -62,7 +62,7 @@ namespace Revit2GFC.Tests
             InTransaction(host.Document, "Change Single elementType name", () => host.Document.GetElement(new ElementId(60)).Name = "600x600mm");
             DocumentChangedEventArgs renamed = Assert.Single(changes);
             Assert.Equal(new[] { 60 }, Ids(renamed.GetModifiedElementIds()));
-            Assert.True(renamed.IsChangeTriggered(new ElementId(60), Element.GetChangeTypeParameter(BuiltInParameter.SYMBOL_NAME_PARAM)));
+            Assert.True(renamed.IsChangeTriggered(new ElementId(60), Element.GetChangeTypeParameter(new ElementId(BuiltInParameter.SYMBOL_NAME_PARAM))));
             new ChangedResponseFactory().CreateResponse(DocumentChangedType.NameChanged, renamed.GetModifiedElementIds()).Run();
             FamilyTag newType = new FamilyTag("600x600mm", 60);
             Assert.Equal("600x600mm:100,101 1F:100,101", Filed(data));

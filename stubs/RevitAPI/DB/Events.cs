@@ -99,8 +99,9 @@ namespace Autodesk.Revit.DB
         public static ChangeType GetChangeTypeParameter(Parameter parameter) => new ChangeType(parameter.ChangeKey);
 
         /// <summary>The name parameters stand for a rename, ELEM_TYPE_PARAM for a change of type.</summary>
-        public static ChangeType GetChangeTypeParameter(BuiltInParameter parameter)
+        public static ChangeType GetChangeTypeParameter(ElementId parameterId)
         {
+            var parameter = (BuiltInParameter)parameterId.IntegerValue;
             switch (parameter)
             {
                 case BuiltInParameter.SYMBOL_NAME_PARAM:
