@@ -14,17 +14,7 @@ namespace Autodesk.AutoCAD.Geometry
             this.elements = elements;
         }
 
-        public double this[int row, int column]
-        {
-            get
-            {
-                if (row < 0 || row > 3 || column < 0 || column > 3)
-                    throw new ArgumentOutOfRangeException(nameof(row), "A row or column index must be 0 to 3.");
-                if (elements == null)
-                    return row == column ? 1 : 0;
-                return elements[row * 4 + column];
-            }
-        }
+        public double this[int row, int column] => elements[row * 4 + column];
 
         /// <summary>
         /// The matrix that maps the coordinate system (fromOrigin; fromXAxis, fromYAxis, fromZAxis)

@@ -15,8 +15,6 @@ namespace Autodesk.AutoCAD.Geometry
         public double Y { get; }
 
         public static Vector2d operator -(Point2d a, Point2d b) => new Vector2d(a.X - b.X, a.Y - b.Y);
-
-        public override string ToString() => $"({X},{Y})";
     }
 
     public struct Vector2d
@@ -32,7 +30,5 @@ namespace Autodesk.AutoCAD.Geometry
         public double Y { get; }
 
         internal double Length => System.Math.Sqrt(X * X + Y * Y);
-
-        public override string ToString() => $"({X},{Y})";
     }
 }

@@ -22,8 +22,6 @@ namespace Autodesk.AutoCAD.Geometry
         public static Point3d Origin => new Point3d(0, 0, 0);
 
         internal Vector3d Minus(Point3d other) => new Vector3d(X - other.X, Y - other.Y, Z - other.Z);
-
-        public override string ToString() => $"({X},{Y},{Z})";
     }
 
     public struct Vector3d
@@ -62,7 +60,5 @@ namespace Autodesk.AutoCAD.Geometry
             double lengths = Length * v.Length;
             return lengths > Tolerance.EqualVector && CrossProduct(v).Length / lengths <= Tolerance.EqualVector;
         }
-
-        public override string ToString() => $"({X},{Y},{Z})";
     }
 }
