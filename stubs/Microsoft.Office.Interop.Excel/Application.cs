@@ -15,7 +15,7 @@ namespace Microsoft.Office.Interop.Excel
 
         public Workbooks Workbooks => workbooks;
 
-        public Sheets Worksheets => (workbooks.Active ?? throw new InvalidOperationException("No workbook is open.")).Worksheets;
+        public Sheets Worksheets => workbooks.Active.Worksheets;
 
         /// <summary>Showing Excel prints which workbooks it shows.</summary>
         public bool Visible
@@ -38,14 +38,10 @@ namespace Microsoft.Office.Interop.Excel
 
         public Workbook Add(object Template)
         {
-            if (!IsMissing(Template))
-                throw new NotSupportedException("Only a blank workbook can be added.");
             Active = new WorkbookClass("Book" + (All.Count + 1));
             All.Add(Active);
             return Active;
         }
-
-        internal static bool IsMissing(object value) => value == null || value is Missing;
     }
 
     internal class WorkbookClass : Workbook
@@ -82,39 +78,15 @@ namespace Microsoft.Office.Interop.Excel
     {
         internal readonly List<WorksheetClass> All = new List<WorksheetClass>();
         private WorksheetClass active;
-        private int created;
 
         public object Add(object Before, object After, object Count, object Type)
         {
-            int count = WorkbookList.IsMissing(Count) ? 1 : Convert.ToInt32(Count);
-            int position;
-            if (!WorkbookList.IsMissing(Before))
-                position = All.IndexOf((WorksheetClass)Before);
-            else if (!WorkbookList.IsMissing(After))
-                position = All.IndexOf((WorksheetClass)After) + 1;
-            else
-                position = active == null ? 0 : All.IndexOf(active);
-
-            for (int i = 0; i < count; i++)
-            {
-                active = new WorksheetClass("Sheet" + ++created);
-                All.Insert(position + i, active);
-            }
+            int position = active == null ? 0 : All.IndexOf(active);
+            active = new WorksheetClass("Sheet" + (All.Count + 1));
+            All.Insert(position, active);
             return active;
         }
 
-        public object this[object Index]
-        {
-            get
-            {
-                if (Index is string name)
-                    return All.FirstOrDefault(s => string.Equals(s.Name, name, StringComparison.OrdinalIgnoreCase))
-                        ?? throw new ArgumentException($"No sheet is named {name}.");
-                int number = Convert.ToInt32(Index);
-                if (number < 1 || number > All.Count)
-                    throw new ArgumentOutOfRangeException(nameof(Index), $"The workbook has {All.Count} sheets.");
-                return All[number - 1];
-            }
-        }
+        public object this[object Index] => All[Convert.ToInt32(Index) - 1];
     }
 }

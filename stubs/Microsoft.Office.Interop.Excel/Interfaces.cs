@@ -39,10 +39,10 @@ namespace Microsoft.Office.Interop.Excel
 
     public interface Sheets
     {
-        /// <summary>Adds Count (default 1) worksheets before Before, after After, or before the active sheet.</summary>
+        /// <summary>Adds a worksheet before the active sheet (the callers give no argument); it becomes the active one.</summary>
         object Add(object Before, object After, object Count, object Type);
 
-        /// <summary>A sheet by its 1-based position or its name.</summary>
+        /// <summary>A sheet by its 1-based position.</summary>
         object this[object Index] { get; }
     }
 
@@ -66,11 +66,11 @@ namespace Microsoft.Office.Interop.Excel
         [IndexerName("_Default")]
         dynamic this[object RowIndex, object ColumnIndex] { get; set; }
 
-        /// <summary>Value[Type.Missing]: the value of the top left cell; setting it sets every cell.</summary>
+        /// <summary>Value[Type.Missing]: setting it sets every cell of the range.</summary>
         RangeValue Value { get; }
 
         /// <summary>The width of the range's columns, in characters of the standard font.</summary>
-        object ColumnWidth { get; set; }
+        object ColumnWidth { set; }
 
         Interior Interior { get; }
     }
@@ -82,19 +82,17 @@ namespace Microsoft.Office.Interop.Excel
 
     public interface RangeValue
     {
-        object this[object RangeValueDataType] { get; set; }
+        object this[object RangeValueDataType] { set; }
     }
 
     public interface Interior
     {
         /// <summary>The fill colour as Excel takes it: red + green * 256 + blue * 65536.</summary>
-        object Color { get; set; }
+        object Color { set; }
     }
 
     public enum XlSaveAsAccessMode
     {
-        xlNoChange = 1,
         xlShared = 2,
-        xlExclusive = 3,
     }
 }

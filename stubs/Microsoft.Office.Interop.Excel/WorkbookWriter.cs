@@ -43,21 +43,10 @@ namespace Microsoft.Office.Interop.Excel
 
         private static void SetCellValue(ICell cell, object value)
         {
-            switch (value)
-            {
-                case double number:
-                    cell.SetCellValue(number);
-                    break;
-                case bool flag:
-                    cell.SetCellValue(flag);
-                    break;
-                case DateTime date:
-                    cell.SetCellValue(date);
-                    break;
-                default:
-                    cell.SetCellValue((string)value);
-                    break;
-            }
+            if (value is double number)
+                cell.SetCellValue(number);
+            else
+                cell.SetCellValue((string)value);
         }
 
         /// <summary>A solid fill; color is red + green * 256 + blue * 65536, as Excel takes it.</summary>

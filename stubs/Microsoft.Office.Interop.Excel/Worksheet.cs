@@ -3,14 +3,11 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Reflection;
 
 namespace Microsoft.Office.Interop.Excel
 {
     internal class WorksheetClass : Worksheet
     {
-        internal const double StandardWidth = 8.43;
-
         internal readonly Dictionary<(int Row, int Column), object> Values = new Dictionary<(int, int), object>();
         internal readonly Dictionary<(int Row, int Column), int> Fills = new Dictionary<(int, int), int>();
         internal readonly Dictionary<int, double> Widths = new Dictionary<int, double>();
@@ -83,12 +80,9 @@ namespace Microsoft.Office.Interop.Excel
 
         public object ColumnWidth
         {
-            get => Sheet.Widths.TryGetValue(Left, out double width) ? width : WorksheetClass.StandardWidth;
             set
             {
                 double width = Convert.ToDouble(value, CultureInfo.InvariantCulture);
-                if (width < 0 || width > 255)
-                    throw new ArgumentOutOfRangeException(nameof(value), "A column width is 0 to 255 characters.");
                 for (int column = Left; column <= Math.Min(Right, MaxColumn); column++)
                     Sheet.Widths[column] = width;
             }
@@ -102,8 +96,6 @@ namespace Microsoft.Office.Interop.Excel
         {
             int row = Top + Convert.ToInt32(rowIndex) - 1;
             int column = Left + Convert.ToInt32(columnIndex) - 1;
-            if (row < 1 || row > MaxRow || column < 1 || column > MaxColumn)
-                throw new ArgumentOutOfRangeException(nameof(rowIndex), $"No cell at row {row}, column {column}.");
             return new RangeClass(Sheet, row, column, row, column);
         }
 
@@ -135,7 +127,6 @@ namespace Microsoft.Office.Interop.Excel
             switch (value)
             {
                 case null:
-                case Missing _:
                     return null;
                 case string text:
                     if (text.Length == 0)
@@ -145,9 +136,6 @@ namespace Microsoft.Office.Interop.Excel
                     if (double.TryParse(text, NumberStyles.Float, CultureInfo.CurrentCulture, out double number))
                         return number;
                     return text;
-                case bool _:
-                case DateTime _:
-                    return value;
                 case IConvertible convertible when convertible.GetTypeCode() >= TypeCode.SByte && convertible.GetTypeCode() <= TypeCode.Decimal:
                     return Convert.ToDouble(value, CultureInfo.InvariantCulture);
                 default:
@@ -166,7 +154,6 @@ namespace Microsoft.Office.Interop.Excel
 
             public object this[object RangeValueDataType]
             {
-                get => range.Sheet.Values.TryGetValue((range.Top, range.Left), out object value) ? value : null;
                 set => range.SetValue(value);
             }
         }
@@ -186,7 +173,6 @@ namespace Microsoft.Office.Interop.Excel
         /// <summary>Excel keeps the low 24 bits of the number: red, green and blue bytes.</summary>
         public object Color
         {
-            get => range.Sheet.Fills.TryGetValue((range.Top, range.Left), out int color) ? color : White;
             set
             {
                 int color = (int)(Convert.ToInt64(value, CultureInfo.InvariantCulture) & White);
