@@ -1,8 +1,8 @@
 // The runner that plays Revit's part (not Revit): reads the add-in manifest, loads the add-in, calls
 // its application's OnStartup, opens the model (raising the opened event), runs each named command as
 // a ribbon click would, and on "save" raises the saving event and writes the model back.
-// Usage: RevitHost.exe <model file> <command> [more commands] [--addin <manifest>] [--close-dialogs <seconds>]
-// The manifest is Revit2GFC.addin beside the runner or in the folder above it.
+// Usage: RevitHost.exe <model file> <command> [more commands] [--close-dialogs <seconds>]
+// The manifest is Revit2GFC.addin in the folder above the runner's.
 // A command is a command class (full or short name) from the manifest or the ribbon, "save" or "undo".
 // --close-dialogs: a modal Windows Forms dialog (ShowDialog, MessageBox) open for that many seconds is
 // closed with Cancel and its title printed, so a run needs nobody at the screen.
@@ -39,17 +39,8 @@ namespace RevitHost
         public static int Run(string[] args)
         {
             var rest = new List<string>(args);
-            string exeDir = AppDomain.CurrentDomain.BaseDirectory;
-            string manifest = File.Exists(Path.Combine(exeDir, "Revit2GFC.addin"))
-                ? Path.Combine(exeDir, "Revit2GFC.addin")
-                : Path.Combine(exeDir, "..", "Revit2GFC.addin");
-            int at = rest.IndexOf("--addin");
-            if (at >= 0 && at + 1 < rest.Count)
-            {
-                manifest = rest[at + 1];
-                rest.RemoveRange(at, 2);
-            }
-            at = rest.IndexOf("--close-dialogs");
+            string manifest = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "Revit2GFC.addin");
+            int at = rest.IndexOf("--close-dialogs");
             if (at >= 0 && at + 1 < rest.Count)
             {
                 DialogCloser.Start(double.Parse(rest[at + 1], CultureInfo.InvariantCulture));
@@ -57,7 +48,7 @@ namespace RevitHost
             }
             if (rest.Count < 1)
             {
-                Console.WriteLine("usage: RevitHost.exe <model file> <command> [more commands] [--addin <manifest>] [--close-dialogs <seconds>]");
+                Console.WriteLine("usage: RevitHost.exe <model file> <command> [more commands] [--close-dialogs <seconds>]");
                 return 1;
             }
             var host = new Host(manifest);
