@@ -1,10 +1,12 @@
+using System.Collections.Generic;
+
 namespace Revit2GFCModel
 {
     /// <summary>
     /// Compares tags by name, id and system type (FamilyTag.Equals).
     /// </summary>
-    public class FamilyTagComparer : EqualsComparer<FamilyTag>
+    public static class FamilyTagComparer
     {
-        public static FamilyTagComparer Comparer = new FamilyTagComparer();
+        public static readonly IEqualityComparer<FamilyTag> Comparer = EqualityComparer<FamilyTag>.Default;
     }
 }

@@ -1,10 +1,12 @@
+using System.Collections.Generic;
+
 namespace Revit2GFCModel
 {
     /// <summary>
     /// Rules for the same cost-model type are one rule (KeywordConfig.Equals).
     /// </summary>
-    public class KeywordConfigComparer : EqualsComparer<KeywordConfig>
+    public static class KeywordConfigComparer
     {
-        public static KeywordConfigComparer Comparer = new KeywordConfigComparer();
+        public static readonly IEqualityComparer<KeywordConfig> Comparer = EqualityComparer<KeywordConfig>.Default;
     }
 }

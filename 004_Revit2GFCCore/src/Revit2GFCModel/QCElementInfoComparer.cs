@@ -1,10 +1,12 @@
+using System.Collections.Generic;
+
 namespace Revit2GFCModel
 {
     /// <summary>
     /// Compares export categories as QCElementInfo.Equals does.
     /// </summary>
-    public class QCElementInfoComparer : EqualsComparer<QCElementInfo>
+    public static class QCElementInfoComparer
     {
-        public static QCElementInfoComparer Comparer = new QCElementInfoComparer();
+        public static readonly IEqualityComparer<QCElementInfo> Comparer = EqualityComparer<QCElementInfo>.Default;
     }
 }

@@ -1,10 +1,12 @@
+using System.Collections.Generic;
+
 namespace Revit2GFCModel
 {
     /// <summary>
     /// Sub-keyword groups for the same cost-model type are one group (SubKeywordConfig.Equals).
     /// </summary>
-    public class SubKeywordConfigComparer : EqualsComparer<SubKeywordConfig>
+    public static class SubKeywordConfigComparer
     {
-        public static SubKeywordConfigComparer Comparer = new SubKeywordConfigComparer();
+        public static readonly IEqualityComparer<SubKeywordConfig> Comparer = EqualityComparer<SubKeywordConfig>.Default;
     }
 }
