@@ -6,6 +6,7 @@ using Revit2GFCCore.ElementTransformation;
 using Revit2GFCModel;
 using Revit2GFCModel.Floor;
 using RevitExport.GMP;
+using RevitGeometryUtil;
 
 namespace Revit2GFCCore
 {
@@ -165,7 +166,7 @@ namespace Revit2GFCCore
                 double bottom, top;
                 if (level == null && GfcFloorRangeManager.GetZRange(element, data.Transform, out bottom, out top))
                 {
-                    level = data.Levels.LastOrDefault(l => l.Elevation * GFloor.FeetToMeter <= bottom + Tolerance) ?? data.Levels.FirstOrDefault();
+                    level = data.Levels.LastOrDefault(l => UnitConverter.CovertFromAPI(l.Elevation, "Millimeters") / 1000 <= bottom + Tolerance) ?? data.Levels.FirstOrDefault();
                 }
                 return level != null && !level.Selected;
             });

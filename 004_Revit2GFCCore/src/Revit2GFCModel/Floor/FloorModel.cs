@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Revit2GFCCore;
+using RevitGeometryUtil;
 
 namespace Revit2GFCModel.Floor
 {
@@ -114,13 +115,13 @@ namespace Revit2GFCModel.Floor
             List<RFloor> levels = RFloors.Where(f => f.Selected).OrderByDescending(f => f.Elevation).ToList();
             for (int i = 0; i < levels.Count; i++)
             {
-                double elevation = levels[i].Elevation * GFloor.FeetToMeter;
-                double height = i == 0 ? floorHeight : (levels[i - 1].Elevation - levels[i].Elevation) * GFloor.FeetToMeter;
+                double elevation = UnitConverter.CovertFromAPI(levels[i].Elevation, "Millimeters") / 1000;
+                double height = i == 0 ? floorHeight : UnitConverter.CovertFromAPI(levels[i - 1].Elevation - levels[i].Elevation, "Millimeters") / 1000;
                 GFloors.Add(new GFloor(levels[i].Id, levels[i].Name, elevation, height));
             }
             if (levels.Count > 0)
             {
-                double lowest = levels.Last().Elevation * GFloor.FeetToMeter;
+                double lowest = UnitConverter.CovertFromAPI(levels.Last().Elevation, "Millimeters") / 1000;
                 GFloors.Add(new GFloor(0, foundationName, lowest - floorHeight, floorHeight));
             }
 

@@ -14,11 +14,6 @@ namespace Revit2GFCModel.Floor
         /// </summary>
         public static readonly IEqualityComparer<GFloor> FloorComparer = EqualityComparer<GFloor>.Default;
 
-        /// <summary>
-        /// Revit measures in feet, floors in metres.
-        /// </summary>
-        internal const double FeetToMeter = 0.3048;
-
         internal GFloor(int revitId, string description, double elevation, double height)
         {
             RevitId = revitId;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using RevitExport.GMP;
+using RevitGeometryUtil;
 
 namespace Revit2GFCModel.Floor
 {
@@ -80,7 +81,7 @@ namespace Revit2GFCModel.Floor
         /// </summary>
         internal static bool GetZRange(Element element, Transform transform, out double bottom, out double top)
         {
-            List<double> heights = HostCorners(element, transform).Select(corner => corner.Z * GFloor.FeetToMeter).ToList();
+            List<double> heights = HostCorners(element, transform).Select(corner => UnitConverter.CovertFromAPI(corner.Z, "Millimeters") / 1000).ToList();
             bottom = heights.Count == 0 ? 0 : heights.Min();
             top = heights.Count == 0 ? 0 : heights.Max();
             return heights.Count > 0;
