@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
+using Revit2GFCControls.NavigationPage;
 using Revit2GFCModel;
 using Revit2GFCModel.Floor;
 
@@ -82,27 +83,26 @@ namespace Revit2GFCCore.ElementTransformation
                 NormerixCategory = category,
                 NormerixType = normerixType,
                 OriginalMaterial = material,
-                ConcGrade = ConcGrade(category, normerixType, material)
+                ConcGrade = ConcGrade(normerixType, material)
             };
         }
 
-        private string ConcGrade(string category, string normerixType, string material)
+        /// <summary>
+        /// The grade as the export settings' type grid gives it (Step2.GetRowData): none for a
+        /// type without material or for 砌体墙, else the grade the type name names, else the one
+        /// the material names.
+        /// </summary>
+        private string ConcGrade(string normerixType, string material)
         {
-            NORMERIXElementCategory table = RevitModel.Current().NORMERIXElementCategoryTable.FirstOrDefault(c => c.Category == category);
-            bool hasMaterial;
-            if (table == null || !table.SubCategory.TryGetValue(normerixType, out hasMaterial) || !hasMaterial || normerixType == "砌体墙")
+            bool hasMaterial = false;
+            Utility.GetNormerixCategory(normerixType, ref hasMaterial);
+            if (!hasMaterial || normerixType == "砌体墙")
             {
                 return "";
             }
-            foreach (int code in FloorModel.Current().ConcreteCode.OrderByDescending(c => c))
-            {
-                string grade = "C" + code;
-                if (ElementTypeNameTag.Name.Contains(grade) || material.Contains(grade))
-                {
-                    return grade;
-                }
-            }
-            return "";
+            List<string> grades = FloorModel.Current().ConcreteCode.Select(code => "C" + code).ToList();
+            string grade = Utility.MatchConcGrade(ElementTypeNameTag.Name, grades);
+            return grade != "" ? grade : Utility.MatchConcGrade(material, grades);
         }
 
         /// <summary>
