@@ -48,11 +48,6 @@ namespace Revit2GFCModel
 
         private static readonly ConditionalWeakTable<Document, StoragerManager> instances = new ConditionalWeakTable<Document, StoragerManager>();
 
-        /// <summary>
-        /// Holds values for callers that have no document yet; it never writes.
-        /// </summary>
-        private static readonly StoragerManager detached = new StoragerManager(null);
-
         private readonly Document document;
         private readonly Dictionary<string, string> values;
         private readonly JavaScriptSerializer serializer = new JavaScriptSerializer { MaxJsonLength = int.MaxValue };
@@ -65,10 +60,6 @@ namespace Revit2GFCModel
 
         public static StoragerManager GetInstance(Document document)
         {
-            if (document == null)
-            {
-                return detached;
-            }
             return instances.GetValue(document, d => new StoragerManager(d));
         }
 
@@ -355,7 +346,7 @@ namespace Revit2GFCModel
         private bool IsCurrentDocument()
         {
             Document current = RevitModel.Current().CurDocument;
-            return document != null && current != null && current.Equals(document);
+            return current != null && current.Equals(document);
         }
 
         private string Get(string key)
@@ -409,7 +400,7 @@ namespace Revit2GFCModel
         private Dictionary<string, string> Read()
         {
             Dictionary<string, string> stored = new Dictionary<string, string>();
-            Element projectInfo = document == null ? null : document.ProjectInformation;
+            Element projectInfo = document.ProjectInformation;
             Schema schema = Schema.Lookup(SchemaGuid);
             if (projectInfo == null || schema == null)
             {
@@ -426,7 +417,7 @@ namespace Revit2GFCModel
 
         private void Write()
         {
-            Element projectInfo = document == null || document.IsLinked ? null : document.ProjectInformation;
+            Element projectInfo = document.IsLinked ? null : document.ProjectInformation;
             if (projectInfo == null)
             {
                 return;
