@@ -16,10 +16,11 @@ namespace Revit2GFCCore.ElementTransformation
     public class ElementTransformator
     {
         /// <summary>
-        /// Simple type names of the elements that belong to no trade of their own (fittings and
-        /// accessories take the trade of the pipe they sit on).
+        /// Simple type names of the elements that belong to no trade of their own: the fittings and
+        /// accessories that sit on a run (EdoCommonOperation.GQIGenerateAttachmentNames) take the
+        /// trade of the pipe they sit on.
         /// </summary>
-        public static HashSet<string> NoProfessionElements = new HashSet<string> { "管件", "风管管件", "桥架配件", "线管配件", "管道附件", "风管附件" };
+        public static HashSet<string> NoProfessionElements = new HashSet<string>(EdoCommonOperation.GQIGenerateAttachmentNames);
 
         private readonly RevitData data;
         private readonly Element element;
