@@ -113,10 +113,6 @@ namespace RevitGeometryUtil
         /// </summary>
         public static bool GetFaceCurves(PlanarFace face, ref CurveArray curves)
         {
-            if (curves == null)
-            {
-                curves = new CurveArray();
-            }
             double length = 0;
             EdgeArray loop = GetOutLoop(face, ref length);
             if (loop == null)
@@ -445,7 +441,7 @@ namespace RevitGeometryUtil
         /// </summary>
         private static Line[] GetRectSides(CurveArray curves)
         {
-            if (curves == null || curves.Size < 4)
+            if (curves.Size < 4)
             {
                 return null;
             }
@@ -479,7 +475,7 @@ namespace RevitGeometryUtil
         /// </summary>
         public static bool IsCircle(CurveArray curves, ref double radius)
         {
-            if (curves == null || curves.Size == 0)
+            if (curves.Size == 0)
             {
                 return false;
             }
