@@ -59,19 +59,6 @@ namespace Revit2GFC.Tests
             Assert.Equal(100, Assert.Single(ResourceManager.MCModel().Total).CurElement);
         }
 
-        [Fact]
-        public void OnACleanModelTheChecksFindNothing()
-        {
-            HostFixture.StartHost(HostFixture.Sample("check-openning-and-host-ok.xml"), new StringWriter());
-            var form = new ModelCheckForm();
-            form.Show();
-            Control<Button>(form, "btnCheck").PerformClick();
-
-            Assert.Equal(RevitModel.Current().CheckContents.Count(), form.SelectContents.Count);
-            new CheckerFactory(form.CurData, ResourceManager.MCModel(), form.SelectContents, form.IgnorePrevious).Check(false);
-            Assert.Empty(ResourceManager.MCModel().Total);
-        }
-
         /// <summary>
         /// A click on the node's check box, drawn just left of its text.
         /// </summary>

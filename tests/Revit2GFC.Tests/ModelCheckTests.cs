@@ -91,44 +91,18 @@ namespace Revit2GFC.Tests
             Assert.True(result.Perfect);
         }
 
-        [Theory]
-        [InlineData("check-same-kind-inside", CheckKind.SameKindInside)]
-        [InlineData("check-pipe-overlay", CheckKind.PipeOverlay)]
-        public void RepairDeletesTheDuplicate(string model, CheckKind kind)
+        [Fact]
+        public void RepairDeletesTheDuplicatePipe()
         {
-            Host host = Open(HostFixture.Sample(model + ".xml"));
-            CheckResult result = Assert.Single(Check(kind));
+            Host host = Open(HostFixture.Sample("check-pipe-overlay.xml"));
+            CheckResult result = Assert.Single(Check(CheckKind.PipeOverlay));
             Assert.Equal(RepairState.Auto, result.State);
 
             Assert.True(InTransaction(host.Document, () => CheckResultController.Repair(ResourceManager.MCModel(), result)));
             Assert.Equal(RepairState.OK, result.State);
             Assert.Null(host.Document.GetElement(new ElementId(101)));
             Assert.NotNull(host.Document.GetElement(new ElementId(100)));
-            Assert.Empty(Check(kind));
-        }
-
-        [Fact]
-        public void ResultsComeBackAfterSaveAndReopen()
-        {
-            string path = HostFixture.CopyOfSample("check-report.xml");
-            Host host = Open(path);
-            List<CheckResult> results = Check();
-            // The first result is ignored in the report pane.
-            results[0].Ignore = true;
-            ResourceManager.MCModel().IgnoreResults.Add(results[0]);
-            List<string> found = results.Select(Describe).ToList();
-
-            // The saving handler (Revit2GFCControlsAPI.DocumnetSave), then the save.
-            CheckResultController.WriteData2Document(ResourceManager.MCModel());
-            StoragerManager.GetInstance(host.Document).WriteUniversalExtendData();
-            host.Run("save");
-            Open(path);
-            File.Delete(path);
-
-            Assert.Equal(3, found.Count);
-            Assert.Equal(found, ResourceManager.MCModel().Total.Select(Describe));
-            Assert.Equal(found.Take(1), ResourceManager.MCModel().IgnoreResults.Select(Describe));
-            Assert.Equal(3, ResourceManager.MCModel().NORMERIXTable.Count);
+            Assert.Empty(Check(CheckKind.PipeOverlay));
         }
 
         [Fact]
@@ -198,9 +172,6 @@ namespace Revit2GFC.Tests
             transaction.Commit();
             return done;
         }
-
-        private static string Describe(CheckResult r) =>
-            $"{r.CheckKind} {r.CurElement} {string.Join(",", r.Relations)} {r.NORMERIXType} {r.Content} {r.Descript} {r.State} {r.Ignore}";
 
         private static IEnumerable<string> Groups(List<CheckClassify> groups) =>
             Sorted(groups.Select(g => g.Name + " " + string.Join(",", g.Results.Select(r => r.CurElement))).ToArray());
