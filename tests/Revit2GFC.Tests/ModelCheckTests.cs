@@ -13,7 +13,7 @@ using Xunit;
 namespace Revit2GFC.Tests
 {
     /// <summary>
-    /// The model check on the converted model, joined as the add-in joins it: the steps of the
+    /// The model check on the converted model, joined as the add-in joins it: the
     /// document-opened handler (Revit2GFCControlsAPI.CommandInit), then ModelCheckCommand's
     /// CheckerFactory with the contents of the check form, and the report pane's actions.
     /// </summary>
@@ -130,19 +130,9 @@ namespace Revit2GFC.Tests
         }
 
         /// <summary>
-        /// Opens the model in the runner and runs the steps of the document-opened handler.
+        /// Opens the model in the runner; the add-in's document-opened handler converts it.
         /// </summary>
-        private static Host Open(string path)
-        {
-            Host host = HostFixture.StartHost(path, new StringWriter());
-            Global.Current().Init(HostFixture.AddinDir);
-            RevitController.Start(host.Document, true);
-            ResourceManager.MCModel().Resert(true);
-            ResourceManager.MCModel().CurRevitData = RevitModel.Current().CurRevitData;
-            CheckResultController.ReadDataFromDocument(ResourceManager.MCModel());
-            ResourceManager.MCModel().BuildModel();
-            return host;
-        }
+        private static Host Open(string path) => HostFixture.StartHost(path, new StringWriter());
 
         /// <summary>
         /// Runs the offered checks of the kinds (all of them when none is named) as the check
