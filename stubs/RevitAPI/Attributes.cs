@@ -3,11 +3,11 @@ using System;
 
 namespace Autodesk.Revit.Attributes
 {
-    public enum TransactionMode { Automatic, Manual, ReadOnly }
+    public enum TransactionMode { Manual, ReadOnly }
 
-    public enum RegenerationOption { Automatic, Manual }
+    public enum RegenerationOption { Manual }
 
-    public enum JournalingMode { UsingCommandData, NoCommandData }
+    public enum JournalingMode { NoCommandData }
 
     [AttributeUsage(AttributeTargets.Class)]
     public class TransactionAttribute : Attribute

@@ -16,23 +16,9 @@ namespace Autodesk.Revit.ApplicationServices
 
         public Application() { }
 
-        public string VersionNumber => "2020";
-
-        public string VersionName => "Revit stand-in 2020";
-
-        public string VersionBuild => "20200101_0000(x64)";
-
-        public string Username => Environment.UserName;
-
-        public IEnumerable<Document> Documents => documents.ToList();
-
         public event EventHandler<DocumentOpenedEventArgs> DocumentOpened;
 
         public event EventHandler<DocumentSavingEventArgs> DocumentSaving;
-
-        public event EventHandler<DocumentSavedEventArgs> DocumentSaved;
-
-        public event EventHandler<DocumentClosingEventArgs> DocumentClosing;
 
         public event EventHandler<DocumentChangedEventArgs> DocumentChanged;
 
@@ -63,15 +49,9 @@ namespace Autodesk.Revit.ApplicationServices
 
         internal void AddDocument(Document doc) => documents.Add(doc);
 
-        internal void CloseDocument(Document doc)
-        {
-            Raise(DocumentClosing, new DocumentClosingEventArgs(doc));
-            documents.Remove(doc);
-        }
+        internal void CloseDocument(Document doc) => documents.Remove(doc);
 
         internal void RaiseDocumentSaving(Document doc) => Raise(DocumentSaving, new DocumentSavingEventArgs(doc));
-
-        internal void RaiseDocumentSaved(Document doc) => Raise(DocumentSaved, new DocumentSavedEventArgs(doc));
 
         internal void RaiseDocumentChanged(DocumentChangedEventArgs args) => Raise(DocumentChanged, args);
 
@@ -103,10 +83,6 @@ namespace Autodesk.Revit.ApplicationServices
 
         internal Application Application { get; }
 
-        public string VersionNumber => Application.VersionNumber;
-
-        public string VersionName => Application.VersionName;
-
         public event EventHandler<DocumentOpenedEventArgs> DocumentOpened
         {
             add => Application.DocumentOpened += value;
@@ -117,18 +93,6 @@ namespace Autodesk.Revit.ApplicationServices
         {
             add => Application.DocumentSaving += value;
             remove => Application.DocumentSaving -= value;
-        }
-
-        public event EventHandler<DocumentSavedEventArgs> DocumentSaved
-        {
-            add => Application.DocumentSaved += value;
-            remove => Application.DocumentSaved -= value;
-        }
-
-        public event EventHandler<DocumentClosingEventArgs> DocumentClosing
-        {
-            add => Application.DocumentClosing += value;
-            remove => Application.DocumentClosing -= value;
         }
 
         public event EventHandler<DocumentChangedEventArgs> DocumentChanged

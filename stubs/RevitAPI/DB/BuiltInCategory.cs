@@ -4,7 +4,6 @@ namespace Autodesk.Revit.DB
 {
     public enum BuiltInCategory
     {
-        INVALID = -1,
         OST_Walls = -2000011,
         OST_Windows = -2000014,
         OST_Doors = -2000023,
@@ -13,9 +12,7 @@ namespace Autodesk.Revit.DB
         OST_Ceilings = -2000038,
         OST_Columns = -2000100,
         OST_Stairs = -2000120,
-        OST_StairsRailing = -2000126,
         OST_GenericModel = -2000151,
-        OST_Rooms = -2000160,
         OST_CurtainWallPanels = -2000170,
         OST_CurtainWallMullions = -2000171,
         OST_Cornices = -2000181,
@@ -36,8 +33,6 @@ namespace Autodesk.Revit.DB
         OST_ElectricalEquipment = -2001040,
         OST_ElectricalFixtures = -2001060,
         OST_LightingFixtures = -2001120,
-        OST_SpecialityEquipment = -2001350,
-        OST_EdgeSlab = -2001389,
         OST_RvtLinks = -2001352,
         OST_DuctCurves = -2008000,
         OST_DuctFitting = -2008010,

@@ -1,22 +1,16 @@
 // Stand-in for Autodesk.Revit.DB.BuiltInParameter (Revit API): the built-in parameters a model file
-// may name. A model file names a parameter by these names; the numbers only have to be distinct.
+// may name. A model file names a parameter by these names; the numbers only have to be distinct, but
+// for HOST_THICKNESS and FLOOR_ATTR_THICKNESS_PARAM, which the add-in names by their numbers.
 namespace Autodesk.Revit.DB
 {
     public enum BuiltInParameter
     {
         INVALID = -1,
-        ELEM_FAMILY_PARAM = -1002052,
         ELEM_TYPE_PARAM = -1002051,
         ALL_MODEL_TYPE_NAME = -1002002,
-        ALL_MODEL_FAMILY_NAME = -1002003,
         SYMBOL_NAME_PARAM = -1002001,
-        ALL_MODEL_INSTANCE_COMMENTS = -1010106,
-        ALL_MODEL_MARK = -1001203,
-        LEVEL_ELEV = -1007000,
-        LEVEL_PARAM = -1007001,
         LEVEL_IS_BUILDING_STORY = -1007003,
         LEVEL_IS_STRUCTURAL = -1007004,
-        SCHEDULE_LEVEL_PARAM = -1007002,
         HOST_THICKNESS = -1001601,
         FLOOR_ATTR_THICKNESS_PARAM = -1001900,
         FLOOR_PARAM_IS_STRUCTURAL = -1001901,
@@ -26,10 +20,8 @@ namespace Autodesk.Revit.DB
         WALL_BASE_OFFSET = -1001108,
         WALL_TOP_OFFSET = -1001109,
         WALL_USER_HEIGHT_PARAM = -1001110,
-        WALL_BASE_CONSTRAINT = -1001107,
         WALL_HEIGHT_TYPE = -1001106,
         WALL_ATTR_WIDTH_PARAM = -1001105,
-        WALL_STRUCTURAL_SIGNIFICANT = -1001111,
         GRID_BUBBLE_END_DEFAULT = -1008010,
         GRID_BUBBLE_START_DEFAULT = -1008011,
         YZ_JUSTIFICATION = -1001380,

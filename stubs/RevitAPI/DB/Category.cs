@@ -8,10 +8,8 @@ namespace Autodesk.Revit.DB
 {
     public enum CategoryType
     {
-        Invalid,
         Model,
         Annotation,
-        Internal,
         AnalyticalModel
     }
 
@@ -33,14 +31,6 @@ namespace Autodesk.Revit.DB
         public BuiltInCategory BuiltInCategory { get; }
 
         public CategoryType CategoryType { get; }
-
-        public Category Parent => null;
-
-        public bool AllowsBoundParameters => true;
-
-        public static Category GetCategory(Document document, BuiltInCategory categoryId) => document.Settings.Categories[categoryId];
-
-        public static Category GetCategory(Document document, ElementId categoryId) => document.Settings.Categories[(BuiltInCategory)categoryId.IntegerValue];
 
         public override string ToString() => Name;
     }
@@ -64,12 +54,6 @@ namespace Autodesk.Revit.DB
         }
 
         public Category this[BuiltInCategory bic] => GetOrAdd(bic);
-
-        public Category this[string name] => table.Values.FirstOrDefault(c => c.Name == name);
-
-        public int Size => table.Count;
-
-        public bool IsEmpty => table.Count == 0;
 
         public IEnumerator GetEnumerator() => table.Values.ToList().GetEnumerator();
     }

@@ -11,9 +11,6 @@ namespace Autodesk.Revit.DB
 {
     public enum SetComparisonResult
     {
-        LeftEmpty = 2,
-        RightEmpty = 4,
-        BothEmpty = 6,
         Disjoint = 8,
         Overlap = 16,
         Subset = 32,
@@ -23,8 +20,6 @@ namespace Autodesk.Revit.DB
 
     public class IntersectionResult
     {
-        public IntersectionResult() { }
-
         internal IntersectionResult(XYZ point, double parameter, double distance, UV uv = null)
         {
             XYZPoint = point;
@@ -41,10 +36,6 @@ namespace Autodesk.Revit.DB
         public double Parameter { get; set; }
 
         public double Distance { get; set; }
-
-        public Edge EdgeObject { get; set; }
-
-        public double EdgeParameter { get; set; }
     }
 
     public class IntersectionResultArray : IEnumerable
@@ -65,8 +56,6 @@ namespace Autodesk.Revit.DB
 
         public void Append(IntersectionResult item) => items.Add(item);
 
-        public void Clear() => items.Clear();
-
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
 
@@ -82,8 +71,6 @@ namespace Autodesk.Revit.DB
         public virtual bool IsCyclic => false;
 
         public virtual double Period => throw new InvalidOperationException("The curve is not cyclic.");
-
-        public Reference Reference => null;
 
         /// <summary>The point at a raw parameter.</summary>
         internal abstract XYZ At(double t);
@@ -117,8 +104,6 @@ namespace Autodesk.Revit.DB
 
         public double Length => IsBound ? LengthBetween(p0, p1) : IsCyclic ? LengthBetween(0, Period) : double.PositiveInfinity;
 
-        public double ApproximateLength => Length;
-
         /// <summary>Arc length by Gauss-Legendre quadrature on 32 pieces.</summary>
         internal virtual double LengthBetween(double a, double b)
         {
@@ -144,14 +129,6 @@ namespace Autodesk.Revit.DB
         {
             RequireBound();
             return index == 0 ? p0 : p1;
-        }
-
-        public Reference GetEndPointReference(int index) => null;
-
-        public double ComputeNormalizedParameter(double rawParameter)
-        {
-            RequireBound();
-            return (rawParameter - p0) / (p1 - p0);
         }
 
         public double ComputeRawParameter(double normalizedParameter)
@@ -222,16 +199,6 @@ namespace Autodesk.Revit.DB
             return new IntersectionResult(p, t, p.DistanceTo(point));
         }
 
-        public double Distance(XYZ point) => Project(point).Distance;
-
-        public void MakeBound(double startParameter, double endParameter)
-        {
-            if (endParameter <= startParameter) throw new ArgumentException("The end parameter must be greater than the start parameter.");
-            p0 = startParameter;
-            p1 = endParameter;
-            IsBound = true;
-        }
-
         public void MakeUnbound() => IsBound = false;
 
         public Curve Clone() => Copy();
@@ -246,19 +213,6 @@ namespace Autodesk.Revit.DB
         }
 
         internal abstract Curve Reversed();
-
-        /// <summary>The curve moved sideways: each point by the distance along tangent × reference.</summary>
-        public virtual Curve CreateOffset(double offsetDist, XYZ referenceVector)
-        {
-            var pts = Tessellate().Select((p, i) => p).ToList();
-            var moved = new List<XYZ>();
-            for (int i = 0; i < pts.Count; i++)
-            {
-                XYZ tangent = (pts[Math.Min(i + 1, pts.Count - 1)] - pts[Math.Max(i - 1, 0)]).Normalize();
-                moved.Add(pts[i] + tangent.CrossProduct(referenceVector).Normalize() * offsetDist);
-            }
-            return HermiteSpline.Create(moved, false);
-        }
 
         public SetComparisonResult Intersect(Curve curve) => Intersect(curve, out _);
 
@@ -330,12 +284,6 @@ namespace Autodesk.Revit.DB
         }
 
         internal override Curve Reversed() => CreateBound(GetEndPoint(1), GetEndPoint(0));
-
-        public override Curve CreateOffset(double offsetDist, XYZ referenceVector)
-        {
-            XYZ shift = Direction.CrossProduct(referenceVector).Normalize() * offsetDist;
-            return new Line(Origin + shift, Direction, p0, p1, IsBound);
-        }
     }
 
     public class Arc : Curve
@@ -459,7 +407,8 @@ namespace Autodesk.Revit.DB
             return new Arc(Center, Radius, x, Normal.Negate().CrossProduct(x), 0, p1 - p0, true);
         }
 
-        public override Curve CreateOffset(double offsetDist, XYZ referenceVector)
+        /// <summary>The arc moved sideways by the distance along tangent × reference.</summary>
+        public Curve CreateOffset(double offsetDist, XYZ referenceVector)
         {
             // Positive along tangent × reference: outward when the reference is the arc's normal.
             double sign = Normal.DotProduct(referenceVector) >= 0 ? 1 : -1;
@@ -469,119 +418,16 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class Ellipse : Curve
+    /// <summary>No model-file curve is an ellipse or a NURBS spline and nothing makes one: the
+    /// add-in only asks whether a curve is one.</summary>
+    public abstract class Ellipse : Curve
     {
-        private Ellipse(XYZ center, double radiusX, double radiusY, XYZ xDirection, XYZ yDirection, double a0, double a1)
-        {
-            Center = center;
-            RadiusX = radiusX;
-            RadiusY = radiusY;
-            XDirection = xDirection;
-            YDirection = yDirection;
-            p0 = a0;
-            p1 = a1;
-        }
-
-        public XYZ Center { get; }
-
-        public double RadiusX { get; }
-
-        public double RadiusY { get; }
-
-        public XYZ XDirection { get; }
-
-        public XYZ YDirection { get; }
-
-        public XYZ Normal => XDirection.CrossProduct(YDirection).Normalize();
-
-        public override bool IsCyclic => true;
-
-        public override double Period => 2 * Math.PI;
-
-        public static Curve CreateCurve(XYZ center, double xRadius, double yRadius, XYZ xAxis, XYZ yAxis, double startParameter, double endParameter) =>
-            new Ellipse(center, xRadius, yRadius, xAxis.Normalize(), yAxis.Normalize(), startParameter, endParameter);
-
-        internal override XYZ At(double t) => Center + XDirection * (RadiusX * Math.Cos(t)) + YDirection * (RadiusY * Math.Sin(t));
-
-        internal override XYZ D1(double t) => XDirection * (-RadiusX * Math.Sin(t)) + YDirection * (RadiusY * Math.Cos(t));
-
-        internal override XYZ D2(double t) => XDirection * (-RadiusX * Math.Cos(t)) + YDirection * (-RadiusY * Math.Sin(t));
-
-        internal override void UnboundRange(out double a, out double b) { a = 0; b = 2 * Math.PI; }
-
-        internal override Curve Copy() => new Ellipse(Center, RadiusX, RadiusY, XDirection, YDirection, p0, p1) { IsBound = IsBound };
-
-        /// <summary>With the Y direction turned round, the new parameter -t is the old t.</summary>
-        internal override Curve Reversed() => new Ellipse(Center, RadiusX, RadiusY, XDirection, YDirection.Negate(), -p1, -p0);
-
-        internal override Curve Mapped(Transform transform)
-        {
-            XYZ x = transform.OfVector(XDirection), y = transform.OfVector(YDirection);
-            return new Ellipse(transform.OfPoint(Center), RadiusX * x.GetLength(), RadiusY * y.GetLength(), x.Normalize(), y.Normalize(), p0, p1) { IsBound = IsBound };
-        }
+        private Ellipse() { }
     }
 
-    /// <summary>A rational B-spline of degree 3 (or less) with a clamped uniform knot vector.</summary>
-    public class NurbSpline : Curve
+    public abstract class NurbSpline : Curve
     {
-        private readonly List<XYZ> points;
-        private readonly List<double> weights;
-        private readonly double[] knots;
-
-        private NurbSpline(IList<XYZ> controlPoints, IList<double> weights)
-        {
-            points = controlPoints.ToList();
-            this.weights = weights?.ToList() ?? points.Select(p => 1.0).ToList();
-            Degree = Math.Min(3, points.Count - 1);
-            int n = points.Count, m = n + Degree + 1;
-            knots = new double[m];
-            for (int i = 0; i < m; i++)
-                knots[i] = i <= Degree ? 0 : i >= n ? 1 : (double)(i - Degree) / (n - Degree);
-            p0 = 0;
-            p1 = 1;
-        }
-
-        public int Degree { get; }
-
-        public static NurbSpline CreateCurve(IList<XYZ> controlPoints, IList<double> weights)
-        {
-            if (controlPoints == null || controlPoints.Count < 2) throw new ArgumentException("A spline needs two control points.");
-            return new NurbSpline(controlPoints, weights);
-        }
-
-        /// <summary>De Boor's algorithm on homogeneous points.</summary>
-        internal override XYZ At(double t)
-        {
-            t = Math.Max(0, Math.Min(1, t));
-            int n = points.Count, p = Degree;
-            int k = p;
-            while (k < n - 1 && t >= knots[k + 1]) k++;
-            var d = new double[p + 1][];
-            for (int j = 0; j <= p; j++)
-            {
-                var q = points[j + k - p];
-                double w = weights[j + k - p];
-                d[j] = new[] { q.X * w, q.Y * w, q.Z * w, w };
-            }
-            for (int r = 1; r <= p; r++)
-                for (int j = p; j >= r; j--)
-                {
-                    int i = j + k - p;
-                    double den = knots[i + p - r + 1] - knots[i];
-                    double alpha = den < 1e-15 ? 0 : (t - knots[i]) / den;
-                    for (int c = 0; c < 4; c++) d[j][c] = (1 - alpha) * d[j - 1][c] + alpha * d[j][c];
-                }
-            return new XYZ(d[p][0] / d[p][3], d[p][1] / d[p][3], d[p][2] / d[p][3]);
-        }
-
-        internal override Curve Copy() => new NurbSpline(points, weights) { p0 = p0, p1 = p1, IsBound = IsBound };
-
-        /// <summary>The clamped uniform knots are symmetric: reversing the points reverses the curve.</summary>
-        internal override Curve Reversed() =>
-            new NurbSpline(points.AsEnumerable().Reverse().ToList(), weights.AsEnumerable().Reverse().ToList()) { p0 = 1 - p1, p1 = 1 - p0 };
-
-        internal override Curve Mapped(Transform transform) =>
-            new NurbSpline(points.Select(transform.OfPoint).ToList(), weights) { p0 = p0, p1 = p1, IsBound = IsBound };
+        private NurbSpline() { }
     }
 
     /// <summary>A cubic Hermite spline through points, with chord-length parameters and tangents
@@ -689,10 +535,6 @@ namespace Autodesk.Revit.DB
 
         public double Pitch { get; }
 
-        public double Height => Pitch * (p1 - p0) / (2 * Math.PI);
-
-        public bool IsRightHanded => Pitch >= 0;
-
         public static CylindricalHelix Create(XYZ basePoint, double radius, XYZ xVector, XYZ zVector, double pitch, double startAngle, double endAngle)
         {
             if (endAngle <= startAngle) throw new ArgumentException("The end angle must be greater than the start angle.");
@@ -724,19 +566,7 @@ namespace Autodesk.Revit.DB
 
         public int Size => items.Count;
 
-        public bool IsEmpty => items.Count == 0;
-
         public void Append(Curve curve) => items.Add(curve);
-
-        public void Insert(Curve curve, int index) => items.Insert(index, curve);
-
-        public Curve get_Item(int index) => items[index];
-
-        public void set_Item(int index, Curve curve) => items[index] = curve;
-
-        /// <summary>The same as get_Item (an indexer under another name, so that both compile).</summary>
-
-        [System.Runtime.CompilerServices.IndexerName("ItemAt")]
 
         public Curve this[int index]
         {
@@ -753,21 +583,9 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<CurveArray> items = new List<CurveArray>();
 
-        public int Size => items.Count;
-
-        public bool IsEmpty => items.Count == 0;
-
         public void Append(CurveArray curves) => items.Add(curves);
 
-        public CurveArray get_Item(int index) => items[index];
-
-        /// <summary>The same as get_Item (an indexer under another name, so that both compile).</summary>
-
-        [System.Runtime.CompilerServices.IndexerName("ItemAt")]
-
         public CurveArray this[int index] => items[index];
-
-        public void Clear() => items.Clear();
 
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
@@ -775,63 +593,13 @@ namespace Autodesk.Revit.DB
     /// <summary>A chain of curves, each starting where the one before ends.</summary>
     public class CurveLoop : IEnumerable<Curve>
     {
-        private List<Curve> curves = new List<Curve>();
-
-        public CurveLoop() { }
-
-        public static CurveLoop Create(IList<Curve> curves)
-        {
-            var loop = new CurveLoop();
-            foreach (var c in curves) loop.Append(c);
-            return loop;
-        }
-
-        public static CurveLoop CreateViaCopy(CurveLoop original) => Create(original.curves.Select(c => c.Clone()).ToList());
-
-        public static CurveLoop CreateViaTransform(CurveLoop loop, Transform transform) =>
-            Create(loop.curves.Select(c => c.CreateTransformed(transform)).ToList());
+        private readonly List<Curve> curves = new List<Curve>();
 
         public void Append(Curve curve)
         {
             if (curves.Count > 0 && !curves[curves.Count - 1].GetEndPoint(1).IsAlmostEqualTo(curve.GetEndPoint(0), 5e-4))
                 throw new ArgumentException("The curve does not start where the loop ends.");
             curves.Add(curve);
-        }
-
-        public int NumberOfCurves() => curves.Count;
-
-        public bool IsOpen() => curves.Count == 0 || !curves[0].GetEndPoint(0).IsAlmostEqualTo(curves[curves.Count - 1].GetEndPoint(1), 5e-4);
-
-        public double GetExactLength() => curves.Sum(c => c.Length);
-
-        public bool HasPlane() => !IsOpen() && PlaneNormal() != null;
-
-        public Plane GetPlane()
-        {
-            XYZ n = PlaneNormal() ?? throw new InvalidOperationException("The loop is not planar.");
-            return Plane.CreateByNormalAndOrigin(n, curves[0].GetEndPoint(0));
-        }
-
-        /// <summary>The normal by Newell's method over the tessellated loop (CCW about it).</summary>
-        private XYZ PlaneNormal()
-        {
-            var pts = curves.SelectMany(c => c.Tessellate().Take(c.Tessellate().Count - 1)).ToList();
-            XYZ n = Polygon.Newell(pts);
-            if (n.IsZeroLength()) return null;
-            n = n.Normalize();
-            return pts.All(p => Math.Abs((p - pts[0]).DotProduct(n)) < 1e-6) ? n : null;
-        }
-
-        public bool IsCounterclockwise(XYZ normal) => Polygon.Newell(curves.SelectMany(c => c.Tessellate().Take(c.Tessellate().Count - 1)).ToList()).DotProduct(normal) > 0;
-
-        public void Flip()
-        {
-            curves = curves.Select(c => c.CreateReversed()).Reverse().ToList();
-        }
-
-        public void Transform(Transform transform)
-        {
-            curves = curves.Select(c => c.CreateTransformed(transform)).ToList();
         }
 
         public IEnumerator<Curve> GetEnumerator() => curves.GetEnumerator();

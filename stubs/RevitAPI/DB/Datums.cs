@@ -1,5 +1,5 @@
-// Stand-in for Autodesk.Revit.DB.Grid, GridType, DatumPlane, Material, ImportInstance, RevitLinkInstance and
-// RevitLinkType (Revit API): grid lines and arcs, materials, and links to other model files that
+// Stand-in for Autodesk.Revit.DB.Grid, GridType, DatumPlane, Material, ImportInstance and
+// RevitLinkInstance (Revit API): grid lines and arcs, materials, and links to other model files that
 // open as linked documents.
 using System;
 using System.Collections.Generic;
@@ -19,8 +19,6 @@ namespace Autodesk.Revit.DB
         private Curve curve;
 
         public Curve Curve => curve?.Clone();
-
-        public bool IsCurved => curve is Arc;
 
         internal override IEnumerable<XYZ> ExtentPoints() => curve?.Tessellate() ?? new List<XYZ>();
 
@@ -45,8 +43,6 @@ namespace Autodesk.Revit.DB
     {
         public string MaterialClass { get; private set; } = "";
 
-        public string MaterialCategory => MaterialClass;
-
         internal override void ReadData(XElement node) => MaterialClass = (string)node.Attribute("materialClass") ?? "";
 
         internal override void WriteData(XElement node)
@@ -55,17 +51,13 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class RevitLinkType : ElementType
-    {
-    }
-
-    /// <summary>A link to another model file ("path", relative to this one), placed at "origin"
-    /// turned by "rotation" about Z; its document opens as a linked (read-only) document.</summary>
     /// <summary>An imported or linked CAD drawing; the stand-in holds no drawing, only the element.</summary>
     public class ImportInstance : Instance
     {
     }
 
+    /// <summary>A link to another model file ("path", relative to this one), placed at "origin"
+    /// turned by "rotation" about Z; its document opens as a linked (read-only) document.</summary>
     public class RevitLinkInstance : Instance
     {
         private string path;

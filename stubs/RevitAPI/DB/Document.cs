@@ -52,10 +52,6 @@ namespace Autodesk.Revit.DB
             return elements.TryGetValue(id.IntegerValue, out Element e) ? e : null;
         }
 
-        public Element GetElement(string uniqueId) => elements.Values.FirstOrDefault(e => e.UniqueId == uniqueId);
-
-        public Element GetElement(Reference reference) => reference == null ? null : GetElement(reference.ElementId);
-
         public void Regenerate() { }
 
         /// <summary>Deletes the element and the elements that depend on it; returns all deleted ids.</summary>
@@ -66,16 +62,6 @@ namespace Autodesk.Revit.DB
                 throw new ArgumentException($"The element {elementId} is not in the document.");
             RequireTransaction();
             DeleteRecursive(elementId.IntegerValue, deleted);
-            return deleted;
-        }
-
-        public ICollection<ElementId> Delete(ICollection<ElementId> elementIds)
-        {
-            var deleted = new List<ElementId>();
-            RequireTransaction();
-            foreach (var id in elementIds.ToList())
-                if (elements.ContainsKey(id.IntegerValue))
-                    DeleteRecursive(id.IntegerValue, deleted);
             return deleted;
         }
 
@@ -175,7 +161,6 @@ namespace Autodesk.Revit.DB
             ModelFile.Write(this, path);
             PathName = Path.GetFullPath(path);
             IsModified = false;
-            Application?.RaiseDocumentSaved(this);
         }
 
         public bool Close(bool saveModified)
@@ -185,8 +170,6 @@ namespace Autodesk.Revit.DB
             return true;
         }
 
-        public bool Close() => Close(true);
-
         public void Dispose() { }
 
         public override string ToString() => Title;
@@ -195,8 +178,6 @@ namespace Autodesk.Revit.DB
     /// <summary>What one transaction changed, and how to undo it.</summary>
     internal class ChangeRecord
     {
-        public string Name;
-        public readonly List<string> Names = new List<string>();
         public readonly List<Action> undo = new List<Action>();
         public readonly HashSet<int> added = new HashSet<int>();
         public readonly HashSet<int> deleted = new HashSet<int>();
@@ -210,7 +191,6 @@ namespace Autodesk.Revit.DB
 
         public void Merge(ChangeRecord other)
         {
-            Names.AddRange(other.Names);
             undo.AddRange(other.undo);
             foreach (var id in other.added) added.Add(id);
             foreach (var id in other.deleted) { if (!added.Remove(id)) deleted.Add(id); modified.Remove(id); }

@@ -111,8 +111,6 @@ namespace Autodesk.Revit.DB
         internal FamilyType(string name) { Name = name; }
 
         public string Name { get; }
-
-        public bool IsValidObject => true;
     }
 
     public class FamilyTypeSet : System.Collections.IEnumerable
@@ -122,10 +120,6 @@ namespace Autodesk.Revit.DB
         internal FamilyTypeSet(IEnumerable<FamilyType> types) { items = types.ToList(); }
 
         public int Size => items.Count;
-
-        public bool IsEmpty => items.Count == 0;
-
-        public bool Contains(FamilyType type) => items.Contains(type);
 
         public System.Collections.IEnumerator GetEnumerator() => items.GetEnumerator();
     }

@@ -55,18 +55,11 @@ namespace Autodesk.Revit.DB
             typeId = newTypeId;
         }
 
-        public ParameterSet Parameters => new ParameterSet(parameterList);
-
-        public IList<Parameter> GetOrderedParameters() => parameterList.ToList();
-
         public Parameter get_Parameter(BuiltInParameter parameterId) =>
             parameterList.FirstOrDefault(p => p.BuiltIn == parameterId);
 
         public Parameter LookupParameter(string name) =>
             parameterList.FirstOrDefault(p => p.Definition.Name == name);
-
-        public IList<Parameter> GetParameters(string name) =>
-            parameterList.Where(p => p.Definition.Name == name).ToList();
 
         /// <summary>Adds a parameter to the element (the stand-in's way to build elements in code).</summary>
         internal Parameter AddParameter(string paramName, BuiltInParameter builtIn, StorageType storage, object value, bool readOnly = false)
@@ -88,15 +81,6 @@ namespace Autodesk.Revit.DB
             Document?.Change(this, () => { if (old == null) entities.Remove(key); else entities[key] = old; }, "Entity");
             entities[key] = entity.Copy();
         }
-
-        public bool DeleteEntity(Schema schema)
-        {
-            if (!entities.TryGetValue(schema.GUID, out Entity old)) return false;
-            Document?.Change(this, () => entities[schema.GUID] = old, "Entity");
-            return entities.Remove(schema.GUID);
-        }
-
-        public IList<Guid> GetEntitySchemaGuids() => entities.Keys.ToList();
 
         /// <summary>True when deleting the element with this id deletes this element too (its
         /// type or its level).</summary>
@@ -121,8 +105,6 @@ namespace Autodesk.Revit.DB
         {
             return Document.DuplicateElement(this, name) as ElementType;
         }
-
-        public virtual bool CanBeRenamed => true;
 
         /// <summary>The stand-in has no renderer: the preview is a blank image of the asked size.</summary>
         public System.Drawing.Bitmap GetPreviewImage(System.Drawing.Size size) =>

@@ -89,8 +89,6 @@ namespace Autodesk.Revit.DB
         /// <summary>Elements of a category can be hidden in a view; types and views cannot.</summary>
         public bool CanBeHidden(View view) => view != null && !(this is ElementType) && !(this is View) && Category != null;
 
-        public bool IsHidden(View view) => view != null && view.IsElementHidden(Id);
-
         /// <summary>The materials given in the file, else the layers' materials of the type, else
         /// the structural material of the element or its type.</summary>
         public ICollection<ElementId> GetMaterialIds(bool returnPaintMaterials)
@@ -172,11 +170,7 @@ namespace Autodesk.Revit.DB
 
         internal Element Owner { get; }
 
-        public bool IsValidObject => Owner?.IsValidObject ?? false;
-
         public virtual bool Move(XYZ translation) => false;
-
-        public virtual bool Rotate(Line axis, double angle) => false;
     }
 
     public class LocationPoint : Location
@@ -190,34 +184,14 @@ namespace Autodesk.Revit.DB
             this.rotation = rotation;
         }
 
-        public XYZ Point
-        {
-            get => point;
-            set
-            {
-                var old = point;
-                Owner.Document?.Change(Owner, () => point = old, "Location");
-                point = value;
-            }
-        }
-
         /// <summary>The rotation about the Z axis, in radians.</summary>
         public double Rotation => rotation;
 
         public override bool Move(XYZ translation)
         {
-            Point = point + translation;
-            return true;
-        }
-
-        public override bool Rotate(Line axis, double angle)
-        {
-            var t = Transform.CreateRotationAtPoint(axis.Direction, angle, axis.Origin);
-            XYZ oldPoint = point;
-            double oldRotation = rotation;
-            Owner.Document?.Change(Owner, () => { point = oldPoint; rotation = oldRotation; }, "Location");
-            point = t.OfPoint(point);
-            rotation += axis.Direction.Z >= 0 ? angle : -angle;
+            var old = point;
+            Owner.Document?.Change(Owner, () => point = old, "Location");
+            point = point + translation;
             return true;
         }
     }
@@ -243,12 +217,6 @@ namespace Autodesk.Revit.DB
         public override bool Move(XYZ translation)
         {
             Curve = curve.CreateTransformed(Transform.CreateTranslation(translation));
-            return true;
-        }
-
-        public override bool Rotate(Line axis, double angle)
-        {
-            Curve = curve.CreateTransformed(Transform.CreateRotationAtPoint(axis.Direction, angle, axis.Origin));
             return true;
         }
     }

@@ -22,15 +22,9 @@ namespace Autodesk.Revit.DB
 
         public static bool operator !=(ElementId a, ElementId b) => !(a == b);
 
-        public static bool operator <(ElementId a, ElementId b) => a.IntegerValue < b.IntegerValue;
-
-        public static bool operator >(ElementId a, ElementId b) => a.IntegerValue > b.IntegerValue;
-
         public override bool Equals(object obj) => obj is ElementId other && other.IntegerValue == IntegerValue;
 
         public override int GetHashCode() => IntegerValue;
-
-        public int Compare(ElementId other) => IntegerValue.CompareTo(other.IntegerValue);
 
         public override string ToString() => IntegerValue.ToString();
     }

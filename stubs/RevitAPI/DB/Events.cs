@@ -1,5 +1,5 @@
 // Stand-in for Autodesk.Revit.DB.Events (Revit API): the arguments of the document events the host
-// raises (opened, saving, saved, closing, changed).
+// raises (opened, saving, changed).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,8 +11,7 @@ namespace Autodesk.Revit.DB.Events
         TransactionCommitted,
         TransactionUndone,
         TransactionRedone,
-        TransactionGroupRolledBack,
-        OperationUndefined
+        TransactionGroupRolledBack
     }
 
     public abstract class RevitAPIEventArgs : EventArgs
@@ -29,20 +28,6 @@ namespace Autodesk.Revit.DB.Events
     public class DocumentSavingEventArgs : RevitAPIEventArgs
     {
         internal DocumentSavingEventArgs(Document document) { Document = document; }
-
-        public Document Document { get; }
-    }
-
-    public class DocumentSavedEventArgs : RevitAPIEventArgs
-    {
-        internal DocumentSavedEventArgs(Document document) { Document = document; }
-
-        public Document Document { get; }
-    }
-
-    public class DocumentClosingEventArgs : RevitAPIEventArgs
-    {
-        internal DocumentClosingEventArgs(Document document) { Document = document; }
 
         public Document Document { get; }
     }
@@ -74,17 +59,15 @@ namespace Autodesk.Revit.DB.Events
 
         public ICollection<ElementId> GetModifiedElementIds() => Ids(record.modified);
 
-        public IList<string> GetTransactionNames() => record.Names.ToList();
-
         /// <summary>True when the change to the element was of the given kind ("Name", "Type", or a parameter name).</summary>
         public bool IsChangeTriggered(ElementId id, ChangeType type) =>
-            record.changes.TryGetValue(id.IntegerValue, out var set) && (type.What == null ? set.Count > 0 : set.Contains(type.What));
+            record.changes.TryGetValue(id.IntegerValue, out var set) && set.Contains(type.What);
     }
 }
 
 namespace Autodesk.Revit.DB
 {
-    /// <summary>A kind of change, from Element.GetChangeTypeAny/GetChangeTypeParameter.</summary>
+    /// <summary>A kind of change, from Element.GetChangeTypeParameter.</summary>
     public class ChangeType
     {
         internal ChangeType(string what) { What = what; }
@@ -94,10 +77,6 @@ namespace Autodesk.Revit.DB
 
     public partial class Element
     {
-        public static ChangeType GetChangeTypeAny() => new ChangeType(null);
-
-        public static ChangeType GetChangeTypeParameter(Parameter parameter) => new ChangeType(parameter.ChangeKey);
-
         /// <summary>The name parameters stand for a rename, ELEM_TYPE_PARAM for a change of type.</summary>
         public static ChangeType GetChangeTypeParameter(ElementId parameterId)
         {

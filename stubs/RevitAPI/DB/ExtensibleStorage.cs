@@ -10,15 +10,13 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
     public enum AccessLevel
     {
         Public,
-        Vendor,
         Application
     }
 
     public class Field
     {
-        internal Field(Schema schema, string name, Type valueType)
+        internal Field(string name, Type valueType)
         {
-            Schema = schema;
             FieldName = name;
             ValueType = valueType;
         }
@@ -26,8 +24,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public string FieldName { get; }
 
         public Type ValueType { get; }
-
-        public Schema Schema { get; }
     }
 
     public class FieldBuilder
@@ -37,8 +33,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         internal string Name { get; }
 
         internal Type Type { get; }
-
-        public FieldBuilder SetDocumentation(string documentation) => this;
     }
 
     public class Schema
@@ -56,13 +50,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 
         public string SchemaName { get; }
 
-        public bool IsValidObject => true;
-
         public static Schema Lookup(Guid guid) => registry.TryGetValue(guid, out Schema s) ? s : null;
-
-        public static IList<Schema> ListSchemas() => registry.Values.ToList();
-
-        public IList<Field> ListFields() => fields.ToList();
 
         public Field GetField(string name) => fields.FirstOrDefault(f => f.FieldName == name);
 
@@ -72,11 +60,11 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             if (registry.TryGetValue(guid, out Schema existing))
             {
                 foreach (var (n, t) in fieldList)
-                    if (existing.GetField(n) == null) existing.fields.Add(new Field(existing, n, t));
+                    if (existing.GetField(n) == null) existing.fields.Add(new Field(n, t));
                 return existing;
             }
             var schema = new Schema(guid, name);
-            foreach (var (n, t) in fieldList) schema.fields.Add(new Field(schema, n, t));
+            foreach (var (n, t) in fieldList) schema.fields.Add(new Field(n, t));
             registry[guid] = schema;
             return schema;
         }
@@ -95,10 +83,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public SchemaBuilder SetReadAccessLevel(AccessLevel level) => this;
 
         public SchemaBuilder SetWriteAccessLevel(AccessLevel level) => this;
-
-        public SchemaBuilder SetVendorId(string vendorId) => this;
-
-        public SchemaBuilder SetDocumentation(string documentation) => this;
 
         public FieldBuilder AddSimpleField(string fieldName, Type fieldType)
         {
@@ -121,13 +105,9 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 
         public Entity(Schema schema) { Schema = schema; }
 
-        public Entity(Guid guid) : this(Schema.Lookup(guid)) { }
-
         public Schema Schema { get; }
 
         public bool IsValid() => Schema != null;
-
-        public bool IsValidObject => true;
 
         public T Get<T>(string fieldName)
         {

@@ -24,29 +24,6 @@ namespace Autodesk.Revit.DB
 
         public Curve AsCurve() => curve.Clone();
 
-        public Curve AsCurveFollowingFace(Face faceForDir) => curve.Clone();
-
-        public double ApproximateLength => curve.Length;
-
-        public IList<XYZ> Tessellate() => curve.Tessellate();
-
-        public XYZ Evaluate(double param) => curve.Evaluate(param, true);
-
-        public Reference Reference => Face?.Owner == null ? null : new Reference(Face.Owner.Id, this);
-
-        /// <summary>Face 0 is the face whose loop holds this edge; face 1 the neighbour across it.</summary>
-        public Face GetFace(int index)
-        {
-            if (index == 0) return Face;
-            var solid = Face?.Solid;
-            if (solid == null) return null;
-            XYZ a = curve.GetEndPoint(0), b = curve.GetEndPoint(1);
-            foreach (var f in solid.faces)
-                if (f != Face && f.AllEdges().Any(e => e.curve.GetEndPoint(0).IsAlmostEqualTo(b, 1e-6) && e.curve.GetEndPoint(1).IsAlmostEqualTo(a, 1e-6)))
-                    return f;
-            return null;
-        }
-
         internal Edge Mapped(Transform t, Face face) => new Edge(curve.CreateTransformed(t), face);
     }
 
@@ -54,23 +31,7 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<Edge> items;
 
-        public EdgeArray() { items = new List<Edge>(); }
-
         internal EdgeArray(IEnumerable<Edge> edges) { items = edges.ToList(); }
-
-        public int Size => items.Count;
-
-        public bool IsEmpty => items.Count == 0;
-
-        public Edge get_Item(int index) => items[index];
-
-        /// <summary>The same as get_Item (an indexer under another name, so that both compile).</summary>
-
-        [System.Runtime.CompilerServices.IndexerName("ItemAt")]
-
-        public Edge this[int index] => items[index];
-
-        public void Append(Edge edge) => items.Add(edge);
 
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
@@ -79,23 +40,11 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<EdgeArray> items;
 
-        public EdgeArrayArray() { items = new List<EdgeArray>(); }
-
         internal EdgeArrayArray(IEnumerable<EdgeArray> loops) { items = loops.ToList(); }
 
         public int Size => items.Count;
 
-        public bool IsEmpty => items.Count == 0;
-
-        public EdgeArray get_Item(int index) => items[index];
-
-        /// <summary>The same as get_Item (an indexer under another name, so that both compile).</summary>
-
-        [System.Runtime.CompilerServices.IndexerName("ItemAt")]
-
         public EdgeArray this[int index] => items[index];
-
-        public void Append(EdgeArray loop) => items.Add(loop);
 
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
@@ -110,8 +59,6 @@ namespace Autodesk.Revit.DB
         /// <summary>The element that made the face (an insert for the faces of its hole).</summary>
         internal ElementId GeneratingId { get; set; }
 
-        internal Solid Solid { get; set; }
-
         internal IEnumerable<Edge> AllEdges() => loops.SelectMany(l => l);
 
         public EdgeArrayArray EdgeLoops => new EdgeArrayArray(loops.Select(l => new EdgeArray(l)));
@@ -119,10 +66,6 @@ namespace Autodesk.Revit.DB
         public Reference Reference => Owner == null ? null : new Reference(Owner.Id, this);
 
         public ElementId MaterialElementId { get; internal set; } = ElementId.InvalidElementId;
-
-        public bool IsTwoSided => false;
-
-        public bool OrientationMatchesSurfaceOrientation => true;
 
         public abstract double Area { get; }
 
@@ -166,13 +109,6 @@ namespace Autodesk.Revit.DB
         {
             var uv = UVLoops();
             return Polygon.Inside(point, uv) || Polygon.DistanceToBoundary(point, uv) < 1e-9;
-        }
-
-        public bool IsInside(UV point, out IntersectionResult result)
-        {
-            bool inside = IsInside(point);
-            result = inside ? new IntersectionResult(Evaluate(point), 0, 0, point) : null;
-            return inside;
         }
 
         /// <summary>The surface point nearest to the point (no bounds).</summary>
@@ -257,8 +193,6 @@ namespace Autodesk.Revit.DB
         public XYZ YVector { get; }
 
         public XYZ FaceNormal { get; }
-
-        public XYZ Normal => FaceNormal;
 
         public override XYZ Evaluate(UV @params) => Origin + XVector * @params.U + YVector * @params.V;
 
@@ -364,8 +298,6 @@ namespace Autodesk.Revit.DB
 
         internal double Radius { get; }
 
-        public XYZ get_Radius(int index) => (index == 0 ? xDir : yDir) * Radius;
-
         public override double Area => Radius * (a1 - a0) * height;
 
         private double AngleOf(XYZ v)
@@ -437,23 +369,9 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<Face> items;
 
-        public FaceArray() { items = new List<Face>(); }
-
         internal FaceArray(IEnumerable<Face> faces) { items = faces.ToList(); }
 
         public int Size => items.Count;
-
-        public bool IsEmpty => items.Count == 0;
-
-        public Face get_Item(int index) => items[index];
-
-        /// <summary>The same as get_Item (an indexer under another name, so that both compile).</summary>
-
-        [System.Runtime.CompilerServices.IndexerName("ItemAt")]
-
-        public Face this[int index] => items[index];
-
-        public void Append(Face face) => items.Add(face);
 
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
@@ -495,7 +413,5 @@ namespace Autodesk.Revit.DB
         }
 
         public XYZ get_Vertex(int index) => mesh.Vertex(indices[index]);
-
-        public int get_Index(int index) => indices[index];
     }
 }

@@ -14,8 +14,6 @@ namespace Autodesk.Revit.DB
     {
         /// <summary>The map from the instance's own coordinates to the model's.</summary>
         public virtual Transform GetTotalTransform() => Transform.Identity;
-
-        public Transform GetTransform() => GetTotalTransform();
     }
 
     public class Family : Element
@@ -29,10 +27,6 @@ namespace Autodesk.Revit.DB
         /// <summary>As in Revit, a family's own Category is null; its category is FamilyCategory.</summary>
         public Category FamilyCategory { get; private set; }
 
-        public bool IsInPlace { get; private set; }
-
-        public bool IsEditable => true;
-
         public ISet<ElementId> GetFamilySymbolIds() =>
             new HashSet<ElementId>(Document.elements.Values.OfType<FamilySymbol>().Where(s => s.Family == this).Select(s => s.Id));
 
@@ -41,7 +35,6 @@ namespace Autodesk.Revit.DB
             FilePath = (string)node.Attribute("path");
             FamilyCategory = Category;
             Category = null;
-            IsInPlace = (bool?)node.Attribute("inPlace") ?? false;
             InlineDocument = node.Element("RevitModel") is XElement m ? new XElement(m) : null;
         }
 
@@ -49,7 +42,6 @@ namespace Autodesk.Revit.DB
         {
             if (FilePath != null) node.Add(new XAttribute("path", FilePath));
             if (FamilyCategory != null) node.SetAttributeValue("category", FamilyCategory.BuiltInCategory.ToString());
-            if (IsInPlace) node.Add(new XAttribute("inPlace", "true"));
             if (InlineDocument != null) node.Add(new XElement(InlineDocument));
         }
     }
@@ -57,34 +49,22 @@ namespace Autodesk.Revit.DB
     public class FamilySymbol : ElementType
     {
         private ElementId familyId = ElementId.InvalidElementId;
-        private bool active = true;
 
         /// <summary>The family named by "familyId", else the family of the symbol's family name.</summary>
         public Family Family =>
             Document?.GetElement(familyId) as Family ?? Document?.elements.Values.OfType<Family>().FirstOrDefault(f => f.Name == FamilyName);
-
-        public bool IsActive => active;
-
-        public void Activate()
-        {
-            if (active) return;
-            Document?.Change(this, () => active = false, "Active");
-            active = true;
-        }
 
         internal override bool DependsOn(ElementId id) => base.DependsOn(id) || familyId == id;
 
         internal override void ReadData(XElement node)
         {
             familyId = ModelFile.IdAttr(node, "familyId");
-            active = (bool?)node.Attribute("active") ?? true;
             if (string.IsNullOrEmpty(FamilyName) && Family != null) FamilyName = Family.Name;
         }
 
         internal override void WriteData(XElement node)
         {
             if (familyId != ElementId.InvalidElementId) node.Add(new XAttribute("familyId", familyId.IntegerValue));
-            if (!active) node.Add(new XAttribute("active", "false"));
         }
     }
 
@@ -92,7 +72,6 @@ namespace Autodesk.Revit.DB
     {
         internal ElementId hostId = ElementId.InvalidElementId;
         private StructuralType structuralType = StructuralType.NonStructural;
-        private bool facingFlipped, handFlipped;
 
         public FamilySymbol Symbol
         {
@@ -103,36 +82,6 @@ namespace Autodesk.Revit.DB
         public Element Host => Document?.GetElement(hostId);
 
         public StructuralType StructuralType => structuralType;
-
-        public bool FacingFlipped => facingFlipped;
-
-        public bool HandFlipped => handFlipped;
-
-        public bool Mirrored => facingFlipped ^ handFlipped;
-
-        public bool CanFlipFacing => true;
-
-        public bool flipFacing()
-        {
-            Document?.Change(this, () => facingFlipped = !facingFlipped, "Flipped");
-            facingFlipped = !facingFlipped;
-            return true;
-        }
-
-        public bool flipHand()
-        {
-            Document?.Change(this, () => handFlipped = !handFlipped, "Flipped");
-            handFlipped = !handFlipped;
-            return true;
-        }
-
-        public XYZ FacingOrientation => GetTotalTransform().BasisY.Normalize() * (facingFlipped ? -1 : 1);
-
-        public XYZ HandOrientation => GetTotalTransform().BasisX.Normalize() * (handFlipped ? -1 : 1);
-
-        public FamilyInstance SuperComponent => null;
-
-        public ICollection<ElementId> GetSubComponentIds() => new List<ElementId>();
 
         internal override bool DependsOn(ElementId id) => base.DependsOn(id) || hostId == id;
 
@@ -274,7 +223,7 @@ namespace Autodesk.Revit.DB
             var t = GetTotalTransform();
             var inverse = t.Inverse;
             var symbolGeometry = new GeometryElement(world.Select(s => (GeometryObject)s.Mapped(inverse)));
-            yield return new GeometryInstance(symbolGeometry, t, Symbol);
+            yield return new GeometryInstance(symbolGeometry, t);
         }
 
         internal override IEnumerable<XYZ> ExtentPoints() =>
@@ -284,8 +233,6 @@ namespace Autodesk.Revit.DB
         {
             hostId = ModelFile.IdAttr(node, "host");
             structuralType = (StructuralType)Enum.Parse(typeof(StructuralType), (string)node.Attribute("structuralType") ?? "NonStructural");
-            facingFlipped = (bool?)node.Attribute("facingFlipped") ?? false;
-            handFlipped = (bool?)node.Attribute("handFlipped") ?? false;
             ReadConnectors(node);
         }
 
@@ -293,8 +240,6 @@ namespace Autodesk.Revit.DB
         {
             if (hostId != ElementId.InvalidElementId) node.Add(new XAttribute("host", hostId.IntegerValue));
             if (structuralType != StructuralType.NonStructural) node.Add(new XAttribute("structuralType", structuralType.ToString()));
-            if (facingFlipped) node.Add(new XAttribute("facingFlipped", "true"));
-            if (handFlipped) node.Add(new XAttribute("handFlipped", "true"));
             WriteConnectors(node);
         }
     }

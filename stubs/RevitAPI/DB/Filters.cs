@@ -15,13 +15,9 @@ namespace Autodesk.Revit.DB
 
         public bool Inverted { get; }
 
-        public bool IsValidObject => true;
-
         internal abstract bool Passes(Element element);
 
         public bool PassesFilter(Element element) => Passes(element) != Inverted;
-
-        public bool PassesFilter(Document document, ElementId id) => document.GetElement(id) is Element e && PassesFilter(e);
 
         public void Dispose() { }
     }
@@ -45,8 +41,6 @@ namespace Autodesk.Revit.DB
             this.filters = filters.ToList();
             if (this.filters.Count == 0) throw new ArgumentException("A logical filter needs filters.");
         }
-
-        public IList<ElementFilter> GetFilters() => filters.ToList();
     }
 
     public class LogicalAndFilter : ElementLogicalFilter
@@ -66,10 +60,6 @@ namespace Autodesk.Revit.DB
     public class ElementCategoryFilter : ElementQuickFilter
     {
         public ElementCategoryFilter(BuiltInCategory category) : this(new ElementId(category), false) { }
-
-        public ElementCategoryFilter(BuiltInCategory category, bool inverted) : this(new ElementId(category), inverted) { }
-
-        public ElementCategoryFilter(ElementId categoryId) : this(categoryId, false) { }
 
         public ElementCategoryFilter(ElementId categoryId, bool inverted) : base(inverted) { CategoryId = categoryId; }
 
@@ -95,8 +85,6 @@ namespace Autodesk.Revit.DB
 
     public class ElementIsElementTypeFilter : ElementQuickFilter
     {
-        public ElementIsElementTypeFilter() : base(false) { }
-
         public ElementIsElementTypeFilter(bool inverted) : base(inverted) { }
 
         internal override bool Passes(Element element) => element is ElementType;
@@ -110,8 +98,6 @@ namespace Autodesk.Revit.DB
         private readonly double tolerance;
 
         public BoundingBoxIntersectsFilter(Outline outline) : this(outline, 0, false) { }
-
-        public BoundingBoxIntersectsFilter(Outline outline, bool inverted) : this(outline, 0, inverted) { }
 
         public BoundingBoxIntersectsFilter(Outline outline, double tolerance) : this(outline, tolerance, false) { }
 
@@ -136,8 +122,6 @@ namespace Autodesk.Revit.DB
         private readonly double tolerance;
 
         public BoundingBoxIsInsideFilter(Outline outline) : this(outline, 0, false) { }
-
-        public BoundingBoxIsInsideFilter(Outline outline, bool inverted) : this(outline, 0, inverted) { }
 
         public BoundingBoxIsInsideFilter(Outline outline, double tolerance) : this(outline, tolerance, false) { }
 
@@ -217,10 +201,6 @@ namespace Autodesk.Revit.DB
 
         public FilteredElementCollector OfCategory(BuiltInCategory category) => WherePasses(new ElementCategoryFilter(category));
 
-        public FilteredElementCollector OfCategoryId(ElementId categoryId) => WherePasses(new ElementCategoryFilter(categoryId));
-
-        public FilteredElementCollector WhereElementIsElementType() => WherePasses(new ElementIsElementTypeFilter());
-
         public FilteredElementCollector WhereElementIsNotElementType() => WherePasses(new ElementIsElementTypeFilter(true));
 
         /// <summary>From now on the collector holds the elements of either collector.</summary>
@@ -234,12 +214,9 @@ namespace Autodesk.Revit.DB
             return this;
         }
 
-
         public IList<Element> ToElements() => Evaluate().ToList();
 
         public ICollection<ElementId> ToElementIds() => Evaluate().Select(e => e.Id).ToList();
-
-        public Element FirstElement() => Evaluate().FirstOrDefault();
 
         public IEnumerator<Element> GetEnumerator() => Evaluate().GetEnumerator();
 

@@ -11,18 +11,11 @@ namespace Autodesk.Revit.DB
     {
         public bool IsSolid { get; internal set; } = true;
 
-        public bool Visible { get; internal set; } = true;
-
-        internal override void ReadData(XElement node)
-        {
-            IsSolid = (bool?)node.Attribute("isSolid") ?? true;
-            Visible = (bool?)node.Attribute("visible") ?? true;
-        }
+        internal override void ReadData(XElement node) => IsSolid = (bool?)node.Attribute("isSolid") ?? true;
 
         internal override void WriteData(XElement node)
         {
             if (!IsSolid) node.Add(new XAttribute("isSolid", "false"));
-            if (!Visible) node.Add(new XAttribute("visible", "false"));
         }
     }
 

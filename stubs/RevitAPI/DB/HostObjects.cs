@@ -10,14 +10,10 @@ namespace Autodesk.Revit.DB
 {
     public enum MaterialFunctionAssignment
     {
-        None = 0,
         Structure = 1,
-        Substrate = 2,
         Insulation = 3,
         Finish1 = 4,
-        Finish2 = 5,
-        Membrane = 6,
-        StructuralDeck = 7
+        Finish2 = 5
     }
 
     public enum ShellLayerType
@@ -32,16 +28,8 @@ namespace Autodesk.Revit.DB
         Reveal = 1
     }
 
-    public enum WallSide
-    {
-        Exterior = 0,
-        Interior = 1
-    }
-
     public class CompoundStructureLayer
     {
-        public CompoundStructureLayer() { }
-
         public CompoundStructureLayer(double width, MaterialFunctionAssignment function, ElementId materialId)
         {
             Width = width;
@@ -55,34 +43,15 @@ namespace Autodesk.Revit.DB
 
         public ElementId MaterialId { get; set; } = ElementId.InvalidElementId;
 
-        public int LayerId { get; internal set; }
-
-        internal CompoundStructureLayer Copy() => new CompoundStructureLayer(Width, Function, MaterialId) { LayerId = LayerId };
+        internal CompoundStructureLayer Copy() => new CompoundStructureLayer(Width, Function, MaterialId);
     }
 
+    /// <summary>A wall sweep or reveal of a layered wall type; only its kind is kept.</summary>
     public class WallSweepInfo
     {
-        public WallSweepInfo(WallSweepType wallSweepType, bool vertical)
-        {
-            WallSweepType = wallSweepType;
-            IsVertical = vertical;
-        }
+        internal WallSweepInfo(WallSweepType wallSweepType) { WallSweepType = wallSweepType; }
 
         public WallSweepType WallSweepType { get; }
-
-        public bool IsVertical { get; }
-
-        public double Distance { get; set; }
-
-        public WallSide WallSide { get; set; }
-
-        public ElementId ProfileId { get; set; } = ElementId.InvalidElementId;
-
-        public ElementId MaterialId { get; set; } = ElementId.InvalidElementId;
-
-        public int Id { get; set; }
-
-        internal WallSweepInfo Copy() => new WallSweepInfo(WallSweepType, IsVertical) { Distance = Distance, WallSide = WallSide, ProfileId = ProfileId, MaterialId = MaterialId, Id = Id };
     }
 
     /// <summary>The layers of a wall, floor, roof or ceiling type, from the exterior (or top) side;
@@ -102,65 +71,30 @@ namespace Autodesk.Revit.DB
             return cs;
         }
 
-        public static CompoundStructure CreateSimpleCompoundStructure(IList<CompoundStructureLayer> layers)
-        {
-            var cs = new CompoundStructure();
-            cs.SetLayers(layers);
-            return cs;
-        }
-
         public bool IsVerticallyCompound { get; internal set; }
 
-        public int LayerCount => layers.Count;
-
         public IList<CompoundStructureLayer> GetLayers() => layers.Select(l => l.Copy()).ToList();
-
-        /// <summary>Sets the layers; all of them become the core.</summary>
-        public void SetLayers(IList<CompoundStructureLayer> newLayers)
-        {
-            layers = newLayers.Select(l => l.Copy()).ToList();
-            firstCore = 0;
-            lastCore = layers.Count - 1;
-        }
 
         public double GetWidth() => layers.Sum(l => l.Width);
 
         public double GetLayerWidth(int layerIdx) => layers[layerIdx].Width;
 
-        public void SetLayerWidth(int layerIdx, double width) => layers[layerIdx].Width = width;
-
-        public MaterialFunctionAssignment GetLayerFunction(int layerIdx) => layers[layerIdx].Function;
-
         public ElementId GetMaterialId(int layerIdx) =>
             layerIdx >= 0 && layerIdx < layers.Count ? layers[layerIdx].MaterialId : ElementId.InvalidElementId;
-
-        public void SetMaterialId(int layerIdx, ElementId materialId) => layers[layerIdx].MaterialId = materialId;
 
         public int GetFirstCoreLayerIndex() => firstCore;
 
         public int GetLastCoreLayerIndex() => lastCore;
 
-        public int GetNumberOfShellLayers(ShellLayerType shellLayerType) =>
-            shellLayerType == ShellLayerType.Exterior ? firstCore : layers.Count - 1 - lastCore;
-
-        /// <summary>The layers before the core are exterior shell layers, those after it interior ones.</summary>
-        public void SetNumberOfShellLayers(ShellLayerType shellLayerType, int numLayers)
-        {
-            if (shellLayerType == ShellLayerType.Exterior) firstCore = numLayers;
-            else lastCore = layers.Count - 1 - numLayers;
-        }
-
         public IList<WallSweepInfo> GetWallSweepsInfo(WallSweepType sweepType) =>
-            sweeps.Where(s => s.WallSweepType == sweepType).Select(s => s.Copy()).ToList();
-
-        public void AddWallSweep(WallSweepInfo sweepInfo) => sweeps.Add(sweepInfo.Copy());
+            sweeps.Where(s => s.WallSweepType == sweepType).ToList();
 
         public void ClearWallSweeps(WallSweepType sweepType) => sweeps.RemoveAll(s => s.WallSweepType == sweepType);
 
         internal CompoundStructure Copy() => new CompoundStructure
         {
             layers = layers.Select(l => l.Copy()).ToList(),
-            sweeps = sweeps.Select(s => s.Copy()).ToList(),
+            sweeps = sweeps.ToList(),
             firstCore = firstCore,
             lastCore = lastCore,
             IsVerticallyCompound = IsVerticallyCompound
@@ -176,16 +110,12 @@ namespace Autodesk.Revit.DB
                 cs.layers.Add(new CompoundStructureLayer(
                     ModelFile.Attr(l, "width", 0),
                     (MaterialFunctionAssignment)Enum.Parse(typeof(MaterialFunctionAssignment), (string)l.Attribute("function") ?? "Structure"),
-                    ModelFile.IdAttr(l, "material")) { LayerId = cs.layers.Count });
+                    ModelFile.IdAttr(l, "material")));
             }
             cs.firstCore = cores.Count > 0 ? cores.Min() : 0;
             cs.lastCore = cores.Count > 0 ? cores.Max() : cs.layers.Count - 1;
             foreach (var s in node.Elements("Sweep"))
-                cs.sweeps.Add(new WallSweepInfo((WallSweepType)Enum.Parse(typeof(WallSweepType), (string)s.Attribute("type") ?? "Sweep"), (bool?)s.Attribute("vertical") ?? false)
-                {
-                    Distance = ModelFile.Attr(s, "distance", 0),
-                    MaterialId = ModelFile.IdAttr(s, "material")
-                });
+                cs.sweeps.Add(new WallSweepInfo((WallSweepType)Enum.Parse(typeof(WallSweepType), (string)s.Attribute("type") ?? "Sweep")));
             return cs;
         }
 
@@ -201,12 +131,7 @@ namespace Autodesk.Revit.DB
                 node.Add(l);
             }
             foreach (var s in sweeps)
-            {
-                var x = new XElement("Sweep", new XAttribute("type", s.WallSweepType.ToString()), new XAttribute("distance", ModelFile.F(s.Distance)));
-                if (s.IsVertical) x.Add(new XAttribute("vertical", "true"));
-                if (s.MaterialId != ElementId.InvalidElementId) x.Add(new XAttribute("material", s.MaterialId.IntegerValue));
-                node.Add(x);
-            }
+                node.Add(new XElement("Sweep", new XAttribute("type", s.WallSweepType.ToString())));
             return node;
         }
     }
@@ -331,13 +256,6 @@ namespace Autodesk.Revit.DB
         public static bool AreElementsJoined(Document document, Element firstElement, Element secondElement) =>
             document.joins.Contains(document.JoinKey(firstElement.Id, secondElement.Id));
 
-        public static void JoinGeometry(Document document, Element firstElement, Element secondElement)
-        {
-            if (AreElementsJoined(document, firstElement, secondElement))
-                throw new ArgumentException("The elements are already joined.");
-            document.ChangeRelation(document.joins, document.JoinKey(firstElement.Id, secondElement.Id), true, firstElement, secondElement);
-        }
-
         public static void UnjoinGeometry(Document document, Element firstElement, Element secondElement)
         {
             if (!AreElementsJoined(document, firstElement, secondElement))
@@ -350,12 +268,6 @@ namespace Autodesk.Revit.DB
     {
         public static ICollection<ElementId> GetCuttingSolids(Element element) =>
             element.Document.cuts.Where(c => c.Item2 == element.Id.IntegerValue).Select(c => new ElementId(c.Item1)).Where(id => element.Document.GetElement(id) != null).ToList();
-
-        public static ICollection<ElementId> GetSolidsBeingCut(Element element) =>
-            element.Document.cuts.Where(c => c.Item1 == element.Id.IntegerValue).Select(c => new ElementId(c.Item2)).Where(id => element.Document.GetElement(id) != null).ToList();
-
-        public static void AddCutBetweenSolids(Document document, Element solidToBeCut, Element cuttingSolid) =>
-            document.ChangeRelation(document.cuts, (cuttingSolid.Id.IntegerValue, solidToBeCut.Id.IntegerValue), true, solidToBeCut, cuttingSolid);
 
         /// <summary>Removes the cut between the two, whichever cuts the other.</summary>
         public static void RemoveCutBetweenSolids(Document document, Element first, Element second)
@@ -372,8 +284,6 @@ namespace Autodesk.Revit.DB
     public static class WallUtils
     {
         public static void DisallowWallJoinAtEnd(Wall wall, int end) => wall.SetJoinAllowed(end, false);
-
-        public static void AllowWallJoinAtEnd(Wall wall, int end) => wall.SetJoinAllowed(end, true);
 
         public static bool IsWallJoinAllowedAtEnd(Wall wall, int end) => wall.joinAllowed[CheckEnd(end)];
 

@@ -18,8 +18,6 @@ namespace Autodesk.Revit.DB
             }
         }
 
-        public double ProjectElevation => elevation;
-
         internal override void ReadData(XElement node) => elevation = ModelFile.Attr(node, "elevation", 0);
 
         internal override void WriteData(XElement node) => node.Add(new XAttribute("elevation", ModelFile.F(elevation)));

@@ -1,15 +1,12 @@
-// Stand-in for Autodesk.Revit.DB.Parameter, Definition and ParameterSet (Revit API): a named value
+// Stand-in for Autodesk.Revit.DB.Parameter and Definition (Revit API): a named value
 // of an element, with its storage type; setting it goes through the document's transaction.
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using System.Globalization;
 
 namespace Autodesk.Revit.DB
 {
     public enum StorageType
     {
-        None,
         Integer,
         Double,
         String,
@@ -43,15 +40,9 @@ namespace Autodesk.Revit.DB
 
         internal BuiltInParameter BuiltIn { get; }
 
-        public ElementId Id => new ElementId((int)BuiltIn);
-
         public StorageType StorageType { get; }
 
         public bool IsReadOnly { get; internal set; }
-
-        public bool HasValue => value != null;
-
-        public bool IsShared => false;
 
         public double AsDouble() => StorageType == StorageType.Double && value != null ? Convert.ToDouble(value, CultureInfo.InvariantCulture) : 0.0;
 
@@ -61,41 +52,11 @@ namespace Autodesk.Revit.DB
 
         public ElementId AsElementId() => StorageType == StorageType.ElementId ? (value as ElementId ?? ElementId.InvalidElementId) : ElementId.InvalidElementId;
 
-        public string AsValueString()
-        {
-            switch (StorageType)
-            {
-                case StorageType.Double: return AsDouble().ToString(CultureInfo.InvariantCulture);
-                case StorageType.Integer: return AsInteger().ToString(CultureInfo.InvariantCulture);
-                case StorageType.ElementId:
-                    var elem = Element?.Document?.GetElement(AsElementId());
-                    return elem != null ? elem.Name : AsElementId().ToString();
-                default: return AsString();
-            }
-        }
-
-        public bool Set(double v) => Assign(StorageType.Double, v);
-
         public bool Set(int v) => Assign(StorageType.Integer, v);
 
         public bool Set(string v) => Assign(StorageType.String, v);
 
         public bool Set(ElementId v) => Assign(StorageType.ElementId, v);
-
-        public bool SetValueString(string text)
-        {
-            switch (StorageType)
-            {
-                case StorageType.Double:
-                    return double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out double d) && Set(d);
-                case StorageType.Integer:
-                    return int.TryParse(text, out int i) && Set(i);
-                case StorageType.String:
-                    return Set(text);
-                default:
-                    return false;
-            }
-        }
 
         private bool Assign(StorageType storage, object v)
         {
@@ -113,20 +74,5 @@ namespace Autodesk.Revit.DB
         internal string ChangeKey => BuiltIn != BuiltInParameter.INVALID ? BuiltIn.ToString() : Definition.Name;
 
         internal object RawValue => value;
-
-        internal void SetSilently(object v) => value = v;
-    }
-
-    public class ParameterSet : IEnumerable
-    {
-        private readonly List<Parameter> items;
-
-        internal ParameterSet(IEnumerable<Parameter> parameters) { items = new List<Parameter>(parameters); }
-
-        public int Size => items.Count;
-
-        public bool IsEmpty => items.Count == 0;
-
-        public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for Autodesk.Revit.DB.Floor, FloorType, Ceiling, CeilingType, CeilingAndFloor,
-// SlabShapeEditor, RoofBase, FootPrintRoof, ExtrusionRoof, RoofType, SlabEdge and HostedSweep
+// SlabShapeEditor, RoofBase, FootPrintRoof, RoofType, SlabEdge and HostedSweep
 // (Revit API). A floor is its profile at its level (plus offset) swept down by its type's
 // thickness; a footprint roof and a ceiling are swept up; openings hosted on them are cut through.
 using System;
@@ -11,19 +11,6 @@ namespace Autodesk.Revit.DB
 {
     public class FloorType : HostObjAttributes
     {
-        public bool IsFoundationSlab { get; internal set; }
-
-        internal override void ReadData(XElement node)
-        {
-            base.ReadData(node);
-            IsFoundationSlab = (bool?)node.Attribute("foundation") ?? false;
-        }
-
-        internal override void WriteData(XElement node)
-        {
-            if (IsFoundationSlab) node.Add(new XAttribute("foundation", "true"));
-            base.WriteData(node);
-        }
     }
 
     public class CeilingType : HostObjAttributes
@@ -122,11 +109,6 @@ namespace Autodesk.Revit.DB
     /// <summary>A roof on a footprint: the footprint at the base swept up by the thickness (a
     /// sloped roof gives its faces as explicit geometry).</summary>
     public class FootPrintRoof : RoofBase
-    {
-    }
-
-    /// <summary>A roof extruded from a profile; its geometry comes from the model file.</summary>
-    public class ExtrusionRoof : RoofBase
     {
     }
 

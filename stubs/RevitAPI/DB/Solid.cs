@@ -13,10 +13,6 @@ namespace Autodesk.Revit.DB
         public ViewDetailLevel DetailLevel { get; set; } = ViewDetailLevel.Medium;
 
         public bool IncludeNonVisibleObjects { get; set; }
-
-        public bool ComputeReferences { get; set; }
-
-        public View View { get; set; }
     }
 
     public class Solid : GeometryObject
@@ -24,11 +20,7 @@ namespace Autodesk.Revit.DB
         internal readonly List<Face> faces;
         private List<XYZ[]> triangles;
 
-        internal Solid(IEnumerable<Face> faces)
-        {
-            this.faces = faces.ToList();
-            foreach (var f in this.faces) f.Solid = this;
-        }
+        internal Solid(IEnumerable<Face> faces) { this.faces = faces.ToList(); }
 
         public FaceArray Faces => new FaceArray(faces);
 
@@ -75,21 +67,6 @@ namespace Autodesk.Revit.DB
         /// <summary>The volume by the divergence theorem over the faces' triangles.</summary>
         public double Volume => Math.Abs(Triangles.Sum(t => t[0].DotProduct(t[1].CrossProduct(t[2]))) / 6);
 
-        public double SurfaceArea => faces.Sum(f => f.Area);
-
-        public XYZ ComputeCentroid()
-        {
-            double v = 0;
-            XYZ c = XYZ.Zero;
-            foreach (var t in Triangles)
-            {
-                double tv = t[0].DotProduct(t[1].CrossProduct(t[2])) / 6;
-                v += tv;
-                c += (t[0] + t[1] + t[2]) * (tv / 4);
-            }
-            return Math.Abs(v) < 1e-300 ? c : c / v;
-        }
-
         internal IEnumerable<XYZ> Points() => faces.SelectMany(f => f.AllEdges()).SelectMany(e => e.Curve.Tessellate());
 
         public BoundingBoxXYZ GetBoundingBox() => BoundingBoxXYZ.Around(Points()) ?? new BoundingBoxXYZ();
@@ -109,12 +86,6 @@ namespace Autodesk.Revit.DB
 
     public static class SolidUtils
     {
-        public static Solid CreateTransformed(Solid solid, Transform transform) => solid.Mapped(transform);
-
-        public static Solid Clone(Solid solid) => solid.Mapped(Transform.Identity);
-
-        public static bool IsValidForTessellation(Solid solid) => solid.faces.Count > 0;
-
         /// <summary>The lumps of a solid: faces joined through shared edges stay together.</summary>
         public static IList<Solid> SplitVolumes(Solid solid)
         {
@@ -155,22 +126,8 @@ namespace Autodesk.Revit.DB
                 case Solid s: return s.Mapped(transform);
                 case Curve c: return c.CreateTransformed(transform);
                 case Mesh m: return m.get_Transformed(transform);
-                case GeometryInstance gi: return new GeometryInstance(gi.symbolGeometry, transform.Multiply(gi.Transform), gi.Symbol);
+                case GeometryInstance gi: return new GeometryInstance(gi.symbolGeometry, transform.Multiply(gi.Transform));
                 default: return o;
-            }
-        }
-
-        public BoundingBoxXYZ GetBoundingBox() => BoundingBoxXYZ.Around(objects.SelectMany(Points)) ?? new BoundingBoxXYZ();
-
-        private static IEnumerable<XYZ> Points(GeometryObject o)
-        {
-            switch (o)
-            {
-                case Solid s: return s.Points();
-                case Curve c: return c.Tessellate();
-                case Mesh m: return m.Vertices;
-                case GeometryInstance gi: return gi.GetInstanceGeometry().SelectMany(Points);
-                default: return new XYZ[0];
             }
         }
 
@@ -184,25 +141,16 @@ namespace Autodesk.Revit.DB
     {
         internal readonly GeometryElement symbolGeometry;
 
-        internal GeometryInstance(GeometryElement symbolGeometry, Transform transform, ElementType symbol)
+        internal GeometryInstance(GeometryElement symbolGeometry, Transform transform)
         {
             this.symbolGeometry = symbolGeometry;
             Transform = transform;
-            Symbol = symbol;
         }
 
         public Transform Transform { get; }
 
-        public ElementType Symbol { get; }
-
-        public ElementType GetSymbol() => Symbol;
-
         public GeometryElement GetSymbolGeometry() => symbolGeometry.GetTransformed(Transform.Identity);
 
-        public GeometryElement GetSymbolGeometry(Transform transform) => symbolGeometry.GetTransformed(transform);
-
         public GeometryElement GetInstanceGeometry() => symbolGeometry.GetTransformed(Transform);
-
-        public GeometryElement GetInstanceGeometry(Transform transform) => symbolGeometry.GetTransformed(transform.Multiply(Transform));
     }
 }

@@ -8,8 +8,7 @@ namespace Autodesk.Revit.DB.Structure
         Beam,
         Brace,
         Column,
-        Footing,
-        UnknownFraming
+        Footing
     }
 
     public enum YJustification

@@ -1,6 +1,7 @@
 // Stand-in for Autodesk.Revit.DB.Transaction, TransactionGroup and FailureHandlingOptions (Revit
 // API): a transaction records every change made while it is open; RollBack undoes them, Commit keeps
 // them and raises the document-changed event. A group's RollBack undoes its committed transactions.
+// The stand-in keeps no transaction names and has no failures to handle.
 using System;
 using System.Collections.Generic;
 using Autodesk.Revit.DB.Events;
@@ -12,24 +13,14 @@ namespace Autodesk.Revit.DB
         Uninitialized,
         Started,
         RolledBack,
-        Committed,
-        Pending,
-        Error,
-        Proceed
+        Committed
     }
 
     public class FailureHandlingOptions
     {
-        internal bool clearAfterRollback;
-        internal bool delayedMiniWarnings;
+        public FailureHandlingOptions SetClearAfterRollback(bool clear) => this;
 
-        public FailureHandlingOptions SetClearAfterRollback(bool clear) { clearAfterRollback = clear; return this; }
-
-        public FailureHandlingOptions SetDelayedMiniWarnings(bool delayed) { delayedMiniWarnings = delayed; return this; }
-
-        public bool GetClearAfterRollback() => clearAfterRollback;
-
-        public bool GetDelayedMiniWarnings() => delayedMiniWarnings;
+        public FailureHandlingOptions SetDelayedMiniWarnings(bool delayed) => this;
     }
 
     public class Transaction : IDisposable
@@ -39,25 +30,14 @@ namespace Autodesk.Revit.DB
         private FailureHandlingOptions options = new FailureHandlingOptions();
         private ChangeRecord record;
 
-        public Transaction(Document document) : this(document, "") { }
-
-        public Transaction(Document document, string name)
+        public Transaction(Document document)
         {
             this.document = document ?? throw new ArgumentNullException(nameof(document));
-            Name = name;
         }
 
-        public string Name { get; private set; }
+        public Transaction(Document document, string name) : this(document) { }
 
-        public void SetName(string name) => Name = name;
-
-        public string GetName() => Name;
-
-        public TransactionStatus Start(string name)
-        {
-            Name = name;
-            return Start();
-        }
+        public TransactionStatus Start(string name) => Start();
 
         public TransactionStatus Start()
         {
@@ -67,8 +47,7 @@ namespace Autodesk.Revit.DB
                 throw new InvalidOperationException("Another transaction is already open in the document.");
             if (document.IsLinked)
                 throw new InvalidOperationException("A linked document cannot be modified.");
-            record = new ChangeRecord { Name = Name };
-            record.Names.Add(Name ?? "");
+            record = new ChangeRecord();
             document.openTransaction = this;
             document.current = record;
             status = TransactionStatus.Started;
@@ -110,10 +89,6 @@ namespace Autodesk.Revit.DB
 
         public bool HasStarted() => status == TransactionStatus.Started;
 
-        public bool HasEnded() => status == TransactionStatus.Committed || status == TransactionStatus.RolledBack;
-
-        public bool IsValidObject => true;
-
         public FailureHandlingOptions GetFailureHandlingOptions() => options;
 
         public void SetFailureHandlingOptions(FailureHandlingOptions options) => this.options = options;
@@ -130,20 +105,9 @@ namespace Autodesk.Revit.DB
         private TransactionStatus status = TransactionStatus.Uninitialized;
         internal readonly List<ChangeRecord> records = new List<ChangeRecord>();
 
-        public TransactionGroup(Document document) : this(document, "") { }
-
-        public TransactionGroup(Document document, string name)
+        public TransactionGroup(Document document)
         {
             this.document = document ?? throw new ArgumentNullException(nameof(document));
-            Name = name;
-        }
-
-        public string Name { get; private set; }
-
-        public TransactionStatus Start(string name)
-        {
-            Name = name;
-            return Start();
         }
 
         public TransactionStatus Start()
@@ -159,7 +123,7 @@ namespace Autodesk.Revit.DB
 
         private ChangeRecord Merged()
         {
-            var merged = new ChangeRecord { Name = Name };
+            var merged = new ChangeRecord();
             foreach (var r in records) merged.Merge(r);
             return merged;
         }
@@ -172,22 +136,6 @@ namespace Autodesk.Revit.DB
                 throw new InvalidOperationException("A transaction is still open in the group.");
             document.openGroups.RemoveAt(document.openGroups.Count - 1);
         }
-
-        public TransactionStatus Commit()
-        {
-            if (status != TransactionStatus.Started)
-                throw new InvalidOperationException("The transaction group has not been started.");
-            Close();
-            var merged = Merged();
-            if (document.openGroups.Count > 0)
-                document.openGroups[document.openGroups.Count - 1].records.Add(merged);
-            else if (records.Count > 0)
-                document.undoStack.Push(merged);
-            status = TransactionStatus.Committed;
-            return status;
-        }
-
-        public TransactionStatus Assimilate() => Commit();
 
         public TransactionStatus RollBack()
         {
@@ -204,10 +152,6 @@ namespace Autodesk.Revit.DB
         }
 
         public TransactionStatus GetStatus() => status;
-
-        public bool HasStarted() => status == TransactionStatus.Started;
-
-        public bool HasEnded() => status == TransactionStatus.Committed || status == TransactionStatus.RolledBack;
 
         public void Dispose()
         {

@@ -7,14 +7,6 @@ namespace Autodesk.Revit.DB
 {
     public class Transform
     {
-        public Transform(Transform source)
-        {
-            Origin = source.Origin;
-            BasisX = source.BasisX;
-            BasisY = source.BasisY;
-            BasisZ = source.BasisZ;
-        }
-
         internal Transform(XYZ origin, XYZ basisX, XYZ basisY, XYZ basisZ)
         {
             Origin = origin;
@@ -33,17 +25,6 @@ namespace Autodesk.Revit.DB
         public XYZ BasisY { get; set; }
 
         public XYZ BasisZ { get; set; }
-
-        public XYZ get_Basis(int index)
-        {
-            switch (index)
-            {
-                case 0: return BasisX;
-                case 1: return BasisY;
-                case 2: return BasisZ;
-                default: throw new ArgumentOutOfRangeException(nameof(index));
-            }
-        }
 
         public void set_Basis(int index, XYZ basis)
         {
@@ -78,11 +59,6 @@ namespace Autodesk.Revit.DB
 
         public bool HasReflection => Determinant < 0;
 
-        public bool IsIdentity => Origin.IsAlmostEqualTo(XYZ.Zero) && IsTranslation;
-
-        public bool IsTranslation =>
-            BasisX.IsAlmostEqualTo(XYZ.BasisX) && BasisY.IsAlmostEqualTo(XYZ.BasisY) && BasisZ.IsAlmostEqualTo(XYZ.BasisZ);
-
         /// <summary>The inverse map (the inverse of the 3x3 part, by its adjugate).</summary>
         public Transform Inverse
         {
@@ -103,11 +79,6 @@ namespace Autodesk.Revit.DB
         /// <summary>This transform applied after the other one: (this * right)(p) = this(right(p)).</summary>
         public Transform Multiply(Transform right) =>
             new Transform(OfPoint(right.Origin), OfVector(right.BasisX), OfVector(right.BasisY), OfVector(right.BasisZ));
-
-        public static Transform operator *(Transform left, Transform right) => left.Multiply(right);
-
-        public bool AlmostEqual(Transform right) =>
-            Origin.IsAlmostEqualTo(right.Origin) && BasisX.IsAlmostEqualTo(right.BasisX) && BasisY.IsAlmostEqualTo(right.BasisY) && BasisZ.IsAlmostEqualTo(right.BasisZ);
 
         public override string ToString() => $"Origin {Origin} X {BasisX} Y {BasisY} Z {BasisZ}";
     }
@@ -138,15 +109,6 @@ namespace Autodesk.Revit.DB
         }
 
         public static Plane CreateByOriginAndBasis(XYZ origin, XYZ basisX, XYZ basisY) => new Plane(origin, basisX, basisY);
-
-        public static Plane CreateByThreePoints(XYZ point1, XYZ point2, XYZ point3)
-        {
-            XYZ x = (point2 - point1).Normalize();
-            XYZ n = x.CrossProduct(point3 - point1).Normalize();
-            if (n.IsZeroLength()) throw new ArgumentException("The points are collinear.");
-            return new Plane(point1, x, n.CrossProduct(x));
-        }
-
     }
 
     public class BoundingBoxXYZ
@@ -162,17 +124,6 @@ namespace Autodesk.Revit.DB
         public XYZ Min { get; set; } = XYZ.Zero;
 
         public XYZ Max { get; set; } = XYZ.Zero;
-
-        public Transform Transform { get; set; } = Transform.Identity;
-
-        public bool Enabled { get; set; } = true;
-
-        public XYZ get_Bounds(int bound) => bound == 0 ? Min : Max;
-
-        public void set_Bounds(int bound, XYZ value)
-        {
-            if (bound == 0) Min = value; else Max = value;
-        }
 
         /// <summary>The box around points (null for none).</summary>
         internal static BoundingBoxXYZ Around(IEnumerable<XYZ> points)
@@ -192,17 +143,15 @@ namespace Autodesk.Revit.DB
 
     public class BoundingBoxUV
     {
-        public BoundingBoxUV() { }
-
         public BoundingBoxUV(double minU, double minV, double maxU, double maxV)
         {
             Min = new UV(minU, minV);
             Max = new UV(maxU, maxV);
         }
 
-        public UV Min { get; set; } = UV.Zero;
+        public UV Min { get; }
 
-        public UV Max { get; set; } = UV.Zero;
+        public UV Max { get; }
     }
 
     /// <summary>An axis-aligned box given by its two extreme corners.</summary>
@@ -220,22 +169,10 @@ namespace Autodesk.Revit.DB
 
         public XYZ MaximumPoint { get; set; }
 
-        public bool IsEmpty => MinimumPoint.X > MaximumPoint.X || MinimumPoint.Y > MaximumPoint.Y || MinimumPoint.Z > MaximumPoint.Z;
-
         public void AddPoint(XYZ point)
         {
             MinimumPoint = new XYZ(Math.Min(MinimumPoint.X, point.X), Math.Min(MinimumPoint.Y, point.Y), Math.Min(MinimumPoint.Z, point.Z));
             MaximumPoint = new XYZ(Math.Max(MaximumPoint.X, point.X), Math.Max(MaximumPoint.Y, point.Y), Math.Max(MaximumPoint.Z, point.Z));
-        }
-
-        public double GetDiagonalLength() => MinimumPoint.DistanceTo(MaximumPoint);
-
-        /// <summary>True when the point lies in the box grown by the tolerance.</summary>
-        public bool Contains(XYZ point, double tolerance)
-        {
-            for (int i = 0; i < 3; i++)
-                if (point[i] < MinimumPoint[i] - tolerance || point[i] > MaximumPoint[i] + tolerance) return false;
-            return true;
         }
 
         /// <summary>True when the other box lies in this one; a positive tolerance lets it reach

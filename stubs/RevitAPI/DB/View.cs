@@ -7,9 +7,9 @@ using System.Xml.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public enum ViewDetailLevel { Undefined, Coarse, Medium, Fine }
+    public enum ViewDetailLevel { Coarse, Medium, Fine }
 
-    public enum DisplayStyle { Undefined, Wireframe, HLR, Shading, ShadingWithEdges, Rendering, Realistic, FlatColors, RealisticWithEdges }
+    public enum DisplayStyle { Shading, FlatColors }
 
     public class View : Element
     {
@@ -19,8 +19,6 @@ namespace Autodesk.Revit.DB
         private DisplayStyle displayStyle = DisplayStyle.Shading;
 
         internal bool IsActive { get; set; }
-
-        public bool IsTemplate => false;
 
         public ViewDetailLevel DetailLevel
         {
@@ -54,10 +52,6 @@ namespace Autodesk.Revit.DB
 
         public bool IsElementHidden(ElementId id) => hidden.Contains(id.IntegerValue);
 
-        public bool CanCategoryBeHidden(ElementId categoryId) => true;
-
-        public bool GetCategoryHidden(ElementId categoryId) => hiddenCategories.Contains(categoryId.IntegerValue);
-
         public void SetCategoryHidden(ElementId categoryId, bool hide)
         {
             if (hiddenCategories.Contains(categoryId.IntegerValue) == hide) return;
@@ -65,10 +59,6 @@ namespace Autodesk.Revit.DB
             Document?.Change(this, () => hiddenCategories = old, "HiddenCategories");
             if (hide) hiddenCategories.Add(categoryId.IntegerValue); else hiddenCategories.Remove(categoryId.IntegerValue);
         }
-
-        public bool GetVisibility(Category category) => !GetCategoryHidden(category.Id);
-
-        public void SetVisibility(Category category, bool visible) => SetCategoryHidden(category.Id, !visible);
 
         /// <summary>Whether an element shows in the view: not hidden, nor its category.</summary>
         internal bool Shows(Element e) => !hidden.Contains(e.Id.IntegerValue) && !(e.Category != null && hiddenCategories.Contains(e.Category.Id.IntegerValue));
@@ -96,26 +86,7 @@ namespace Autodesk.Revit.DB
     public enum ViewFamily
     {
         Invalid,
-        ThreeDimensional,
-        Walkthrough,
-        ImageView,
-        Schedule,
-        CostReport,
-        LoadsReport,
-        PressureLossReport,
-        PanelSchedule,
-        GraphicalColumnSchedule,
-        StructuralPlan,
-        Elevation,
-        Section,
-        Detail,
-        CeilingPlan,
-        FloorPlan,
-        AreaPlan,
-        Drafting,
-        Legend,
-        Sheet,
-        SystemsAnalysisReport
+        ThreeDimensional
     }
 
     /// <summary>A type of views ("viewFamily").</summary>
@@ -153,8 +124,6 @@ namespace Autodesk.Revit.DB
     {
         private ViewOrientation3D orientation = new ViewOrientation3D(new XYZ(-1, -1, 1), new XYZ(-1, -1, 2).Normalize(), new XYZ(1, 1, -1).Normalize());
 
-        public bool IsPerspective => false;
-
         /// <summary>A new 3-D view of the view type, made in the open transaction.</summary>
         public static View3D CreateIsometric(Document document, ElementId viewFamilyTypeId)
         {
@@ -165,8 +134,6 @@ namespace Autodesk.Revit.DB
             view.typeId = viewFamilyTypeId;
             return document.AddElement(view);
         }
-
-        public ViewOrientation3D GetOrientation() => orientation;
 
         public void SetOrientation(ViewOrientation3D newViewOrientation3D)
         {

@@ -10,7 +10,6 @@ namespace Autodesk.Revit.DB
 {
     public enum WallKind
     {
-        Unknown = -1,
         Basic = 0,
         Curtain = 1,
         Stacked = 2
@@ -54,14 +53,6 @@ namespace Autodesk.Revit.DB
 
         public double Width => WallType?.Width ?? 0;
 
-        public bool Flipped => flipped;
-
-        public void Flip()
-        {
-            Document?.Change(this, () => flipped = !flipped, "Flipped");
-            flipped = !flipped;
-        }
-
         /// <summary>The direction the exterior faces: the left of the location curve's run at its
         /// middle (turned round when the wall is flipped).</summary>
         public XYZ Orientation
@@ -83,14 +74,7 @@ namespace Autodesk.Revit.DB
 
         public CurtainGrid CurtainGrid => WallType?.Kind == WallKind.Curtain ? new CurtainGrid(this) : null;
 
-        public bool IsStackedWall => WallType?.Kind == WallKind.Stacked;
-
         public IList<ElementId> GetStackedWallMemberIds() => members.Where(id => Document.GetElement(id) != null).ToList();
-
-        public bool IsStackedWallMember => StackedWallOwnerId != ElementId.InvalidElementId;
-
-        public ElementId StackedWallOwnerId =>
-            Document.elements.Values.OfType<Wall>().FirstOrDefault(w => w.members.Contains(Id))?.Id ?? ElementId.InvalidElementId;
 
         internal void SetJoinAllowed(int end, bool allowed)
         {
@@ -337,18 +321,11 @@ namespace Autodesk.Revit.DB
 
         public ICollection<ElementId> GetPanelIds() =>
             wall.Document.elements.Values.OfType<Panel>().Where(p => p.hostId == wall.Id).Select(p => p.Id).ToList();
-
-        public int NumPanels => GetPanelIds().Count;
-
-        public ICollection<ElementId> GetUGridLineIds() => new List<ElementId>();
-
-        public ICollection<ElementId> GetVGridLineIds() => new List<ElementId>();
     }
 
     /// <summary>A wall made on a face; its geometry comes from the model file.</summary>
     public class FaceWall : HostObject
     {
-        public WallType WallType => Document?.GetElement(GetTypeId()) as WallType;
     }
 
     /// <summary>A sweep or reveal along walls (attribute "hosts"); geometry from the model file.</summary>
@@ -357,8 +334,6 @@ namespace Autodesk.Revit.DB
         private List<ElementId> hosts = new List<ElementId>();
 
         public IList<ElementId> GetHostIds() => hosts.Where(id => Document.GetElement(id) != null).ToList();
-
-        public WallSweepType WallSweepType => Category?.BuiltInCategory == BuiltInCategory.OST_Reveals ? WallSweepType.Reveal : WallSweepType.Sweep;
 
         internal override void ReadData(XElement node) => hosts = ModelFile.IdList(node, "hosts");
 

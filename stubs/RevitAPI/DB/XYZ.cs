@@ -48,22 +48,12 @@ namespace Autodesk.Revit.DB
 
         public bool IsZeroLength() => GetLength() < 1e-9;
 
-        public bool IsUnitLength() => Math.Abs(GetLength() - 1) < 1e-9;
-
         /// <summary>The unit vector; a zero vector stays zero.</summary>
         public XYZ Normalize()
         {
             double len = GetLength();
             return len < 1e-300 ? Zero : new XYZ(X / len, Y / len, Z / len);
         }
-
-        public XYZ Add(XYZ source) => this + source;
-
-        public XYZ Subtract(XYZ source) => this - source;
-
-        public XYZ Multiply(double value) => this * value;
-
-        public XYZ Divide(double value) => this / value;
 
         public XYZ Negate() => new XYZ(-X, -Y, -Z);
 
@@ -99,8 +89,6 @@ namespace Autodesk.Revit.DB
             return angle < 0 ? angle + 2 * Math.PI : angle;
         }
 
-        public bool IsWithinLengthLimits(XYZ point) => point.GetLength() < 30000;
-
         public static XYZ operator +(XYZ left, XYZ right) => new XYZ(left.X + right.X, left.Y + right.Y, left.Z + right.Z);
 
         public static XYZ operator -(XYZ left, XYZ right) => new XYZ(left.X - right.X, left.Y - right.Y, left.Z - right.Z);
@@ -119,8 +107,6 @@ namespace Autodesk.Revit.DB
 
     public class UV
     {
-        public UV() { }
-
         public UV(double u, double v)
         {
             U = u;
@@ -131,30 +117,11 @@ namespace Autodesk.Revit.DB
 
         public double V { get; }
 
-        public double this[int index] => index == 0 ? U : index == 1 ? V : throw new ArgumentOutOfRangeException(nameof(index));
-
         public static UV Zero => new UV(0, 0);
-
-        public static UV BasisU => new UV(1, 0);
-
-        public static UV BasisV => new UV(0, 1);
 
         public double GetLength() => Math.Sqrt(U * U + V * V);
 
-        public bool IsZeroLength() => GetLength() < 1e-9;
-
-        public UV Normalize()
-        {
-            double len = GetLength();
-            return len < 1e-300 ? Zero : new UV(U / len, V / len);
-        }
-
-        public UV Negate() => new UV(-U, -V);
-
         public double DotProduct(UV source) => U * source.U + V * source.V;
-
-        /// <summary>The z-component of the 3-D cross product.</summary>
-        public double CrossProduct(UV source) => U * source.V - V * source.U;
 
         public double DistanceTo(UV source) => (this - source).GetLength();
 
@@ -163,30 +130,11 @@ namespace Autodesk.Revit.DB
         public bool IsAlmostEqualTo(UV source, double tolerance) =>
             Math.Abs(U - source.U) <= tolerance && Math.Abs(V - source.V) <= tolerance;
 
-        /// <summary>The counter-clockwise angle from this vector to the other, from 0 to 2π.</summary>
-        public double AngleTo(UV source)
-        {
-            double angle = Math.Atan2(CrossProduct(source), DotProduct(source));
-            return angle < 0 ? angle + 2 * Math.PI : angle;
-        }
-
-        public UV Add(UV source) => this + source;
-
-        public UV Subtract(UV source) => this - source;
-
-        public UV Multiply(double value) => this * value;
-
-        public UV Divide(double value) => this / value;
-
         public static UV operator +(UV left, UV right) => new UV(left.U + right.U, left.V + right.V);
 
         public static UV operator -(UV left, UV right) => new UV(left.U - right.U, left.V - right.V);
 
-        public static UV operator -(UV source) => source.Negate();
-
         public static UV operator *(UV left, double value) => new UV(left.U * value, left.V * value);
-
-        public static UV operator *(double value, UV right) => right * value;
 
         public static UV operator /(UV left, double value) => new UV(left.U / value, left.V / value);
 

@@ -30,17 +30,9 @@ namespace Autodesk.Revit.UI
 
     public class ExternalCommandData
     {
-        internal ExternalCommandData(UIApplication application)
-        {
-            Application = application;
-            View = application.ActiveUIDocument?.ActiveView;
-        }
+        internal ExternalCommandData(UIApplication application) { Application = application; }
 
         public UIApplication Application { get; set; }
-
-        public IDictionary<string, string> JournalData { get; set; } = new Dictionary<string, string>();
-
-        public View View { get; set; }
     }
 
     /// <summary>What the host holds for the whole session.</summary>
@@ -77,24 +69,12 @@ namespace Autodesk.Revit.UI
 
         public ControlledApplication ControlledApplication { get; }
 
-        public void CreateRibbonTab(string tabName)
+        public RibbonPanel CreateRibbonPanel(string panelName)
         {
-            if (session.Panels.Any(p => p.Tab == tabName))
-                throw new ArgumentException($"The ribbon tab {tabName} already exists.");
-        }
-
-        public RibbonPanel CreateRibbonPanel(string panelName) => CreateRibbonPanel("Add-Ins", panelName);
-
-        public RibbonPanel CreateRibbonPanel(string tabName, string panelName)
-        {
-            var panel = new RibbonPanel(tabName, panelName);
+            var panel = new RibbonPanel(panelName);
             session.Panels.Add(panel);
             return panel;
         }
-
-        public List<RibbonPanel> GetRibbonPanels(string tabName) => session.Panels.Where(p => p.Tab == tabName).ToList();
-
-        public List<RibbonPanel> GetRibbonPanels() => session.Panels.ToList();
 
         /// <summary>Registers a pane; as in Revit, the provider is asked for its page at once.</summary>
         public void RegisterDockablePane(DockablePaneId id, string title, IDockablePaneProvider provider)
@@ -103,24 +83,13 @@ namespace Autodesk.Revit.UI
                 throw new ArgumentException($"The dockable pane {id.Guid} is already registered.");
             var data = new DockablePaneProviderData();
             provider.SetupDockablePane(data);
-            session.Panes[id.Guid] = new DockablePane(id, title, data);
+            session.Panes[id.Guid] = new DockablePane(id, title);
         }
-
-        public bool IsDockablePaneRegistered(DockablePaneId id) => session.Panes.ContainsKey(id.Guid);
-
-        public DockablePane GetDockablePane(DockablePaneId id) => UIApplication.FindPane(session, id);
     }
 
     public class UIApplication
     {
         private readonly HostSession session;
-
-        public UIApplication(Application application)
-        {
-            session = HostSession.Current != null && HostSession.Current.Application == application
-                ? HostSession.Current
-                : new HostSession(application);
-        }
 
         internal UIApplication(HostSession session) { this.session = session; }
 
@@ -128,25 +97,11 @@ namespace Autodesk.Revit.UI
 
         public UIDocument ActiveUIDocument => session.ActiveUIDocument;
 
-        public static bool IsDockablePaneRegistered(DockablePaneId id) => HostSession.Current != null && HostSession.Current.Panes.ContainsKey(id.Guid);
-
-        public DockablePane GetDockablePane(DockablePaneId id) => FindPane(session, id);
-
-        internal static DockablePane FindPane(HostSession session, DockablePaneId id)
+        public DockablePane GetDockablePane(DockablePaneId id)
         {
             if (!session.Panes.TryGetValue(id.Guid, out DockablePane pane))
                 throw new InvalidOperationException($"No dockable pane is registered under {id.Guid}.");
             return pane;
-        }
-
-        public List<RibbonPanel> GetRibbonPanels(string tabName) => session.Panels.Where(p => p.Tab == tabName).ToList();
-
-        /// <summary>Opens a model and makes it the active document.</summary>
-        public UIDocument OpenAndActivateDocument(string fileName)
-        {
-            var doc = session.Application.OpenDocumentFile(fileName);
-            session.ActiveUIDocument = new UIDocument(doc);
-            return session.ActiveUIDocument;
         }
     }
 
@@ -155,14 +110,12 @@ namespace Autodesk.Revit.UI
         public UIDocument(Document document)
         {
             Document = document;
-            Selection = new Selection.Selection(document);
+            Selection = new Selection.Selection();
         }
 
         public Document Document { get; }
 
         public Selection.Selection Selection { get; }
-
-        public View ActiveView => Document.ActiveView;
 
         public View ActiveGraphicalView => Document.ActiveView;
 
@@ -172,20 +125,9 @@ namespace Autodesk.Revit.UI
             return view == null ? new List<UIView>() : new List<UIView> { new UIView(view) };
         }
 
-        /// <summary>Zooms to the elements: the stand-in remembers them as the shown ones.</summary>
-        public void ShowElements(ICollection<ElementId> elementIds)
-        {
-            ShownElementIds = elementIds.ToList();
-            Console.WriteLine($"[UIDocument] show elements {string.Join(",", ShownElementIds)}");
-        }
-
-        public void ShowElements(ElementId elementId) => ShowElements(new List<ElementId> { elementId });
-
-        public void ShowElements(Element element) => ShowElements(element.Id);
-
-        internal List<ElementId> ShownElementIds { get; private set; } = new List<ElementId>();
-
-        public void RefreshActiveView() { }
+        /// <summary>Zooms to the elements: the stand-in prints them.</summary>
+        public void ShowElements(ICollection<ElementId> elementIds) =>
+            Console.WriteLine($"[UIDocument] show elements {string.Join(",", elementIds)}");
     }
 
     public class UIView
@@ -196,46 +138,21 @@ namespace Autodesk.Revit.UI
 
         public ElementId ViewId => view.Id;
 
-        public double ZoomFactor { get; private set; } = 1;
-
-        public void Zoom(double factor) => ZoomFactor *= factor;
-
-        public void ZoomToFit() => ZoomFactor = 1;
+        /// <summary>The stand-in draws no view, so there is nothing to zoom.</summary>
+        public void Zoom(double factor) { }
     }
 
     public enum TaskDialogResult
     {
-        None,
-        Ok,
-        Cancel,
-        Retry,
-        Yes,
-        No,
-        Close,
-        CommandLink1,
-        CommandLink2
+        Close
     }
 
     /// <summary>The host's message box: the stand-in prints the title and text.</summary>
     public class TaskDialog
     {
-        public TaskDialog(string title) { Title = title; }
-
-        public string Title { get; set; }
-
-        public string MainInstruction { get; set; }
-
-        public string MainContent { get; set; }
-
         public static TaskDialogResult Show(string title, string mainInstruction)
         {
             Console.WriteLine($"[TaskDialog] {title}: {mainInstruction}");
-            return TaskDialogResult.Close;
-        }
-
-        public TaskDialogResult Show()
-        {
-            Console.WriteLine($"[TaskDialog] {Title}: {MainInstruction} {MainContent}".TrimEnd());
             return TaskDialogResult.Close;
         }
     }
@@ -243,15 +160,11 @@ namespace Autodesk.Revit.UI
 
 namespace Autodesk.Revit.UI.Selection
 {
+    /// <summary>The stand-in has no screen to select on, and nothing reads the selection back.</summary>
     public class Selection
     {
-        private readonly Document document;
-        private List<ElementId> ids = new List<ElementId>();
+        internal Selection() { }
 
-        internal Selection(Document document) { this.document = document; }
-
-        public ICollection<ElementId> GetElementIds() => ids.Where(id => document.GetElement(id) != null).ToList();
-
-        public void SetElementIds(ICollection<ElementId> elementIds) => ids = elementIds.ToList();
+        public void SetElementIds(ICollection<ElementId> elementIds) { }
     }
 }

@@ -15,8 +15,6 @@ namespace Autodesk.Revit.UI
         public string Name { get; }
 
         public string Text { get; set; }
-
-        public string ToolTip { get; set; }
     }
 
     public class PushButtonData : RibbonItemData
@@ -66,7 +64,6 @@ namespace Autodesk.Revit.UI
         {
             ClassName = data.ClassName;
             AssemblyName = data.AssemblyName;
-            ToolTip = data.ToolTip;
         }
 
         public string ClassName { get; }
@@ -79,7 +76,7 @@ namespace Autodesk.Revit.UI
     {
         private readonly List<PushButton> items = new List<PushButton>();
 
-        internal PulldownButton(PulldownButtonData data) : base(data.Name, data.Text) { ToolTip = data.ToolTip; }
+        internal PulldownButton(PulldownButtonData data) : base(data.Name, data.Text) { }
 
         public PushButton AddPushButton(PushButtonData buttonData)
         {
@@ -95,17 +92,9 @@ namespace Autodesk.Revit.UI
     {
         private readonly List<RibbonItem> items = new List<RibbonItem>();
 
-        internal RibbonPanel(string tab, string name) { Tab = tab; Name = name; }
+        internal RibbonPanel(string name) { Name = name; }
 
-        internal string Tab { get; }
-
-        public string Name { get; set; }
-
-        public string Title { get => Name; set => Name = value; }
-
-        public bool Enabled { get; set; } = true;
-
-        public bool Visible { get; set; } = true;
+        public string Name { get; }
 
         public RibbonItem AddItem(RibbonItemData itemData)
         {
@@ -118,8 +107,6 @@ namespace Autodesk.Revit.UI
             return item;
         }
 
-        public void AddSeparator() { }
-
         public IList<RibbonItem> GetItems() => items.ToList();
     }
 
@@ -128,30 +115,18 @@ namespace Autodesk.Revit.UI
         public DockablePaneId(Guid guid) { Guid = guid; }
 
         public Guid Guid { get; }
-
-        public override bool Equals(object obj) => obj is DockablePaneId other && other.Guid == Guid;
-
-        public override int GetHashCode() => Guid.GetHashCode();
     }
 
     public enum DockPosition
     {
-        Top = 56321,
-        Left = 59420,
         Right = 59422,
-        Bottom = 59423,
         Floating = 59424,
-        Tabbed = 59425,
-        Unknown = 59426
+        Tabbed = 59425
     }
 
     public class DockablePaneState
     {
-        public DockablePaneState() { }
-
         public DockPosition DockPosition { get; set; } = DockPosition.Floating;
-
-        public DockablePaneId TabBehind { get; set; }
     }
 
     public class DockablePaneProviderData
@@ -159,8 +134,6 @@ namespace Autodesk.Revit.UI
         public FrameworkElement FrameworkElement { get; set; }
 
         public DockablePaneState InitialState { get; set; } = new DockablePaneState();
-
-        public bool VisibleByDefault { get; set; } = true;
     }
 
     public interface IDockablePaneProvider
@@ -168,39 +141,22 @@ namespace Autodesk.Revit.UI
         void SetupDockablePane(DockablePaneProviderData data);
     }
 
+    /// <summary>A registered pane; showing and hiding it prints its title.</summary>
     public class DockablePane
     {
-        private readonly DockablePaneProviderData data;
-
-        internal DockablePane(DockablePaneId id, string title, DockablePaneProviderData data)
+        internal DockablePane(DockablePaneId id, string title)
         {
             Id = id;
-            this.data = data;
             Title = title;
-            Shown = data.VisibleByDefault;
         }
 
         public DockablePaneId Id { get; }
 
         public string Title { get; }
 
-        internal bool Shown { get; private set; }
+        public void Show() => Console.WriteLine($"[DockablePane] show {Title}");
 
-        public string GetTitle() => Title;
-
-        public bool IsShown() => Shown;
-
-        public void Show()
-        {
-            Shown = true;
-            Console.WriteLine($"[DockablePane] show {Title}");
-        }
-
-        public void Hide()
-        {
-            Shown = false;
-            Console.WriteLine($"[DockablePane] hide {Title}");
-        }
+        public void Hide() => Console.WriteLine($"[DockablePane] hide {Title}");
     }
 
     public interface IExternalEventHandler
@@ -212,10 +168,7 @@ namespace Autodesk.Revit.UI
 
     public enum ExternalEventRequest
     {
-        Accepted,
-        Pending,
-        Denied,
-        TimedOut
+        Accepted
     }
 
     /// <summary>An external event: Raise runs the handler at once, with the session's application.</summary>
@@ -226,8 +179,6 @@ namespace Autodesk.Revit.UI
         private ExternalEvent(IExternalEventHandler handler) { this.handler = handler; }
 
         public static ExternalEvent Create(IExternalEventHandler handler) => new ExternalEvent(handler ?? throw new ArgumentNullException(nameof(handler)));
-
-        public bool IsPending => false;
 
         public ExternalEventRequest Raise()
         {
