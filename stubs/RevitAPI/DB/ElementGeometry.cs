@@ -12,7 +12,6 @@ namespace Autodesk.Revit.DB
     {
         internal Location location;
         private XElement explicitGeometry;
-        private List<ElementId> explicitMaterials;
         private int solidsVersion = -1;
         private List<Solid> solids;
 
@@ -89,12 +88,11 @@ namespace Autodesk.Revit.DB
         /// <summary>Elements of a category can be hidden in a view; types and views cannot.</summary>
         public bool CanBeHidden(View view) => view != null && !(this is ElementType) && !(this is View) && Category != null;
 
-        /// <summary>The materials given in the file, else the layers' materials of the type, else
-        /// the structural material of the element or its type.</summary>
+        /// <summary>The layers' materials of the type, else the structural material of the element
+        /// or its type.</summary>
         public ICollection<ElementId> GetMaterialIds(bool returnPaintMaterials)
         {
             if (returnPaintMaterials) return new List<ElementId>();
-            if (explicitMaterials != null) return explicitMaterials.ToList();
             var type = Document?.GetElement(GetTypeId());
             if (type is HostObjAttributes hoa && hoa.structure != null)
                 return hoa.structure.layers.Select(l => l.MaterialId).Where(id => id != ElementId.InvalidElementId).Distinct().ToList();
@@ -125,7 +123,7 @@ namespace Autodesk.Revit.DB
 
         internal double LevelElevation(ElementId levelId) => (Document?.GetElement(levelId) as Level)?.Elevation ?? 0;
 
-        /// <summary>Reads what every element may have: Location, Geometry, materials, joins and cuts.</summary>
+        /// <summary>Reads what every element may have: Location, Geometry, joins and cuts.</summary>
         internal void ReadCommon(XElement node)
         {
             var loc = node.Element("Location");
@@ -136,7 +134,6 @@ namespace Autodesk.Revit.DB
                 else location = new LocationPoint(this, ModelFile.XYZAttr(loc, "point", XYZ.Zero), ModelFile.Attr(loc, "rotation", 0));
             }
             explicitGeometry = node.Element("Geometry") is XElement g ? new XElement(g) : null;
-            explicitMaterials = node.Attribute("materials") != null ? ModelFile.IdList(node, "materials") : null;
             if (Document != null && Document.loading)
             {
                 foreach (var other in ModelFile.IdList(node, "joined")) Document.joins.Add(Document.JoinKey(Id, other));
@@ -146,7 +143,6 @@ namespace Autodesk.Revit.DB
 
         internal void WriteCommon(XElement node)
         {
-            if (explicitMaterials != null) node.Add(new XAttribute("materials", ModelFile.Ids(explicitMaterials)));
             if (Document != null)
             {
                 var joined = Document.JoinedWith(this);

@@ -91,7 +91,6 @@ namespace Autodesk.Revit.DB
             e.Document = doc;
             e.Id = IdAttr(node, "id");
             if (e.Id == ElementId.InvalidElementId) throw new FormatException("An element of the model file has no id.");
-            e.UniqueId = (string)node.Attribute("uniqueId") ?? Document.DefaultUniqueId(e.Id.IntegerValue);
             e.SetNameSilently((string)node.Attribute("name"));
             var cat = (string)node.Attribute("category");
             if (cat != null) e.Category = doc.Settings.Categories.GetOrAdd(ParseCategory(cat));
@@ -151,7 +150,6 @@ namespace Autodesk.Revit.DB
             if (e.typeId != ElementId.InvalidElementId) node.Add(new XAttribute("type", e.typeId.IntegerValue));
             if (e.levelId != ElementId.InvalidElementId) node.Add(new XAttribute("level", e.levelId.IntegerValue));
             if (e is ElementType et && !string.IsNullOrEmpty(et.FamilyName)) node.Add(new XAttribute("family", et.FamilyName));
-            if (e.UniqueId != Document.DefaultUniqueId(e.Id.IntegerValue)) node.Add(new XAttribute("uniqueId", e.UniqueId));
             foreach (var p in e.parameterList)
             {
                 var pn = new XElement("Param", new XAttribute("name", p.Definition.Name), new XAttribute("storage", p.StorageType.ToString()));

@@ -39,8 +39,7 @@ namespace Autodesk.Revit.DB
 
         internal static string Ids(IEnumerable<ElementId> ids) => string.Join(",", ids.Select(i => i.IntegerValue.ToString(CultureInfo.InvariantCulture)));
 
-        /// <summary>A curve node: Line (start, end) or Arc (start, end, mid; or center, radius and
-        /// normal for a full circle).</summary>
+        /// <summary>A curve node: Line (start, end) or Arc (start, end, mid).</summary>
         internal static Curve ReadCurve(XElement node)
         {
             switch (node.Name.LocalName)
@@ -48,11 +47,6 @@ namespace Autodesk.Revit.DB
                 case "Line":
                     return Line.CreateBound(XYZAttr(node, "start"), XYZAttr(node, "end"));
                 case "Arc":
-                    if (node.Attribute("center") != null)
-                    {
-                        var plane = Plane.CreateByNormalAndOrigin(XYZAttr(node, "normal", XYZ.BasisZ), XYZAttr(node, "center"));
-                        return Arc.Create(plane, Attr(node, "radius", 0), 0, 2 * Math.PI);
-                    }
                     return Arc.Create(XYZAttr(node, "start"), XYZAttr(node, "end"), XYZAttr(node, "mid"));
                 default:
                     throw new FormatException($"'{node.Name}' is not a curve of the model format (Line, Arc).");
@@ -66,11 +60,7 @@ namespace Autodesk.Revit.DB
             if (curve is Line)
                 return new XElement("Line", new XAttribute("start", F(curve.GetEndPoint(0))), new XAttribute("end", F(curve.GetEndPoint(1))));
             if (curve is Arc arc)
-            {
-                if (arc.p1 - arc.p0 >= 2 * Math.PI - 1e-9)
-                    return new XElement("Arc", new XAttribute("center", F(arc.Center)), new XAttribute("radius", F(arc.Radius)), new XAttribute("normal", F(arc.Normal)));
                 return new XElement("Arc", new XAttribute("start", F(arc.GetEndPoint(0))), new XAttribute("end", F(arc.GetEndPoint(1))), new XAttribute("mid", F(arc.Evaluate(0.5, true))));
-            }
             throw new NotSupportedException($"The model format has no {curve.GetType().Name}.");
         }
 

@@ -37,7 +37,6 @@ namespace Autodesk.Revit.DB
 
     public class Wall : HostObject
     {
-        private bool flipped;
         internal bool[] joinAllowed = { true, true };
         private List<ElementId> members = new List<ElementId>();
 
@@ -54,7 +53,7 @@ namespace Autodesk.Revit.DB
         public double Width => WallType?.Width ?? 0;
 
         /// <summary>The direction the exterior faces: the left of the location curve's run at its
-        /// middle (turned round when the wall is flipped).</summary>
+        /// middle.</summary>
         public XYZ Orientation
         {
             get
@@ -68,8 +67,7 @@ namespace Autodesk.Revit.DB
         private XYZ OrientationAt(double t, Curve curve)
         {
             XYZ d = curve.D1(t);
-            XYZ o = XYZ.BasisZ.CrossProduct(new XYZ(d.X, d.Y, 0)).Normalize();
-            return flipped ? o.Negate() : o;
+            return XYZ.BasisZ.CrossProduct(new XYZ(d.X, d.Y, 0)).Normalize();
         }
 
         public CurtainGrid CurtainGrid => WallType?.Kind == WallKind.Curtain ? new CurtainGrid(this) : null;
@@ -294,7 +292,6 @@ namespace Autodesk.Revit.DB
 
         internal override void ReadData(XElement node)
         {
-            flipped = (bool?)node.Attribute("flipped") ?? false;
             members = ModelFile.IdList(node, "members");
             var disallowed = ModelFile.IdList(node, "disallowJoin").Select(i => i.IntegerValue).ToList();
             joinAllowed = new[] { !disallowed.Contains(0), !disallowed.Contains(1) };
@@ -302,7 +299,6 @@ namespace Autodesk.Revit.DB
 
         internal override void WriteData(XElement node)
         {
-            if (flipped) node.Add(new XAttribute("flipped", "true"));
             if (members.Count > 0) node.Add(new XAttribute("members", ModelFile.Ids(members)));
             var disallowed = new[] { 0, 1 }.Where(i => !joinAllowed[i]).ToList();
             if (disallowed.Count > 0) node.Add(new XAttribute("disallowJoin", string.Join(",", disallowed)));
