@@ -144,18 +144,7 @@ namespace Autodesk.Revit.DB
             {
                 double b = Size("b", 0), h = Size("h", 0);
                 if (b <= 0 || h <= 0) return null;
-                if (lc.curve is Arc arc)
-                {
-                    var top = (Arc)HostObject.Flatten(arc, arc.Center.Z - h);
-                    var outer = top.CreateOffset(b / 2, top.Normal);
-                    var inner = top.CreateOffset(-b / 2, top.Normal).CreateReversed();
-                    var loop = new List<ProfileCurve>
-                    {
-                        new ProfileCurve(outer), new ProfileCurve(Line.CreateBound(outer.GetEndPoint(1), inner.GetEndPoint(0))),
-                        new ProfileCurve(inner), new ProfileCurve(Line.CreateBound(inner.GetEndPoint(1), outer.GetEndPoint(0)))
-                    };
-                    return SolidBuilder.Extrude(new List<List<ProfileCurve>> { loop }, XYZ.BasisZ, h);
-                }
+                if (lc.curve is Arc arc) return Wall.ArcWall(arc, b, arc.Center.Z - h, arc.Center.Z);
                 SectionPlace(b, h, out double y0, out double z0);
                 // A straight beam is lengthened at its ends by START_EXTENSION and END_EXTENSION.
                 double x0 = -Size(BuiltInParameter.START_EXTENSION, 0), x1 = lc.curve.Length + Size(BuiltInParameter.END_EXTENSION, 0);

@@ -192,6 +192,11 @@ namespace Autodesk.Revit.DB
         /// <summary>How far the profile is swept (negative: down).</summary>
         internal virtual double Sweep => 0;
 
+        /// <summary>The thickness: the type's layers (else its thickness parameter), else the
+        /// thickness parameter of the element.</summary>
+        internal double Thickness(BuiltInParameter thickness) =>
+            (Document?.GetElement(GetTypeId()) as HostObjAttributes)?.LayerWidth(thickness) is double w && w > 0 ? w : Size(thickness, 0);
+
         internal static Curve Flatten(Curve c, double z)
         {
             if (c is Line) return Line.CreateBound(new XYZ(c.GetEndPoint(0).X, c.GetEndPoint(0).Y, z), new XYZ(c.GetEndPoint(1).X, c.GetEndPoint(1).Y, z));

@@ -55,7 +55,7 @@ namespace Autodesk.Revit.DB
         /// <summary>The top: the level plus FLOOR_HEIGHTABOVELEVEL_PARAM.</summary>
         internal override double ProfileElevation => LevelElevation(levelId) + Size(BuiltInParameter.FLOOR_HEIGHTABOVELEVEL_PARAM, 0);
 
-        internal override double Sweep => -(FloorType?.LayerWidth(BuiltInParameter.FLOOR_ATTR_THICKNESS_PARAM) is double w && w > 0 ? w : Size(BuiltInParameter.FLOOR_ATTR_THICKNESS_PARAM, 0));
+        internal override double Sweep => -Thickness(BuiltInParameter.FLOOR_ATTR_THICKNESS_PARAM);
 
         internal override void ReadData(XElement node)
         {
@@ -75,8 +75,7 @@ namespace Autodesk.Revit.DB
         /// <summary>The underside: the level plus CEILING_HEIGHTABOVELEVEL_PARAM.</summary>
         internal override double ProfileElevation => LevelElevation(levelId) + Size(BuiltInParameter.CEILING_HEIGHTABOVELEVEL_PARAM, 0);
 
-        internal override double Sweep =>
-            (Document?.GetElement(GetTypeId()) as CeilingType)?.LayerWidth(BuiltInParameter.CEILING_THICKNESS) is double w && w > 0 ? w : Size(BuiltInParameter.CEILING_THICKNESS, 0);
+        internal override double Sweep => Thickness(BuiltInParameter.CEILING_THICKNESS);
     }
 
     public abstract class RoofBase : HostObject
@@ -102,8 +101,7 @@ namespace Autodesk.Revit.DB
         /// <summary>The base: the level plus ROOF_LEVEL_OFFSET_PARAM.</summary>
         internal override double ProfileElevation => LevelElevation(levelId) + Size(BuiltInParameter.ROOF_LEVEL_OFFSET_PARAM, 0);
 
-        internal override double Sweep =>
-            RoofType?.LayerWidth(BuiltInParameter.ROOF_ATTR_THICKNESS_PARAM) is double w && w > 0 ? w : Size(BuiltInParameter.ROOF_ATTR_THICKNESS_PARAM, 0);
+        internal override double Sweep => Thickness(BuiltInParameter.ROOF_ATTR_THICKNESS_PARAM);
     }
 
     /// <summary>A roof on a footprint: the footprint at the base swept up by the thickness (a

@@ -197,13 +197,6 @@ namespace Autodesk.Revit.DB
         public static bool StrictlyInside(XYZ point, Solid solid, double tol) =>
             Inside(point, solid.Triangles) && solid.Triangles.All(t => DistanceToTriangle(point, t) > tol);
 
-        private static bool Overlap(BoundingBoxXYZ a, BoundingBoxXYZ b, double tol)
-        {
-            for (int i = 0; i < 3; i++)
-                if (a.Min[i] > b.Max[i] - tol || b.Min[i] > a.Max[i] - tol) return false;
-            return true;
-        }
-
         private static bool IsConvex(Solid s, double tol)
         {
             var pts = s.Triangles.SelectMany(t => t).ToList();
@@ -220,7 +213,8 @@ namespace Autodesk.Revit.DB
         public static bool Intersects(Solid a, Solid b, double tol = 1e-6)
         {
             if (a.Triangles.Count == 0 || b.Triangles.Count == 0) return false;
-            if (!Overlap(a.GetBoundingBox(), b.GetBoundingBox(), tol)) return false;
+            BoundingBoxXYZ ba = a.GetBoundingBox(), bb = b.GetBoundingBox();
+            if (!new Outline(ba.Min, ba.Max).Intersects(new Outline(bb.Min, bb.Max), -tol)) return false;
             if (IsConvex(a, tol) && IsConvex(b, tol)) return SeparatingAxes(a, b, tol);
             return Crosses(a, b, tol) || Crosses(b, a, tol);
         }

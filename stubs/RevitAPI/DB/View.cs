@@ -66,10 +66,8 @@ namespace Autodesk.Revit.DB
         internal override void ReadData(XElement node)
         {
             IsActive = (bool?)node.Attribute("active") ?? false;
-            var h = (string)node.Attribute("hidden");
-            if (!string.IsNullOrEmpty(h)) hidden = new HashSet<int>(h.Split(',').Select(int.Parse));
-            var hc = (string)node.Attribute("hiddenCategories");
-            if (!string.IsNullOrEmpty(hc)) hiddenCategories = new HashSet<int>(hc.Split(',').Select(int.Parse));
+            hidden = new HashSet<int>(ModelFile.IdList(node, "hidden").Select(id => id.IntegerValue));
+            hiddenCategories = new HashSet<int>(ModelFile.IdList(node, "hiddenCategories").Select(id => id.IntegerValue));
             var dl = (string)node.Attribute("detailLevel");
             if (dl != null) detailLevel = (ViewDetailLevel)System.Enum.Parse(typeof(ViewDetailLevel), dl);
         }

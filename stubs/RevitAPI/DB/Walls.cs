@@ -252,10 +252,11 @@ namespace Autodesk.Revit.DB
             }
         }
 
-        /// <summary>An arc wall: the ring between the arc offset by half the width both ways, swept up.</summary>
-        private static Solid ArcWall(Arc arc, double width, double z0, double z1)
+        /// <summary>An arc wall (or an arc beam): the ring between the arc offset by half the width
+        /// both ways, swept up from z0 to z1.</summary>
+        internal static Solid ArcWall(Arc arc, double width, double z0, double z1)
         {
-            var flat = (Arc)arc.CreateTransformed(Transform.CreateTranslation(new XYZ(0, 0, z0 - arc.Center.Z)));
+            var flat = (Arc)Flatten(arc, z0);
             var outerArc = flat.CreateOffset(width / 2, flat.Normal);
             var innerArc = flat.CreateOffset(-width / 2, flat.Normal).CreateReversed();
             var loop = new List<ProfileCurve>
