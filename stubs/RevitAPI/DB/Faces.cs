@@ -65,8 +65,6 @@ namespace Autodesk.Revit.DB
 
         public Reference Reference => Owner == null ? null : new Reference(Owner.Id, this);
 
-        public ElementId MaterialElementId { get; internal set; } = ElementId.InvalidElementId;
-
         public abstract double Area { get; }
 
         public IList<CurveLoop> GetEdgesAsCurveLoops()
@@ -142,7 +140,6 @@ namespace Autodesk.Revit.DB
         {
             face.Owner = Owner;
             face.GeneratingId = GeneratingId;
-            face.MaterialElementId = MaterialElementId;
             face.loops = loops.Select(l => l.Select(e => e.Mapped(transform, face)).ToList()).ToList();
             // A mirror turns the loops round; reversing them keeps them counter-clockwise.
             if (transform.HasReflection)
@@ -252,7 +249,7 @@ namespace Autodesk.Revit.DB
 
         internal override Face Flipped()
         {
-            var face = new PlanarFace(Origin, XVector, FaceNormal.Negate()) { Owner = Owner, GeneratingId = GeneratingId, MaterialElementId = MaterialElementId };
+            var face = new PlanarFace(Origin, XVector, FaceNormal.Negate()) { Owner = Owner, GeneratingId = GeneratingId };
             face.SetLoops(ReversedLoops());
             return face;
         }
@@ -359,7 +356,7 @@ namespace Autodesk.Revit.DB
 
         internal override Face Flipped()
         {
-            var face = new CylindricalFace(Origin, Radius, xDir, yDir, Axis, a0, a1, height, -sign) { Owner = Owner, GeneratingId = GeneratingId, MaterialElementId = MaterialElementId };
+            var face = new CylindricalFace(Origin, Radius, xDir, yDir, Axis, a0, a1, height, -sign) { Owner = Owner, GeneratingId = GeneratingId };
             face.SetLoops(ReversedLoops());
             return face;
         }

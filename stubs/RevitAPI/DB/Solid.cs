@@ -1,6 +1,6 @@
 // Stand-in for Autodesk.Revit.DB.Solid, SolidUtils, GeometryElement, GeometryInstance and Options
-// (Revit API): solids bounded by planar and cylindrical faces, with volume, area, splitting into
-// lumps and transforms; the element geometry that get_Geometry returns.
+// (Revit API): solids bounded by planar and cylindrical faces, with volume, splitting into lumps
+// and transforms; the element geometry that get_Geometry returns.
 using System;
 using System.Collections;
 using System.Collections.Generic;
