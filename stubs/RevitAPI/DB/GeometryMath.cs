@@ -315,7 +315,7 @@ namespace Autodesk.Revit.DB
             for (int i = 0; i + 1 < pa.Count; i++)
                 for (int j = 0; j + 1 < pb.Count; j++)
                 {
-                    if (!SegmentClosest(pa[i].Item2, pa[i + 1].Item2, pb[j].Item2, pb[j + 1].Item2, out double s, out double t, out double dist)) continue;
+                    SegmentClosest(pa[i].Item2, pa[i + 1].Item2, pb[j].Item2, pb[j + 1].Item2, out double s, out double t, out double dist);
                     double chord = Math.Max(pa[i].Item2.DistanceTo(pa[i + 1].Item2), pb[j].Item2.DistanceTo(pb[j + 1].Item2));
                     if (dist > Math.Max(Tol, chord * 0.01)) continue;
                     double ta = pa[i].Item1 + (pa[i + 1].Item1 - pa[i].Item1) * s;
@@ -335,7 +335,7 @@ namespace Autodesk.Revit.DB
             return Enumerable.Range(0, n + 1).Select(i => { double t = a0 + (a1 - a0) * i / n; return Tuple.Create(t, c.At(t)); }).ToList();
         }
 
-        private static bool SegmentClosest(XYZ p1, XYZ q1, XYZ p2, XYZ q2, out double s, out double t, out double dist)
+        private static void SegmentClosest(XYZ p1, XYZ q1, XYZ p2, XYZ q2, out double s, out double t, out double dist)
         {
             XYZ d1 = q1 - p1, d2 = q2 - p2, r = p1 - p2;
             double a = d1.DotProduct(d1), e = d2.DotProduct(d2), f = d2.DotProduct(r), c = d1.DotProduct(r), b = d1.DotProduct(d2);
@@ -345,7 +345,6 @@ namespace Autodesk.Revit.DB
             if (t < 0) { t = 0; s = a > 1e-18 ? Math.Max(0, Math.Min(1, -c / a)) : 0; }
             else if (t > 1) { t = 1; s = a > 1e-18 ? Math.Max(0, Math.Min(1, (b - c) / a)) : 0; }
             dist = (p1 + d1 * s).DistanceTo(p2 + d2 * t);
-            return true;
         }
     }
 }
