@@ -3,7 +3,6 @@
 // FamilyManager) and the geometry version that tells elements to rebuild their solids.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 
@@ -51,22 +50,15 @@ namespace Autodesk.Revit.DB
 
         public FamilyManager FamilyManager { get; internal set; }
 
-        /// <summary>Opens a family for editing: its own model file (the family's "path"), or a
-        /// family document that holds the family's types from this document.</summary>
+        /// <summary>Opens a family for editing: the family document written inside the family's
+        /// node, or an empty one that holds the family's types from this document.</summary>
         public Document EditFamily(Family loadedFamily)
         {
             if (IsFamilyDocument) throw new InvalidOperationException("EditFamily is not possible in a family document.");
             if (loadedFamily == null || loadedFamily.Document != this) throw new ArgumentException("The family is not in this document.");
             if (openTransaction != null) throw new InvalidOperationException("The document is in a transaction.");
             var doc = new Document(Application) { IsFamilyDocument = true, Title = loadedFamily.Name };
-            XElement root = null;
-            if (!string.IsNullOrEmpty(loadedFamily.FilePath))
-            {
-                string path = Path.Combine(Path.GetDirectoryName(PathName) ?? "", loadedFamily.FilePath);
-                root = XDocument.Load(path).Root;
-                doc.PathName = Path.GetFullPath(path);
-            }
-            else if (loadedFamily.InlineDocument != null) root = loadedFamily.InlineDocument;
+            XElement root = loadedFamily.InlineDocument;
             if (root != null) ModelFile.Read(doc, root);
             var types = root?.Elements("FamilyType").Select(t => (string)t.Attribute("name")).ToList();
             if (types == null || types.Count == 0) types = loadedFamily.GetFamilySymbolIds().Select(id => GetElement(id).Name).ToList();

@@ -18,9 +18,6 @@ namespace Autodesk.Revit.DB
 
     public class Family : Element
     {
-        /// <summary>The family's own model file, relative to the project's ("path").</summary>
-        internal string FilePath { get; private set; }
-
         /// <summary>The family document written inside the family's node.</summary>
         internal XElement InlineDocument { get; private set; }
 
@@ -32,7 +29,6 @@ namespace Autodesk.Revit.DB
 
         internal override void ReadData(XElement node)
         {
-            FilePath = (string)node.Attribute("path");
             FamilyCategory = Category;
             Category = null;
             InlineDocument = node.Element("RevitModel") is XElement m ? new XElement(m) : null;
@@ -40,7 +36,6 @@ namespace Autodesk.Revit.DB
 
         internal override void WriteData(XElement node)
         {
-            if (FilePath != null) node.Add(new XAttribute("path", FilePath));
             if (FamilyCategory != null) node.SetAttributeValue("category", FamilyCategory.BuiltInCategory.ToString());
             if (InlineDocument != null) node.Add(new XElement(InlineDocument));
         }
