@@ -3,7 +3,7 @@ using System;
 
 namespace Autodesk.Revit.Attributes
 {
-    public enum TransactionMode { Manual, ReadOnly }
+    public enum TransactionMode { Manual }
 
     public enum RegenerationOption { Manual }
 

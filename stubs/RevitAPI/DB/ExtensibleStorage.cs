@@ -9,8 +9,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 {
     public enum AccessLevel
     {
-        Public,
-        Application
+        Public
     }
 
     public class Field
