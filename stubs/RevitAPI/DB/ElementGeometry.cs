@@ -12,7 +12,6 @@ namespace Autodesk.Revit.DB
     {
         internal Location location;
         private XElement explicitGeometry;
-        private List<ElementId> explicitMaterials;
         private int solidsVersion = -1;
         private List<Solid> solids;
 
@@ -89,14 +88,11 @@ namespace Autodesk.Revit.DB
         /// <summary>Elements of a category can be hidden in a view; types and views cannot.</summary>
         public bool CanBeHidden(View view) => view != null && !(this is ElementType) && !(this is View) && Category != null;
 
-        public bool IsHidden(View view) => view != null && view.IsElementHidden(Id);
-
-        /// <summary>The materials given in the file, else the layers' materials of the type, else
-        /// the structural material of the element or its type.</summary>
+        /// <summary>The layers' materials of the type, else the structural material of the element
+        /// or its type.</summary>
         public ICollection<ElementId> GetMaterialIds(bool returnPaintMaterials)
         {
             if (returnPaintMaterials) return new List<ElementId>();
-            if (explicitMaterials != null) return explicitMaterials.ToList();
             var type = Document?.GetElement(GetTypeId());
             if (type is HostObjAttributes hoa && hoa.structure != null)
                 return hoa.structure.layers.Select(l => l.MaterialId).Where(id => id != ElementId.InvalidElementId).Distinct().ToList();
@@ -127,7 +123,7 @@ namespace Autodesk.Revit.DB
 
         internal double LevelElevation(ElementId levelId) => (Document?.GetElement(levelId) as Level)?.Elevation ?? 0;
 
-        /// <summary>Reads what every element may have: Location, Geometry, materials, joins and cuts.</summary>
+        /// <summary>Reads what every element may have: Location, Geometry, joins and cuts.</summary>
         internal void ReadCommon(XElement node)
         {
             var loc = node.Element("Location");
@@ -138,7 +134,6 @@ namespace Autodesk.Revit.DB
                 else location = new LocationPoint(this, ModelFile.XYZAttr(loc, "point", XYZ.Zero), ModelFile.Attr(loc, "rotation", 0));
             }
             explicitGeometry = node.Element("Geometry") is XElement g ? new XElement(g) : null;
-            explicitMaterials = node.Attribute("materials") != null ? ModelFile.IdList(node, "materials") : null;
             if (Document != null && Document.loading)
             {
                 foreach (var other in ModelFile.IdList(node, "joined")) Document.joins.Add(Document.JoinKey(Id, other));
@@ -148,7 +143,6 @@ namespace Autodesk.Revit.DB
 
         internal void WriteCommon(XElement node)
         {
-            if (explicitMaterials != null) node.Add(new XAttribute("materials", ModelFile.Ids(explicitMaterials)));
             if (Document != null)
             {
                 var joined = Document.JoinedWith(this);
@@ -172,11 +166,7 @@ namespace Autodesk.Revit.DB
 
         internal Element Owner { get; }
 
-        public bool IsValidObject => Owner?.IsValidObject ?? false;
-
         public virtual bool Move(XYZ translation) => false;
-
-        public virtual bool Rotate(Line axis, double angle) => false;
     }
 
     public class LocationPoint : Location
@@ -190,34 +180,14 @@ namespace Autodesk.Revit.DB
             this.rotation = rotation;
         }
 
-        public XYZ Point
-        {
-            get => point;
-            set
-            {
-                var old = point;
-                Owner.Document?.Change(Owner, () => point = old, "Location");
-                point = value;
-            }
-        }
-
         /// <summary>The rotation about the Z axis, in radians.</summary>
         public double Rotation => rotation;
 
         public override bool Move(XYZ translation)
         {
-            Point = point + translation;
-            return true;
-        }
-
-        public override bool Rotate(Line axis, double angle)
-        {
-            var t = Transform.CreateRotationAtPoint(axis.Direction, angle, axis.Origin);
-            XYZ oldPoint = point;
-            double oldRotation = rotation;
-            Owner.Document?.Change(Owner, () => { point = oldPoint; rotation = oldRotation; }, "Location");
-            point = t.OfPoint(point);
-            rotation += axis.Direction.Z >= 0 ? angle : -angle;
+            var old = point;
+            Owner.Document?.Change(Owner, () => point = old, "Location");
+            point = point + translation;
             return true;
         }
     }
@@ -243,12 +213,6 @@ namespace Autodesk.Revit.DB
         public override bool Move(XYZ translation)
         {
             Curve = curve.CreateTransformed(Transform.CreateTranslation(translation));
-            return true;
-        }
-
-        public override bool Rotate(Line axis, double angle)
-        {
-            Curve = curve.CreateTransformed(Transform.CreateRotationAtPoint(axis.Direction, angle, axis.Origin));
             return true;
         }
     }

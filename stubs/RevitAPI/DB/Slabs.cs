@@ -1,5 +1,5 @@
 // Stand-in for Autodesk.Revit.DB.Floor, FloorType, Ceiling, CeilingType, CeilingAndFloor,
-// SlabShapeEditor, RoofBase, FootPrintRoof, ExtrusionRoof, RoofType, SlabEdge and HostedSweep
+// SlabShapeEditor, RoofBase, FootPrintRoof, RoofType, SlabEdge and HostedSweep
 // (Revit API). A floor is its profile at its level (plus offset) swept down by its type's
 // thickness; a footprint roof and a ceiling are swept up; openings hosted on them are cut through.
 using System;
@@ -11,19 +11,6 @@ namespace Autodesk.Revit.DB
 {
     public class FloorType : HostObjAttributes
     {
-        public bool IsFoundationSlab { get; internal set; }
-
-        internal override void ReadData(XElement node)
-        {
-            base.ReadData(node);
-            IsFoundationSlab = (bool?)node.Attribute("foundation") ?? false;
-        }
-
-        internal override void WriteData(XElement node)
-        {
-            if (IsFoundationSlab) node.Add(new XAttribute("foundation", "true"));
-            base.WriteData(node);
-        }
     }
 
     public class CeilingType : HostObjAttributes
@@ -68,7 +55,7 @@ namespace Autodesk.Revit.DB
         /// <summary>The top: the level plus FLOOR_HEIGHTABOVELEVEL_PARAM.</summary>
         internal override double ProfileElevation => LevelElevation(levelId) + Size(BuiltInParameter.FLOOR_HEIGHTABOVELEVEL_PARAM, 0);
 
-        internal override double Sweep => -(FloorType?.LayerWidth(BuiltInParameter.FLOOR_ATTR_THICKNESS_PARAM) is double w && w > 0 ? w : Size(BuiltInParameter.FLOOR_ATTR_THICKNESS_PARAM, 0));
+        internal override double Sweep => -Thickness(BuiltInParameter.FLOOR_ATTR_THICKNESS_PARAM);
 
         internal override void ReadData(XElement node)
         {
@@ -88,8 +75,7 @@ namespace Autodesk.Revit.DB
         /// <summary>The underside: the level plus CEILING_HEIGHTABOVELEVEL_PARAM.</summary>
         internal override double ProfileElevation => LevelElevation(levelId) + Size(BuiltInParameter.CEILING_HEIGHTABOVELEVEL_PARAM, 0);
 
-        internal override double Sweep =>
-            (Document?.GetElement(GetTypeId()) as CeilingType)?.LayerWidth(BuiltInParameter.CEILING_THICKNESS) is double w && w > 0 ? w : Size(BuiltInParameter.CEILING_THICKNESS, 0);
+        internal override double Sweep => Thickness(BuiltInParameter.CEILING_THICKNESS);
     }
 
     public abstract class RoofBase : HostObject
@@ -115,18 +101,12 @@ namespace Autodesk.Revit.DB
         /// <summary>The base: the level plus ROOF_LEVEL_OFFSET_PARAM.</summary>
         internal override double ProfileElevation => LevelElevation(levelId) + Size(BuiltInParameter.ROOF_LEVEL_OFFSET_PARAM, 0);
 
-        internal override double Sweep =>
-            RoofType?.LayerWidth(BuiltInParameter.ROOF_ATTR_THICKNESS_PARAM) is double w && w > 0 ? w : Size(BuiltInParameter.ROOF_ATTR_THICKNESS_PARAM, 0);
+        internal override double Sweep => Thickness(BuiltInParameter.ROOF_ATTR_THICKNESS_PARAM);
     }
 
     /// <summary>A roof on a footprint: the footprint at the base swept up by the thickness (a
     /// sloped roof gives its faces as explicit geometry).</summary>
     public class FootPrintRoof : RoofBase
-    {
-    }
-
-    /// <summary>A roof extruded from a profile; its geometry comes from the model file.</summary>
-    public class ExtrusionRoof : RoofBase
     {
     }
 

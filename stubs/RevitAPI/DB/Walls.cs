@@ -10,7 +10,6 @@ namespace Autodesk.Revit.DB
 {
     public enum WallKind
     {
-        Unknown = -1,
         Basic = 0,
         Curtain = 1,
         Stacked = 2
@@ -38,7 +37,6 @@ namespace Autodesk.Revit.DB
 
     public class Wall : HostObject
     {
-        private bool flipped;
         internal bool[] joinAllowed = { true, true };
         private List<ElementId> members = new List<ElementId>();
 
@@ -54,16 +52,8 @@ namespace Autodesk.Revit.DB
 
         public double Width => WallType?.Width ?? 0;
 
-        public bool Flipped => flipped;
-
-        public void Flip()
-        {
-            Document?.Change(this, () => flipped = !flipped, "Flipped");
-            flipped = !flipped;
-        }
-
         /// <summary>The direction the exterior faces: the left of the location curve's run at its
-        /// middle (turned round when the wall is flipped).</summary>
+        /// middle.</summary>
         public XYZ Orientation
         {
             get
@@ -77,20 +67,12 @@ namespace Autodesk.Revit.DB
         private XYZ OrientationAt(double t, Curve curve)
         {
             XYZ d = curve.D1(t);
-            XYZ o = XYZ.BasisZ.CrossProduct(new XYZ(d.X, d.Y, 0)).Normalize();
-            return flipped ? o.Negate() : o;
+            return XYZ.BasisZ.CrossProduct(new XYZ(d.X, d.Y, 0)).Normalize();
         }
 
         public CurtainGrid CurtainGrid => WallType?.Kind == WallKind.Curtain ? new CurtainGrid(this) : null;
 
-        public bool IsStackedWall => WallType?.Kind == WallKind.Stacked;
-
         public IList<ElementId> GetStackedWallMemberIds() => members.Where(id => Document.GetElement(id) != null).ToList();
-
-        public bool IsStackedWallMember => StackedWallOwnerId != ElementId.InvalidElementId;
-
-        public ElementId StackedWallOwnerId =>
-            Document.elements.Values.OfType<Wall>().FirstOrDefault(w => w.members.Contains(Id))?.Id ?? ElementId.InvalidElementId;
 
         internal void SetJoinAllowed(int end, bool allowed)
         {
@@ -270,10 +252,11 @@ namespace Autodesk.Revit.DB
             }
         }
 
-        /// <summary>An arc wall: the ring between the arc offset by half the width both ways, swept up.</summary>
-        private static Solid ArcWall(Arc arc, double width, double z0, double z1)
+        /// <summary>An arc wall (or an arc beam): the ring between the arc offset by half the width
+        /// both ways, swept up from z0 to z1.</summary>
+        internal static Solid ArcWall(Arc arc, double width, double z0, double z1)
         {
-            var flat = (Arc)arc.CreateTransformed(Transform.CreateTranslation(new XYZ(0, 0, z0 - arc.Center.Z)));
+            var flat = (Arc)Flatten(arc, z0);
             var outerArc = flat.CreateOffset(width / 2, flat.Normal);
             var innerArc = flat.CreateOffset(-width / 2, flat.Normal).CreateReversed();
             var loop = new List<ProfileCurve>
@@ -310,7 +293,6 @@ namespace Autodesk.Revit.DB
 
         internal override void ReadData(XElement node)
         {
-            flipped = (bool?)node.Attribute("flipped") ?? false;
             members = ModelFile.IdList(node, "members");
             var disallowed = ModelFile.IdList(node, "disallowJoin").Select(i => i.IntegerValue).ToList();
             joinAllowed = new[] { !disallowed.Contains(0), !disallowed.Contains(1) };
@@ -318,7 +300,6 @@ namespace Autodesk.Revit.DB
 
         internal override void WriteData(XElement node)
         {
-            if (flipped) node.Add(new XAttribute("flipped", "true"));
             if (members.Count > 0) node.Add(new XAttribute("members", ModelFile.Ids(members)));
             var disallowed = new[] { 0, 1 }.Where(i => !joinAllowed[i]).ToList();
             if (disallowed.Count > 0) node.Add(new XAttribute("disallowJoin", string.Join(",", disallowed)));
@@ -337,18 +318,11 @@ namespace Autodesk.Revit.DB
 
         public ICollection<ElementId> GetPanelIds() =>
             wall.Document.elements.Values.OfType<Panel>().Where(p => p.hostId == wall.Id).Select(p => p.Id).ToList();
-
-        public int NumPanels => GetPanelIds().Count;
-
-        public ICollection<ElementId> GetUGridLineIds() => new List<ElementId>();
-
-        public ICollection<ElementId> GetVGridLineIds() => new List<ElementId>();
     }
 
     /// <summary>A wall made on a face; its geometry comes from the model file.</summary>
     public class FaceWall : HostObject
     {
-        public WallType WallType => Document?.GetElement(GetTypeId()) as WallType;
     }
 
     /// <summary>A sweep or reveal along walls (attribute "hosts"); geometry from the model file.</summary>
@@ -357,8 +331,6 @@ namespace Autodesk.Revit.DB
         private List<ElementId> hosts = new List<ElementId>();
 
         public IList<ElementId> GetHostIds() => hosts.Where(id => Document.GetElement(id) != null).ToList();
-
-        public WallSweepType WallSweepType => Category?.BuiltInCategory == BuiltInCategory.OST_Reveals ? WallSweepType.Reveal : WallSweepType.Sweep;
 
         internal override void ReadData(XElement node) => hosts = ModelFile.IdList(node, "hosts");
 
