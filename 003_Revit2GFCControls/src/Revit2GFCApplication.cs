@@ -58,8 +58,8 @@ namespace Revit2GFCControls
             RibbonPanel panel = application.CreateRibbonPanel("GFC");
             panel.AddItem(new PushButtonData("ModelCheck", "模型检查", assembly, typeof(ModelCheckCommand).FullName));
             panel.AddItem(new PushButtonData("ExportSetting", "导出设置", assembly, typeof(ExportSettingCommand).FullName));
-            // 导出按钮在导出设置完成后可用；导出GFC的命令不在本程序中
-            MenuData.ExportBtn.Item = panel.AddItem(new PushButtonData("Export", "导出GFC", assembly, "Revit2GFCControls.ExportCommand"));
+            // 导出按钮在导出设置完成后可用
+            MenuData.ExportBtn.Item = panel.AddItem(new PushButtonData("Export", "导出GFC", assembly, typeof(ExportCommand).FullName));
             MenuData.ExportBtn.Item.Enabled = false;
             PulldownButton report = (PulldownButton)panel.AddItem(new PulldownButtonData("ExportReport", "导出报告"));
             report.Enabled = false;
