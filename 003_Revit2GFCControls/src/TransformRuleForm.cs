@@ -9,8 +9,9 @@ namespace Revit2GFCControls
 {
     /// <summary>
     /// 构件转换规则：每个算量类别下各算量类型的关键字（RevitModel.KeywordTableGTJ）。
-    /// OK stores the edited rules in the model's table and in Keywords.xml in the user folder
-    /// and closes with DialogResult.OK; Cancel leaves the rules as they were.
+    /// OK stores the edited rules in the model's table and in Keywords.xml in the user folder,
+    /// gives the open model's types the types of the new rules and closes with DialogResult.OK;
+    /// Cancel leaves the rules as they were.
     /// </summary>
     public class TransformRuleForm : Form
     {
@@ -48,6 +49,7 @@ namespace Revit2GFCControls
                 Directory.CreateDirectory(Global.Current().UserPath);
             m_viewModel.Updata();
             m_viewModel.WriteXML(Global.Current().UserPath + "\\Keywords.xml");
+            RevitController.ApplyKeywordRules();
         }
 
         protected override void Dispose(bool disposing)

@@ -13,14 +13,14 @@ namespace Revit2GFC.Tests
         /// <summary>
         /// The rule window's view model edits a keyword and writes the rules as the window's Apply
         /// does (the grid into RevitModel.KeywordTableGTJ, the table into Keywords.xml in the user
-        /// folder); the conversion of the next opening of the model reads them. The user's own
-        /// Keywords.xml, if any, is put back afterwards.
+        /// folder); the conversion of the next opening of the model, saved before with no types
+        /// confirmed, reads them. The user's own Keywords.xml, if any, is put back afterwards.
         /// </summary>
         [Fact]
         public void RulesTheViewModelWritesGiveTheNextConversionItsTypes()
         {
             string model = WizardModel.Copy();
-            HostFixture.StartHost(model, new StringWriter());
+            HostFixture.StartHost(model, new StringWriter()).Run("save");
             Assert.Equal("砌体墙", TypeOf("GQ 200"));
 
             string rules = Path.Combine(Global.Current().UserPath, "Keywords.xml");

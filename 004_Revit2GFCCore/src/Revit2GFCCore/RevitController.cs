@@ -24,7 +24,7 @@ namespace Revit2GFCCore
         /// elements of the document and of each loaded link by type with their cost-model types
         /// (stored mappings first, else the keyword rules), builds the floors from the levels
         /// (or the stored floors of the last confirmed export settings) and files the elements by
-        /// floor. With save, the type table is kept in the document's stored data.
+        /// floor. The type table is stored only where a person confirms the types.
         /// </summary>
         public static void Start(Document document, bool save = true)
         {
@@ -51,10 +51,21 @@ namespace Revit2GFCCore
             {
                 data.BuildFloorTable();
             }
-            if (save)
+        }
+
+        /// <summary>
+        /// Gives the open model's family types their cost-model types again, as an opening does:
+        /// the stored ones, else those of the keyword rules now in force.
+        /// </summary>
+        public static void ApplyKeywordRules()
+        {
+            foreach (RevitData data in RevitModel.Current().RevitDataCollection)
             {
-                storage.SetNORMERIXTypeTable();
+                data.NORMERIXTypeTable.Clear();
+                data.ElementTransData.Clear();
+                data.Elements.ToList().ForEach(data.AddElement);
             }
+            ApplyStoredTypes(StoragerManager.GetInstance(RevitModel.Current().CurDocument));
         }
 
         /// <summary>
@@ -345,7 +356,16 @@ namespace Revit2GFCCore
                     model.RevitDataCollection.Add(linkData);
                 }
             }
+            ApplyStoredTypes(storage);
+        }
 
+        /// <summary>
+        /// Applies the stored confirmed mappings, then the stored type table, to the open model's
+        /// RevitData.
+        /// </summary>
+        private static void ApplyStoredTypes(StoragerManager storage)
+        {
+            RevitModel model = RevitModel.Current();
             Dictionary<int, Dictionary<FamilyTag, ElementTransInfo>> storedMappings = storage.GetElementTransData();
             Dictionary<int, Dictionary<FamilyTag, string>> storedTypes = storage.GetNORMERIXTypeTable();
             foreach (RevitData data in model.RevitDataCollection)

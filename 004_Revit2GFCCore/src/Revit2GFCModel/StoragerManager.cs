@@ -285,7 +285,7 @@ namespace Revit2GFCModel
 
         /// <summary>
         /// Takes the open model's settings (first setup done, floor split, elevation type, face
-        /// ranges), its type table and, once the export settings have been confirmed, its
+        /// ranges) and, once the export settings have been confirmed, its type table, its
         /// confirmed type mappings, its project settings and its floors; then stores all held
         /// values in the document, inside a transaction of its own when none is open.
         /// </summary>
@@ -300,9 +300,9 @@ namespace Revit2GFCModel
                 values[FloorTypeKey] = FloorModel.Current().CurFloorType;
                 values[WallFaceSetValKey] = Format(model.WallRefValue);
                 values[FloorFaceSetValKey] = Format(model.GroundRefValue);
-                SetNORMERIXTypeTable();
                 if (!model.IsFirstSetProject)
                 {
+                    SetNORMERIXTypeTable();
                     SetDocumentRows(ElementTransDataKey, data => data.ElementTransData.Where(item => item.Value.IsTrans)
                         .Select(item => Row(TagFields(item.Key), TransFields(item.Value))));
                     SetProjectSetInfo(model.ProjectInfoSettingTable);
