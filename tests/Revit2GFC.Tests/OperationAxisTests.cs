@@ -26,7 +26,8 @@ namespace Revit2GFC.Tests
             UV insertPt = null;
             AxisUtils.AnalysisLineAxisData(axis, ref verDatas, ref horDatas, ref offsetAngle, ref axisAngle, ref insertPt);
 
-            // Lines across go to horDatas, lines up to verDatas, each with the spacing (mm) to the next.
+            // Lines across go to horDatas, lines up to verDatas, each with the spacing (mm) to the next,
+            // whichever way A, the first line across, was drawn.
             Assert.Equal(new[] { "A", "B" }, Names(horDatas));
             Assert.Equal(new double[] { 9144, int.MinValue }, Distances(horDatas));
             Assert.Equal(new[] { "1", "2", "3" }, Names(verDatas));

@@ -29,11 +29,12 @@ namespace Revit2GFC.Tests
         }
 
         [Fact]
-        public void IsPodetiumTellsPrismsFromTaperedColumns()
+        public void IsPodetiumTellsPrismsRoundOnesIncludedFromTaperedColumns()
         {
             RevitData data = OperationModel.Open("ops-columns.xml");
 
             Assert.True(GCLColumnoperation.IsPodetium(data.Get(400)));
+            Assert.True(GCLColumnoperation.IsPodetium(data.Get(402)));
             Assert.False(GCLColumnoperation.IsPodetium(data.Get(401)));
         }
 

@@ -52,17 +52,22 @@ namespace RevitGeometryUtil
         }
 
         /// <summary>
-        /// The angle in plan (XY) from the direction of the first line to the direction of the
-        /// second, counter-clockwise positive, in (-π, π]. For a first line along +X and a second
-        /// along +Y it is π/2 (GfcAxis then takes the first line's group as the lines across).
+        /// The angle in plan (XY) from the first line to the second, counter-clockwise positive,
+        /// whichever way each line was drawn: each is taken along the direction that points to +Y
+        /// (to +X when it runs along X), so the angle is in (-π, π). For a line along X and one
+        /// along Y it is π/2, and -π/2 the other way round (GfcAxis then takes the group of the
+        /// first line of a positive angle as the lines across).
         /// </summary>
         public static double GetTwoLineAngle(Line line1, Line line2)
         {
-            XYZ dir1 = line1.Direction;
-            XYZ dir2 = line2.Direction;
-            double cross = dir1.X * dir2.Y - dir1.Y * dir2.X;
-            double dot = dir1.X * dir2.X + dir1.Y * dir2.Y;
-            return Math.Atan2(cross, dot);
+            return GetPlanAngle(line2) - GetPlanAngle(line1);
+        }
+
+        private static double GetPlanAngle(Line line)
+        {
+            XYZ dir = line.Direction;
+            bool reversed = dir.Y < -Epsilon || (Math.Abs(dir.Y) <= Epsilon && dir.X < 0);
+            return reversed ? Math.Atan2(-dir.Y, -dir.X) : Math.Atan2(dir.Y, dir.X);
         }
 
         /// <summary>

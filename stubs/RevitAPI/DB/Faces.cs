@@ -67,6 +67,9 @@ namespace Autodesk.Revit.DB
 
         public abstract double Area { get; }
 
+        /// <summary>The flux of the position vector through the face (its integral of p·n).</summary>
+        internal abstract double PositionFlux { get; }
+
         public IList<CurveLoop> GetEdgesAsCurveLoops()
         {
             var result = new List<CurveLoop>();
@@ -234,6 +237,8 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        internal override double PositionFlux => Origin.DotProduct(FaceNormal) * Area;
+
         public override Mesh Triangulate(double levelOfDetail)
         {
             var uv = UVLoops();
@@ -296,6 +301,10 @@ namespace Autodesk.Revit.DB
         internal double Radius { get; }
 
         public override double Area => Radius * (a1 - a0) * height;
+
+        /// <summary>p·n is the radius plus the origin's part along the radial direction.</summary>
+        internal override double PositionFlux =>
+            sign * Radius * height * (Origin.DotProduct(xDir) * (Math.Sin(a1) - Math.Sin(a0)) - Origin.DotProduct(yDir) * (Math.Cos(a1) - Math.Cos(a0)) + Radius * (a1 - a0));
 
         private double AngleOf(XYZ v)
         {

@@ -61,6 +61,11 @@ namespace Autodesk.Revit.DB
         {
             base.ReadData(node);
             shapeEdited = (bool?)node.Attribute("shapeEdited") ?? false;
+            // As in Revit, every floor has its type's thickness (read-only) and the structural flag.
+            if (get_Parameter(BuiltInParameter.FLOOR_ATTR_THICKNESS_PARAM) == null)
+                AddParameter("厚度", BuiltInParameter.FLOOR_ATTR_THICKNESS_PARAM, StorageType.Double, Thickness(BuiltInParameter.FLOOR_ATTR_THICKNESS_PARAM), true);
+            if (get_Parameter(BuiltInParameter.FLOOR_PARAM_IS_STRUCTURAL) == null)
+                AddParameter("结构", BuiltInParameter.FLOOR_PARAM_IS_STRUCTURAL, StorageType.Integer, 0);
         }
 
         internal override void WriteData(XElement node)

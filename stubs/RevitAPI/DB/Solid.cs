@@ -64,8 +64,9 @@ namespace Autodesk.Revit.DB
             }
         }
 
-        /// <summary>The volume by the divergence theorem over the faces' triangles.</summary>
-        public double Volume => Math.Abs(Triangles.Sum(t => t[0].DotProduct(t[1].CrossProduct(t[2]))) / 6);
+        /// <summary>The volume by the divergence theorem over the faces: exact for planar faces and
+        /// cylinder pieces.</summary>
+        public double Volume => Math.Abs(faces.Sum(f => f.PositionFlux)) / 3;
 
         internal IEnumerable<XYZ> Points() => faces.SelectMany(f => f.AllEdges()).SelectMany(e => e.Curve.Tessellate());
 
