@@ -29,7 +29,7 @@ namespace ModelCheck
             FamilyInstance instance = element as FamilyInstance;
             if (instance != null)
             {
-                Parameter param = instance.Symbol.get_Parameter(BuiltInParameter.ROOF_ATTR_WIDTH_PARAM);
+                Parameter param = instance.Symbol.get_Parameter(BuiltInParameter.FAMILY_WIDTH_PARAM);
                 if (param != null)
                 {
                     // API values are converted to millimetres before the comparison, so the limit
