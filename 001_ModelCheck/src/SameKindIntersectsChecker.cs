@@ -148,8 +148,9 @@ namespace ModelCheck
             /*图元可能已经不存在了*/
             if (element != null)
             {
-                ICollection<ElementId> relationElementIds = GetRelationElement(element, result.RelationIDs(),intersectType);
-                if (relationElementIds == null || relationElementIds.Count == 0)
+                IList<ElementId> relationElementIds = GetRelationElement(element, result.RelationIDs(),intersectType);
+                IList<ElementId> realRelationIds = relationElementIds == null ? null : EdoCommonOperation.FilterRealIntersectElements(curDoc, element, relationElementIds);
+                if (realRelationIds == null || realRelationIds.Count == 0)
                 {
                     update = true;
                 }
