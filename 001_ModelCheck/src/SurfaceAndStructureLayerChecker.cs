@@ -47,6 +47,7 @@ namespace ModelCheck
             List<Element> elems = RevitController.FilterElementByNORMERIXType(gldType, curData);
             List<ElementId> ids = new List<ElementId>();
             foreach (Element e in elems) ids.Add(e.Id);
+            if (ids.Count == 0) return new List<Element>();
             //构件是否在参考构件内部
             BoundingBoxIsInsideFilter insideFilter = new BoundingBoxIsInsideFilter(outline,0.1);
             FilteredElementCollector collectorInside = new FilteredElementCollector(curDoc, ids);
@@ -85,8 +86,9 @@ namespace ModelCheck
             foreach (Element el in hostElems)
             {
                 Wall wall = el as Wall;
-                // The candidates are filtered only by type keyword; a non-wall candidate would
-                // leave wall null and throw here.
+                // The candidates are filtered only by type keyword; a non-wall candidate leaves
+                // wall null and is skipped.
+                if (wall == null) { continue; }
                 LocationCurve loc = wall.Location as LocationCurve;
                 Curve c = loc.Curve;
                 // A straight finish only pairs with a straight wall, and an arc only with an arc.

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using Autodesk.Revit.DB;
 using ModelCheck;
 using NPOI.SS.UserModel;
@@ -59,6 +60,20 @@ namespace Revit2GFC.Tests
 
             Open(HostFixture.Sample(model + "-ok.xml"));
             Assert.Empty(Check(kind));
+        }
+
+        [Fact]
+        public void AFinishWithNoWallInTheModelHasNoHost()
+        {
+            string path = HostFixture.CopyOfSample("check-surface-and-structure-layer.xml");
+            XDocument model = XDocument.Load(path);
+            model.Root.Elements("Element").Single(e => (string)e.Attribute("id") == "100").Remove();
+            model.Save(path);
+            Open(path);
+
+            CheckResult result = Assert.Single(Check(CheckKind.SurfaceAndStructureLayer));
+            Assert.Equal(101, result.CurElement);
+            Assert.Contains("无主体", result.Descript);
         }
 
         [Fact]

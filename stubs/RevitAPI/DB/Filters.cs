@@ -167,9 +167,10 @@ namespace Autodesk.Revit.DB
             this.document = document ?? throw new ArgumentNullException(nameof(document));
         }
 
-        /// <summary>A collector over the given elements.</summary>
+        /// <summary>A collector over the given elements; like Revit, it refuses an empty collection.</summary>
         public FilteredElementCollector(Document document, ICollection<ElementId> elementIds) : this(document)
         {
+            if (elementIds.Count == 0) throw new ArgumentException("The input element id collection is empty.");
             ids = new HashSet<int>(elementIds.Select(i => i.IntegerValue));
         }
 
