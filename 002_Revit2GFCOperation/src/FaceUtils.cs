@@ -20,15 +20,14 @@ namespace Revit2GFCOperation
             double currMax = GetFaceMaxElev(left);
             double nextMin = GetFaceMinElev(right);
             double nextMax = GetFaceMaxElev(right);
-            // The face that starts lower decides the overlap: it is that face's top minus the
-            // other face's bottom. For example, spans [0,3] and [2,5] overlap by 1. Spans [0,1]
-            // and [2,5] give -1, which is clamped to 0. When one span contains the other, the
-            // result can exceed the shorter span.
+            // The overlap is the lower of the two tops minus the higher of the two bottoms. For
+            // example, spans [0,3] and [2,5] overlap by 1. Spans [0,1] and [2,5] give -1, which
+            // is clamped to 0. When one span contains the other, the result is the shorter span.
             if (currMin <= nextMin) {
-                double length = currMax - nextMin;
+                double length = Math.Min(currMax, nextMax) - nextMin;
                 return length < 0 ? 0 : length;
             } else {
-                double length = nextMax - currMin;
+                double length = Math.Min(nextMax, currMax) - currMin;
                 return length < 0 ? 0 : length;
             }
         }
@@ -622,30 +621,18 @@ namespace Revit2GFCOperation
         /// 判断多段线是否逆时针
         /// </summary>
         public static bool IsAntiClockWise(List<Curve> listCurves) {
-            // Only the start points of the curves are used, so arcs are treated as straight
-            // chords.
-            List<XYZ> xyzList = listCurves.Select(curve => curve.GetEndPoint(0)).ToList();
+            // Each curve is tessellated and its end point dropped, since it is the next curve's
+            // start point, so arcs keep their bulge.
+            List<XYZ> xyzList = listCurves.SelectMany(curve => { IList<XYZ> pts = curve.Tessellate(); return pts.Take(pts.Count - 1); }).ToList();
             int polySize = xyzList.Count;
-            int count = 0;
+            double area = 0;
             for (int i = 0; i < polySize; i++) {
-                // Every consecutive triple of vertices, wrapping around, votes by the sign of its
-                // turn. The majority decides orientation, and ties (count 0) count as
-                // counter-clockwise. This majority vote is not a signed-area test, so a concave
-                // outline can be misjudged.
+                // The signed area (shoelace sum) decides orientation; a zero area counts as
+                // counter-clockwise.
                 int j = (i + 1) % polySize;
-                int l = (i + 2) % polySize;
-                //|i, j, l|
-                double xproduct = (xyzList[j].X - xyzList[i].X) * (xyzList[l].Y - xyzList[j].Y)
-                              - (xyzList[j].Y - xyzList[i].Y) * (xyzList[l].X - xyzList[j].X);
-                if (xproduct < 0) {
-                    //clockWise
-                    count--;
-                } else if (xproduct > 0) {
-                    //counterclockWise
-                    count++;
-                }
+                area += xyzList[i].X * xyzList[j].Y - xyzList[j].X * xyzList[i].Y;
             }
-            if (count < 0) {
+            if (area < 0) {
                 //clockWise
                 return false;
             } else {
