@@ -116,9 +116,10 @@ namespace Revit2GFCOperation
             }
             else
             {
-                // A closed circle comes back as a single arc edge, so one arc curve is taken as a
-                // circle.
-                if (curveArr.Size == 1 && curveArr[0] is Arc)
+                // A closed circle comes back as one or more arc edges in a single loop sharing one
+                // centre, so such curves are taken as a circle.
+                Arc firstArc = curveArr.Size > 0 ? curveArr[0] as Arc : null;
+                if (firstArc != null && face.EdgeLoops.Size == 1 && curveArr.Cast<Curve>().All(c => c is Arc && ((Arc)c).Center.IsAlmostEqualTo(firstArc.Center)))
                 {
                     Arc arc = curveArr[0] as Arc;
                     section = new CircleSection();
