@@ -127,6 +127,8 @@ namespace Revit2GFCOperation
         {
             IList<Element> listFloor = data.FilterElementByNORMERIXType("现浇板");
             var idsFloor = listFloor.Select(curEle => curEle.Id).ToList();
+            if (idsFloor.Count < 1)
+                return null;
             BoundingBoxXYZ box = element.get_BoundingBox(null);
             Outline outLine = new Outline(box.Min, box.Max);
             BoundingBoxIsInsideFilter bbsifminmax = new BoundingBoxIsInsideFilter(outLine, 0.1);

@@ -79,6 +79,8 @@ namespace Revit2GFC.Tests
 
             Assert.Equal(131, GCLOtherOperation.GetSumpHost(data.Get(130), data).Id.IntegerValue);
             Assert.Null(GCLOtherOperation.GetSumpHost(data.Get(132), data));
+            // The model holds no cast-in-place slab.
+            Assert.Null(GCLSlabOperation.GetHostFloor(data.Get(200), data));
         }
     }
 }
