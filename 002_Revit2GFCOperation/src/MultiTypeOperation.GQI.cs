@@ -32,9 +32,8 @@ namespace Revit2GFCOperation
             var solids = new List<Solid>();
             var meshs = new List<Mesh>();
             GeometryUtil.GetSolidsAndMeshs(element, ref solids, ref meshs, false);
-            // TakeWhile stops at the first empty or zero-volume solid, so any valid solids after
-            // it are ignored and the check fails.
-            var passSolids = solids.TakeWhile(s => s.Volume > 0 && s.Faces.Size > 0).ToList();
+            // Empty or zero-volume solids are skipped; only solids with volume and faces are kept.
+            var passSolids = solids.Where(s => s.Volume > 0 && s.Faces.Size > 0).ToList();
             // Exactly one solid forming a single connected volume is required; anything split or
             // composite is not treated as a prism.
             if (passSolids.Count == 1 && SolidUtils.SplitVolumes(passSolids[0]).Count == 1)
