@@ -21,6 +21,10 @@ namespace Revit2GFCOperation
                 ids.Add(e.Id);
                 
             }
+            if (ids.Count == 0)
+            {
+                return null;
+            }
             // Hosts are found by bounding-box overlap only, so a nearby host that merely touches
             // the box may be returned.
             FilteredElementCollector collector = new FilteredElementCollector(data.Document, ids);

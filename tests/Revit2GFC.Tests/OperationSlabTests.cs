@@ -25,6 +25,8 @@ namespace Revit2GFC.Tests
 
             Assert.Equal(120, GCLSlabOperation.GetHostFloor(data.Get(121), data).Id.IntegerValue);
             Assert.Null(GCLSlabOperation.GetHostFloor(data.Get(122), data));
+            // The model holds no raft or pile cap to host a pit.
+            Assert.Null(GCLOtherOperation.GetSumpHost(data.Get(122), data));
 
             Assert.False(GCLSlabOperation.IsSlabAbnormitySolid(data.Get(120)));
             Assert.True(GCLSlabOperation.IsSlabAbnormitySolid(data.Get(123)));
