@@ -226,9 +226,9 @@ namespace Revit2GFCOperation
 
                     //取消连接
                     IList<ElementId> ids = revitData.SelectElement.Select(e => e.Id).ToList();
-                    feCollector = new FilteredElementCollector(doc, ids);
-                    IList<Wall> walls=
-                        feCollector.OfClass(typeof(Wall)).OfType<Wall>()
+                    // A collector refuses an empty id list, so nothing is selected means no walls.
+                    IList<Wall> walls = ids.Count == 0 ? new List<Wall>() :
+                        new FilteredElementCollector(doc, ids).OfClass(typeof(Wall)).OfType<Wall>()
                         .Where(e => e.WallType.Kind == WallKind.Basic).ToList();
                     foreach (Wall wall in walls)
                     {
@@ -395,8 +395,9 @@ namespace Revit2GFCOperation
                     // been deleted.
                     SumpPreProcess(revitData);
                 }
-                catch
+                catch (Exception ex)
                 {
+                    Debug.Print("devuser::ex.Message = {0}", ex.Message);
                     if (trans.GetStatus() == TransactionStatus.Started)
                         trans.RollBack();
                 }
