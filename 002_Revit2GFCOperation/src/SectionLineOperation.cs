@@ -245,8 +245,8 @@ namespace Revit2GFCOperation
                 var result = outResult[0];
                 if (null == result) return intersectionXyz;
                 var newXyz = result.XYZPoint;
-                // Both ends take the start Z. That holds exactly only for level lines.
-                newXyz = new XYZ(newXyz.X, newXyz.Y, actualCurveStartXyz.Z);
+                // Each end keeps the Z of the end being moved.
+                newXyz = new XYZ(newXyz.X, newXyz.Y, intersectionXyz.Z);
                 return newXyz;
             }
             catch (Exception)
@@ -575,6 +575,7 @@ namespace Revit2GFCOperation
                         actualCurve = otherCurves[i];
                         actualCurves.Add(actualCurve);
                         otherCurves.RemoveAt(i);
+                        bBreak = false;
                         break;
                     }
                     // An edge that does not touch the current chain end sets the stop flag. The
