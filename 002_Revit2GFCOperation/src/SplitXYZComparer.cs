@@ -18,12 +18,12 @@ namespace Revit2GFCOperation
         }
 
         /// <summary>
-        /// Truncating the coordinate sum means points that are almost equal can still get different
-        /// hashes when they straddle an integer boundary. Hash-set matching can then miss them.
+        /// A constant hash keeps points that are almost equal in the same bucket, since tolerance-based
+        /// equality cannot be split into buckets consistently. Matching then relies on Equals alone.
         /// </summary>
         public int GetHashCode(XYZ obj)
         {
-            return (int)(obj.X + obj.Y + obj.Z);
+            return 0;
         }
 
         public static SplitXYZComparer Comparer = new SplitXYZComparer();
