@@ -40,6 +40,10 @@ namespace Revit2GFCOperation
                 Wall wall = element as Wall;
                 WallType wallType = wall.WallType;
                 CompoundStructure structure = wallType.GetCompoundStructure();
+                if (structure == null)
+                {
+                    return "现浇混凝土";
+                }
                 int index = structure.GetFirstCoreLayerIndex();
                 // A negative index means the type has no core layer. Every fallback path returns
                 // the same default material name.
@@ -87,6 +91,8 @@ namespace Revit2GFCOperation
 
             // 获取核心层层数据，墙体厚度
             CompoundStructure cs = wallType.GetCompoundStructure();
+            if (null == cs)
+                return 0;
             int firstIndex = cs.GetFirstCoreLayerIndex();
             int lastIndex = cs.GetLastCoreLayerIndex();
             // This also rejects the -1 indices returned for structures without a core.
@@ -148,6 +154,8 @@ namespace Revit2GFCOperation
             }
 
             CompoundStructure cs = wallType.GetCompoundStructure();
+            if (null == cs)
+                return curve;
             double offset = 0.0;
             int firstCoreLayerIndex = cs.GetFirstCoreLayerIndex();
             double CoreDis = GetCoreLayersThickness(elem);
