@@ -25,6 +25,7 @@ namespace Revit2GFCControls.ElementTransRule.Views
         /// Owning step form; its tree lists are refreshed after the rules are saved.
         /// </summary>
         Step2_GALMEDEX mainFrm = null;
+        private bool applyFailed = false;
         public ElementTransRule(Step2_GALMEDEX parentFrm)
         {
             InitializeComponent();
@@ -164,17 +165,20 @@ namespace Revit2GFCControls.ElementTransRule.Views
             }
             catch (System.Exception ex)
             {
+                applyFailed = true;
+                MessageBox.Show(ex.Message);
             }
         }
 
         /// <summary>
-        /// OK saves like Apply and then closes; because Apply swallows its own exceptions, the
-        /// window closes even when saving failed.
+        /// OK saves like Apply and then closes; when saving failed, the window stays open.
         /// </summary>
         private void Button_Click_3(object sender, RoutedEventArgs e)
         {
+            applyFailed = false;
             Button_Click_2(sender, e);
-            Close();
+            if (!applyFailed)
+                Close();
         }
 
         private void ListBox_SelectionChanged_1(object sender, SelectionChangedEventArgs e)
