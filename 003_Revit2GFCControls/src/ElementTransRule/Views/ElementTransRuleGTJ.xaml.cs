@@ -165,6 +165,7 @@ namespace Revit2GFCControls.ElementTransRule.Views
             }
             catch (Exception ee)
             {
+                System.Windows.Forms.MessageBox.Show("保存失败：" + ee.Message, "提示");
             }
         }
 
