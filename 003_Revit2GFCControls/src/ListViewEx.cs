@@ -203,7 +203,10 @@ namespace Revit2GFCControls
                 editBox.Hide();
             }
             if (e.KeyChar == 27)
+            {
+                editBox.Text = m_strSubItemText;
                 editBox.Hide();
+            }
         }
 
         /// <summary>
