@@ -303,6 +303,12 @@ namespace Revit2GFCControls
 
 		private void btnCheck_Click(object sender, EventArgs e)
 		{
+			if (curData == null)
+			{
+				Close();
+				return;
+			}
+
 			UserTrackingAction.GetInstance().SendTrackingInfo(curData.Document, "20819", "", "");
 
 			// Order matters: floors and elements must be stored on curData before
@@ -347,6 +353,8 @@ namespace Revit2GFCControls
 			}
 
 			enableLevelSelect(false);
+			treeViewLevel.Nodes.Clear();
+			initLevelTreeView();
 			return;
 		}
 

@@ -59,6 +59,19 @@ namespace Revit2GFC.Tests
             Assert.Equal(100, Assert.Single(ResourceManager.MCModel().Total).CurElement);
         }
 
+        [Fact]
+        public void BackToTheCurrentFloorChoosesItAlone()
+        {
+            HostFixture.StartHost(HostFixture.Sample("building.xml"), new StringWriter());
+            var form = new ModelCheckForm();
+            form.Show();
+            Control<RadioButton>(form, "rbSelectLevel").PerformClick();
+            Control<RadioButton>(form, "rbCurrentLevel").PerformClick();
+            Control<Button>(form, "btnCheck").PerformClick();
+
+            Assert.Equal(new[] { "1F" }, form.CurData.Levels.Where(level => level.Selected).Select(level => level.Name));
+        }
+
         /// <summary>
         /// A click on the node's check box, drawn just left of its text.
         /// </summary>
