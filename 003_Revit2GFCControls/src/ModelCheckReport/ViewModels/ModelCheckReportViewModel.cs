@@ -381,8 +381,9 @@ namespace Revit2GFCControls.ModelCheckReport.ViewModels
 
         public void AutoCorrectModelCommandExecute(CheckResult currentResult, UIDocument uiDoc)
         {
-            // Tracking is sent on every call, before the result is checked.
-            UserTrackingAction.GetInstance().SendTrackingInfo(uiDoc.Document, "20816", "", "");
+            // Tracking is sent on every call with a document, before the result is checked.
+            if (uiDoc != null)
+                UserTrackingAction.GetInstance().SendTrackingInfo(uiDoc.Document, "20816", "", "");
             if (currentResult == null || currentResult.Perfect)
             {
                 return;
