@@ -184,7 +184,9 @@ namespace Revit2GFCControls.ModelCheckReport.Views
                 cob_ModelCheckItems.SelectedValuePath = "序号";
 
                 //构件类型
+                cob_ElementTypeItems.PopBox.DropDownClosed -= new EventHandler(ElementTypePopBox_DropDownClosed);
                 cob_ElementTypeItems.PopBox.DropDownClosed += new EventHandler(ElementTypePopBox_DropDownClosed);
+                cob_ModelCheckItems.PopBox.DropDownClosed -= new EventHandler(ModelCheckPopBox_DropDownClosed);
                 cob_ModelCheckItems.PopBox.DropDownClosed += new EventHandler(ModelCheckPopBox_DropDownClosed);
 
                 //初始默认全选表格内容
