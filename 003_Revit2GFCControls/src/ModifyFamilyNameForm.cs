@@ -305,6 +305,7 @@ namespace Revit2GFCControls
             g.DrawImage(image, rect, 0, -2, 16, 23, GraphicsUnit.Pixel, attr);  //icon偏移 -2
             g.DrawImage(img2, rect2, 0, -2, 16, 16, GraphicsUnit.Pixel, attr);  //check偏移 -2
             attr.Dispose();
+            img2.Dispose();
         }
 
         //绘制连接线
@@ -632,14 +633,14 @@ namespace Revit2GFCControls
 
                 String newName = "";
 
-                if (this.checkBoxCopyCategory.Checked)
+                if (this.checkBoxCopyCategory.Checked && item.Parent != null && item.Parent.Parent != null)
                 {
                     string catName = item.Parent.Parent.SubItems[0].Text;
 
                     newName = newName + catName + "-";
                 }
 
-                if (this.checkBoxCopyFamily.Checked)
+                if (this.checkBoxCopyFamily.Checked && item.Parent != null)
                 {
                     string familyName = item.Parent.SubItems[0].Text;
                     newName = newName + familyName + "-";
