@@ -87,11 +87,12 @@ namespace Revit2GFCControls
                             subLVI.ImageIndex = 1;
                             subLVI.Text = item.Name;
                             subLVI.Tag = item;
-                            // A leaf gets a second cell only if a mapping already exists; the
-                            // click handler reads SubItems[1], so unmapped leaves rely on the list
-                            // control for that cell.
+                            // Every leaf gets a second cell, empty when no mapping exists yet,
+                            // because the click handler reads SubItems[1].
                             if (curData.NORMERIXTypeTable.ContainsKey(item))
                                 subLVI.SubItems.Add(curData.NORMERIXTypeTable[item]);
+                            else
+                                subLVI.SubItems.Add("");
                             lvi.Items.Add(subLVI);
                         }
                     }
@@ -158,7 +159,7 @@ namespace Revit2GFCControls
             if (lvi == null)
                 return;
             // Only leaf rows are editable; category and family rows are ignored.
-            if (lvi.ChildrenCount > 0)
+            if (lvi.ChildrenCount > 0 || !(lvi.Tag is Revit2GFCModel.FamilyTag))
                 return;
 
             //定位控件位置
