@@ -70,6 +70,7 @@ namespace Revit2GFCControls.NavigationPage
             cboElevType.Items.AddRange(new object[] { StructureLevel, BuildLevel, AllLevel });
             // Removing the unavailable types and setting SelectedIndex raises
             // cboElevType_SelectedIndexChanged, which may already load data.
+            FloorModel.Current().BuildRFloor(RevitController.GetDocLinkIds());
             loadElevType(FloorModel.Current().RFloors);
             loadData();
             // The stored type is assigned before SelectedIndex changes, so the change handler
@@ -184,7 +185,7 @@ namespace Revit2GFCControls.NavigationPage
                     object objOldValue = nodes.GetProperty(strName);
                     // Only properties that differ from the stored string are updated. The storey
                     // setting is saved only when at least one property changed.
-                    if (!nodes.GetProperty(strName).Equals(strValue))
+                    if (!strValue.Equals(objOldValue))
                     {
                         bChange = true;
                         nodes.UpdateProperty(strName, strValue);
@@ -594,7 +595,7 @@ namespace Revit2GFCControls.NavigationPage
                 // is restored.
                 if (_lastScrollPosition != -1)
                 {
-                    floorGridView.FirstDisplayedScrollingRowIndex = _lastScrollPosition;
+                    floorGridView.FirstDisplayedScrollingRowIndex = Math.Min(_lastScrollPosition, floorGridView.Rows.Count - 1);
                 }
                 // The element settings grid is filled only for these product names, starting with
                 // the top storey.
