@@ -2057,7 +2057,7 @@ namespace Revit2GFCControls.NavigationPage
 
                 if (hasRvtLink)
                 {
-                    revitLevelItem.SubItems.Add("");
+                    while (revitLevelItem.SubItems.Count < 5) revitLevelItem.SubItems.Add("");
                     revitLevelItem.Items.Add(strCategory);
                 }
                 else
@@ -2549,7 +2549,7 @@ namespace Revit2GFCControls.NavigationPage
                 if (curItem.SubItems.Count > 3)
                 {
                     string normerixCategary = Utility.GetNormerixCategory(curItem.SubItems[3].Text, ref strTrueOrFalse);
-                    if (!strTrueOrFalse || m_cbNormerixType.Text == "砌体墙")
+                    if (!strTrueOrFalse || curItem.SubItems[3].Text == "砌体墙")
                     {
                         curItem.SubItems[4].Text = "";
                     }
