@@ -231,6 +231,8 @@ namespace Revit2GFCControls.NavigationPage
                     }
                     catch (Exception)
                     {
+                        msgForm.Close();
+                        throw;
                     }
 
                     if (null != msgForm)
