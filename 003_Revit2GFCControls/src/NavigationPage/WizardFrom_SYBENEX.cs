@@ -491,6 +491,7 @@ namespace Revit2GFCControls.NavigationPage
             }
             catch (Exception ex)
             {
+                throw;
             }
         }
 
