@@ -61,13 +61,18 @@ namespace Revit2GFC.Tests
         public void ExportWithNoFloorChosenIsRefusedAndChangesNothing()
         {
             Host host = Finish(WizardModel.Copy());
-            Export(host, form =>
+            DialogResult afterRefusal = DialogResult.OK;
+            Result result = Export(host, form =>
             {
                 Press(form, "m_levelUnSelectAllBtn");
                 Press(form, "m_exportBtn");
+                afterRefusal = form.DialogResult;
+                Press(form, "m_cancelBtn");
             });
 
             Assert.Contains("没有选择楼层，请重新选择", output.ToString());
+            Assert.Equal(DialogResult.None, afterRefusal);
+            Assert.Equal(Result.Cancelled, result);
             Assert.All(RevitModel.Current().RevitDataCollection, data => Assert.Empty(data.SelectElement));
             Assert.Null(StoragerManager.GetInstance(RevitModel.Current().CurDocument).GetExportFloorData());
         }

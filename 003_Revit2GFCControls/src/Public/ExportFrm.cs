@@ -55,6 +55,7 @@ namespace Revit2GFCControls.Public
         #region Fields
 
         private Dictionary<int, HashSet<QCElementInfo>> elementTreeDatas = new Dictionary<int, HashSet<QCElementInfo>>();
+        private bool bExportOk = false;
         #endregion
 
         #region User Track
@@ -267,7 +268,16 @@ namespace Revit2GFCControls.Public
             for (int curDocCount = 0; curDocCount < elementTreeDatas.Count; curDocCount++)
             {
 
-                var data = RevitModel.Current().RevitDataCollection[curDocCount];
+                RevitData data = null;
+                int docKey = elementTreeDatas.ElementAt(curDocCount).Key;
+                for (int i = 0; i < RevitModel.Current().RevitDataCollection.Count; i++)
+                {
+                    if (RevitModel.Current().RevitDataCollection[i].UniqueID == docKey)
+                    {
+                        data = RevitModel.Current().RevitDataCollection[i];
+                        break;
+                    }
+                }
                 //树型view的结构：项目----专业----family----type
                 string str = "";
                 if (curDocCount == 0)
@@ -699,6 +709,10 @@ namespace Revit2GFCControls.Public
         private void m_exportBtn_Click(object sender, EventArgs e)
         {
             exportData();
+            if (!bExportOk)
+            {
+                return;
+            }
             DialogResult = DialogResult.OK;
 
             Close();
@@ -708,6 +722,7 @@ namespace Revit2GFCControls.Public
         {
             try
             {
+                bExportOk = false;
                 //Step1: get and storage data from user interface. 
                 List<GFloor> selectFloors = GetSelectFloor();
                 // Returning here leaves the document's SelectElement lists and the stored data
@@ -847,6 +862,7 @@ namespace Revit2GFCControls.Public
                     StoragerManager.GetInstance(RevitModel.Current().CurDocument).SetExportFloorData(selectFloors);
 
                 }
+                bExportOk = true;
 
             }
             catch (Exception ex)
