@@ -5,8 +5,8 @@ using Autodesk.Revit.DB;
 namespace Revit2GFCOperation
 {
     /// <summary>
-    /// Equality and ordering use X only. Hashes are the truncated X, so X values within the
-    /// tolerance but on either side of an integer hash differently.
+    /// Equality and ordering use X only. The hash is constant, since equality within a
+    /// tolerance cannot be split into buckets; matching relies on Equals alone.
     /// </summary>
     class ScanXYZComparer:IEqualityComparer<XYZ>,IComparer<XYZ>
     {
@@ -19,7 +19,7 @@ namespace Revit2GFCOperation
         }
         public int GetHashCode(XYZ obj)
         {
-            return (int)obj.X;
+            return 0;
         }
 
         public int Compare(XYZ left, XYZ right)
