@@ -464,7 +464,7 @@ namespace Revit2GFCControls.NavigationPage
                             }
                         }
 
-                        if (bHave)  // DE250
+                        if (bHave)
                         {//把stElements里面 归属到GFloor的favorEle里面temIds
                             // Work on a copy, because IntersectWith changes the set it is called
                             // on. Doing it on stElements would shrink it for the next floor.
@@ -480,10 +480,9 @@ namespace Revit2GFCControls.NavigationPage
                             temIds.IntersectWith(_symbolElement);
                             data.SelectElement.AddRange(temIds); // 把族类型floor中ID相交的设置为导出元素
                         }
-                    }//DE250
+                    }
                 }
 
-                // DE250
                 StoragerManager.GetInstance(RevitModel.Current().CurDocument).SetExportElementData(elementTreeDatas);
                 // Storage is written once, after every document has been processed, so the tree
                 // and floors are saved as one consistent pair.
@@ -539,7 +538,6 @@ namespace Revit2GFCControls.NavigationPage
         private void preBtn_Click(object sender, EventArgs e)
         {
 
-            // DE250
             if (index == 1)
             {
                 closeSubFrm();
@@ -548,7 +546,6 @@ namespace Revit2GFCControls.NavigationPage
             {
                 closeSubFrm();
             }
-            //DE250
 
             index--;
             // index already points to the page being returned to.
@@ -709,7 +706,6 @@ namespace Revit2GFCControls.NavigationPage
                 }
             }
 
-            // DE250
             if (index == 1)
             {
                 // Child windows are closed before leaving page 1.
@@ -741,7 +737,6 @@ namespace Revit2GFCControls.NavigationPage
             {
                 closeSubFrm();
             }
-            // DE250
 
             index++;
             // index now holds the page being entered. Reaching 3 means the last page was
