@@ -149,7 +149,7 @@ namespace ModelCheck
             if (element != null)
             {
                 IList<ElementId> relationElementIds = GetRelationElement(element, result.RelationIDs(),intersectType);
-                IList<ElementId> realRelationIds = relationElementIds == null ? null : EdoCommonOperation.FilterRealIntersectElements(curDoc, element, relationElementIds);
+                IList<ElementId> realRelationIds = EdoCommonOperation.FilterRealIntersectElements(curDoc, element, relationElementIds);
                 if (realRelationIds == null || realRelationIds.Count == 0)
                 {
                     update = true;

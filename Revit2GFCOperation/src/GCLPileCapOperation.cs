@@ -121,9 +121,8 @@ namespace Revit2GFCOperation
                 Arc firstArc = curveArr.Size > 0 ? curveArr[0] as Arc : null;
                 if (firstArc != null && face.EdgeLoops.Size == 1 && curveArr.Cast<Curve>().All(c => c is Arc && ((Arc)c).Center.IsAlmostEqualTo(firstArc.Center)))
                 {
-                    Arc arc = curveArr[0] as Arc;
                     section = new CircleSection();
-                    ((CircleSection)section).Radius = arc.Radius;
+                    ((CircleSection)section).Radius = firstArc.Radius;
                 }
                 else
                 {
