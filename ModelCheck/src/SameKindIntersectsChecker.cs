@@ -150,7 +150,7 @@ namespace ModelCheck
             {
                 IList<ElementId> relationElementIds = GetRelationElement(element, result.RelationIDs(),intersectType);
                 IList<ElementId> realRelationIds = EdoCommonOperation.FilterRealIntersectElements(curDoc, element, relationElementIds);
-                if (realRelationIds == null || realRelationIds.Count == 0)
+                if (realRelationIds.Count == 0)
                 {
                     update = true;
                 }

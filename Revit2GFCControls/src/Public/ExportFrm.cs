@@ -268,16 +268,7 @@ namespace Revit2GFCControls.Public
             for (int curDocCount = 0; curDocCount < elementTreeDatas.Count; curDocCount++)
             {
 
-                RevitData data = null;
-                int docKey = elementTreeDatas.ElementAt(curDocCount).Key;
-                for (int i = 0; i < RevitModel.Current().RevitDataCollection.Count; i++)
-                {
-                    if (RevitModel.Current().RevitDataCollection[i].UniqueID == docKey)
-                    {
-                        data = RevitModel.Current().RevitDataCollection[i];
-                        break;
-                    }
-                }
+                RevitData data = RevitModel.FindRevtiDataById(elementTreeDatas.ElementAt(curDocCount).Key);
                 //树型view的结构：项目----专业----family----type
                 string str = "";
                 if (curDocCount == 0)
