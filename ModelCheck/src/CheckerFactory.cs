@@ -196,7 +196,9 @@ namespace ModelCheck
                 {
                     transactionGroup.RollBack();
                 }
-              
+                // The caller learns that the check failed, instead of reading the partial results
+                // as a finished check.
+                throw;
             }
             finally
             {
@@ -236,15 +238,15 @@ namespace ModelCheck
             string strTimeFilePath = bAuto == true ? "批量模型检查" : "手动模型检查";
             strTimeFilePath += "\\时间统计";
             // The output root is a fixed drive path; the folder is created when it is missing, and
-            // any failure while writing the workbook is swallowed.
+            // any failure while creating it or writing the workbook is swallowed.
             string strResPath = "D:\\ExportInfo\\" + RevitModel.Current().Version + "\\" + strTimeFilePath;
-            if (!Directory.Exists(strResPath))
-            {
-                Directory.CreateDirectory(strResPath);
-            }
-            strResPath = strResPath + "\\" + RevitController.GetDocName(curdata.Document) + "时间统计.xls";
             try
             {
+                if (!Directory.Exists(strResPath))
+                {
+                    Directory.CreateDirectory(strResPath);
+                }
+                strResPath = strResPath + "\\" + RevitController.GetDocName(curdata.Document) + "时间统计.xls";
                 Book excel = new BinBook();
                 excel.setKey(strExcelKeyName, strExcelKeyValue);
                 Sheet sheet = excel.addSheet("模型检查时间统计");
@@ -292,13 +294,13 @@ namespace ModelCheck
             string strLogFilePath = bAuto == true ? "批量模型检查" : "手动模型检查";
             strLogFilePath += "\\错误日志";
             string strResPath = "D:\\ExportInfo\\" + RevitModel.Current().Version + "\\" + strLogFilePath;
-            if (!Directory.Exists(strResPath))
-            {
-                Directory.CreateDirectory(strResPath);
-            }
-            strResPath = strResPath + "\\" + RevitController.GetDocName(RevitModel.Current().CurDocument) + "错误日志.xls";
             try
             {
+                if (!Directory.Exists(strResPath))
+                {
+                    Directory.CreateDirectory(strResPath);
+                }
+                strResPath = strResPath + "\\" + RevitController.GetDocName(RevitModel.Current().CurDocument) + "错误日志.xls";
                 Book excel = new BinBook();
                 excel.setKey(strExcelKeyName, strExcelKeyValue);
                 Sheet sheet = excel.addSheet("模型检查错误日志");
@@ -342,13 +344,13 @@ namespace ModelCheck
             string strTimeFilePath = bAuto == true ? "批量导出" : "手动导出";
             strTimeFilePath += "\\时间统计";
             string strResPath = "D:\\ExportInfo\\" + RevitModel.Current().Version + "\\" + strTimeFilePath;
-            if (!Directory.Exists(strResPath))
-            {
-                Directory.CreateDirectory(strResPath);
-            }
-            strResPath = strResPath + "\\" + RevitController.GetDocName(RevitModel.Current().CurDocument) + "时间统计.xls";
             try
             {
+                if (!Directory.Exists(strResPath))
+                {
+                    Directory.CreateDirectory(strResPath);
+                }
+                strResPath = strResPath + "\\" + RevitController.GetDocName(RevitModel.Current().CurDocument) + "时间统计.xls";
                 Book excel = new BinBook();
                 excel.setKey(strExcelKeyName, strExcelKeyValue);
                 Sheet sheet = excel.addSheet("导出时间统计");
@@ -395,13 +397,13 @@ namespace ModelCheck
             string strLogFilePath = bAuto == true ? "批量导出" : "手动导出";
             strLogFilePath += "\\错误日志";
             string strResPath = "D:\\ExportInfo\\" + RevitModel.Current().Version + "\\" + strLogFilePath;
-            if (!Directory.Exists(strResPath))
-            {
-                Directory.CreateDirectory(strResPath);
-            }
-            strResPath = strResPath + "\\" + RevitController.GetDocName(RevitModel.Current().CurDocument) + "错误日志.xls";
             try
             {
+                if (!Directory.Exists(strResPath))
+                {
+                    Directory.CreateDirectory(strResPath);
+                }
+                strResPath = strResPath + "\\" + RevitController.GetDocName(RevitModel.Current().CurDocument) + "错误日志.xls";
                 Book excel = new BinBook();
                 excel.setKey(strExcelKeyName, strExcelKeyValue);
                 Sheet sheet = excel.addSheet("导出错误日志");

@@ -27,6 +27,10 @@ namespace ModelCheck
             Worksheet objSheet = null;
             try
             {
+                // With no results nothing is exported, and Excel is not started.
+                if (lstResult.Count == 0)
+                    return false;
+
                 // 实例化Excel实例并创建实例
                 objApp = new Microsoft.Office.Interop.Excel.Application();
                 objWorkbook = objApp.Workbooks.Add(Missing.Value);
@@ -37,9 +41,6 @@ namespace ModelCheck
                 objSheet = (Worksheet)objWorkbook.Worksheets[1];
 
                 //导出的结果构建Excel表格头
-                if (lstResult.Count == 0)
-                    return false;
-
                 //弹出导出Excel的进度框
                 ProgressBarForm progress = new ProgressBarForm();
 

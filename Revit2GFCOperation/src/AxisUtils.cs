@@ -23,15 +23,15 @@ namespace Revit2GFCOperation
         /// <returns> 处理后的轴网 </returns>
         public static string GetCorrectAxisName(string axisName)
         {
-            // Letters that read like digits become those digits, in both cases: I/i to 0, O/o to
-            // 1, Z/z to 2; for example "ZIO" becomes "201". Each Replace works on the result of
+            // Letters that read like digits become those digits, in both cases: I/i to 1, O/o to
+            // 0, Z/z to 2; for example "ZIO" becomes "210". Each Replace works on the result of
             // the one before, so the order only matters if a new rule maps one target letter onto
             // another.
-            axisName = axisName.Replace('I', '0');
-            axisName = axisName.Replace('O', '1');
+            axisName = axisName.Replace('I', '1');
+            axisName = axisName.Replace('O', '0');
             axisName = axisName.Replace('Z', '2');
-            axisName = axisName.Replace('i', '0');
-            axisName = axisName.Replace('o', '1');
+            axisName = axisName.Replace('i', '1');
+            axisName = axisName.Replace('o', '0');
             axisName = axisName.Replace('z', '2');
             // ASCII and full-width commas are replaced by a NUL character, not removed, so the
             // string keeps its length.

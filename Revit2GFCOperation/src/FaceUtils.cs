@@ -881,12 +881,14 @@ namespace Revit2GFCOperation
             BoundingBoxXYZ surBox = surface.get_BoundingBox(null);
             BoundingBoxXYZ elemBox = element.get_BoundingBox(null);
 
-            // Both boxes are mapped through surfaceTransform; elemTransform is not used. The
-            // mapped Min and Max are not re-sorted, so a rotation can swap their roles.
+            // Each box is mapped through its own element's transform. The element's mapped
+            // corners are sorted again, since a rotation can swap the roles of Min and Max.
             XYZ surMax=surfaceTransform.OfPoint(surBox.Max);
             XYZ surMin = surfaceTransform.OfPoint(surBox.Min);
-            XYZ elemMax = surfaceTransform.OfPoint(elemBox.Max);
-            XYZ elemMin = surfaceTransform.OfPoint(elemBox.Min);
+            XYZ elemCorner0 = elemTransform.OfPoint(elemBox.Max);
+            XYZ elemCorner1 = elemTransform.OfPoint(elemBox.Min);
+            XYZ elemMax = new XYZ(Math.Max(elemCorner0.X, elemCorner1.X), Math.Max(elemCorner0.Y, elemCorner1.Y), Math.Max(elemCorner0.Z, elemCorner1.Z));
+            XYZ elemMin = new XYZ(Math.Min(elemCorner0.X, elemCorner1.X), Math.Min(elemCorner0.Y, elemCorner1.Y), Math.Min(elemCorner0.Z, elemCorner1.Z));
 
             XYZ centerXY = new XYZ((surMin.X + surMax.X) / 2, (surMin.Y + surMax.Y) / 2, (elemMin.Z + elemMax.Z) / 2);
             if (centerXY.X >= elemMin.X && centerXY.Y >= elemMin.Y && elemMin.Z >= elemMin.Z

@@ -580,11 +580,11 @@ namespace Revit2GFCOperation
                         double downLength1 = 0;
                         double height = 0;
                         bool isRight = AnalysisFaces(faces.ElementAt(iNum), faces.ElementAt(nextNum), faces0, ref upWidth, ref upLength, ref downWidth1, ref downLength1, ref height);
-                        // When a band cannot be read as a frustum, the layers already gathered are
-                        // kept and reported as recognized.
+                        // When a band cannot be read as a frustum, reading stops and the layers
+                        // already gathered are judged below like any others.
                         if (!isRight)
                         {//直接去第一块
-                            return true;
+                            break;
                         }
                         //判断块是否与上下平面重合
                         bool res = IsRectOverlap(downWidth, downLength, upWidth2, upLength2, upWidth, upLength,

@@ -360,8 +360,8 @@ namespace Revit2GFCOperation
 
 
         /// <summary>
-        /// Reverses every curve inside each loop. The order of the curves within a loop is kept,
-        /// and the input loops are left unchanged.
+        /// Reverses each loop: every curve is reversed and the curves are taken in the opposite
+        /// order, so each new loop stays closed. The input loops are left unchanged.
         /// </summary>
         public static System.Collections.Generic.List<CurveLoop> ReverseCurves(System.Collections.Generic.List<CurveLoop> listLoops)
         {
@@ -370,7 +370,7 @@ namespace Revit2GFCOperation
             {
                 // 逆转每个CurveLoop
                 CurveLoop newloop = new CurveLoop();
-                foreach (Curve curve in loop)
+                foreach (Curve curve in loop.Reverse())
                 {
                     Curve cu = NORMERIXRevitAPI.MultiVersionFunctions.ReverseCurve(curve);
                     newloop.Append(cu);

@@ -174,8 +174,8 @@ namespace Revit2GFCOperation
 
         /// <summary>
         /// Opens the family for editing and must close it again on every return path. It returns
-        /// null when the family has no types or no usable boundary, and the result may also stay
-        /// null after a swallowed exception.
+        /// null when the family has no types or no usable boundary, and throws when the section
+        /// cannot be built.
         /// </summary>
         public static PolySection GetSectionInfo(FamilyInstance ins)
         {
@@ -361,10 +361,12 @@ namespace Revit2GFCOperation
             }
             catch (Exception)
             { 
-                // Any failure here leaves section null, so GetPossibleSectionInfo cannot fall back
-                // on its default rectangle.
+                // Any failure here is passed on after the family is closed, so that
+                // GetPossibleSectionInfo falls back on its default rectangle.
                 if(TransactionStatus.Started == trans.GetStatus())
                     trans.RollBack();
+                familyDoc.Close(false);
+                throw;
             }
             finally
             {

@@ -122,7 +122,8 @@ namespace Revit2GFCOperation
                                 }
                             }
                         }
-                        interNum++;
+                        // Each crossing counts: a ray can cross an arc edge twice.
+                        interNum += intersectionResultArray != null ? intersectionResultArray.Size : 1;
                     }
                 }
 

@@ -76,6 +76,25 @@ namespace Revit2GFC.Tests
             Assert.Contains("无主体", result.Descript);
         }
 
+        /// <summary>
+        /// A check whose work fails tells its caller, and a check whose report folders cannot be
+        /// made still gives its results.
+        /// </summary>
+        [Fact]
+        public void ACheckThatFailsSaysSoAndAReportFolderThatCannotBeMadeStopsNoCheck()
+        {
+            Host host = Open(HostFixture.Sample("check-pipe-overlay.xml"));
+            Transaction open = new Transaction(host.Document, "open");
+            open.Start();
+            Assert.Throws<InvalidOperationException>(() => Check(CheckKind.PipeOverlay));
+            open.RollBack();
+
+            // A working folder that is gone has no room for the reports' folders.
+            Environment.CurrentDirectory = Directory.CreateDirectory(Path.Combine(workDir, "gone")).FullName;
+            Directory.Delete(Environment.CurrentDirectory);
+            Assert.Single(Check(CheckKind.PipeOverlay));
+        }
+
         [Fact]
         public void ResultsAreGroupedByTypeAndByCheck()
         {

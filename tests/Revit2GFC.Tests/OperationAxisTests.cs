@@ -29,6 +29,8 @@ namespace Revit2GFC.Tests
             // Lines across go to horDatas, lines up to verDatas, each with the spacing (mm) to the next,
             // whichever way A, the first line across, was drawn.
             Assert.Equal(new[] { "A", "B" }, Names(horDatas));
+            // Letters that read like digits become those digits.
+            Assert.Equal("210", AxisUtils.GetCorrectAxisName("ZIO"));
             Assert.Equal(new double[] { 9144, int.MinValue }, Distances(horDatas));
             Assert.Equal(new[] { "1", "2", "3" }, Names(verDatas));
             Assert.Equal(new double[] { 6096, 9144, int.MinValue }, Distances(verDatas));

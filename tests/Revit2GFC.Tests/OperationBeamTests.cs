@@ -24,6 +24,10 @@ namespace Revit2GFC.Tests
             RectSection rect = (RectSection)GCLBeamOperation.GetSectionByFace(section, location);
             Assert.Equal(0.9843, rect.Width, 4);
             Assert.Equal(1.9685, rect.Height, 4);
+            // Reversed, the section's outline runs back through the same corners.
+            CurveLoop outline = section.GetEdgesAsCurveLoops().Single();
+            CurveLoop reversed = GCLBeamOperation.ReverseCurves(section.GetEdgesAsCurveLoops().ToList()).Single();
+            Assert.All(reversed.Zip(outline.Reverse(), (back, forth) => back.GetEndPoint(1).IsAlmostEqualTo(forth.GetEndPoint(0))), Assert.True);
             Assert.False(GCLBeamOperation.IsAbnormality(data.Get(102), ((LocationCurve)data.Get(102).Location).Curve, ref section, ref height, false));
             Assert.Equal(900, height);
             Assert.True(GCLBeamOperation.IsAbnormality(data.Get(101), ((LocationCurve)data.Get(101).Location).Curve, ref section, ref height, false));

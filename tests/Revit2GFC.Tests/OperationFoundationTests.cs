@@ -27,6 +27,8 @@ namespace Revit2GFC.Tests
             Assert.Equal(0, type);
             Assert.Equal(new[] { new double[] { 3, 3, 1, -1 }, new double[] { 6, 6, 1, -2 } }, Rounded(info));
             Assert.True(FoundationOperation.IsAbnormality(data.Get(102), ref info, ref type));
+            // Steps whose upper one cannot be read are not a standard footing.
+            Assert.True(FoundationOperation.IsAbnormality(data.Get(103), ref info, ref type));
         }
 
         [Fact]

@@ -33,6 +33,10 @@ namespace Revit2GFC.Tests
             RectSection plain = (RectSection)OpeningOperation.GetPossibleSectionInfo(Instance(112));
             Assert.Equal(4.9213, plain.Width, 6);
             Assert.Equal(4.9213, plain.Height, 6);
+            // So does a window whose family's opening has no host wall.
+            RectSection unhosted = (RectSection)OpeningOperation.GetPossibleSectionInfo(Instance(115));
+            Assert.Equal(3, unhosted.Width, 6);
+            Assert.Equal(4, unhosted.Height, 6);
 
             Assert.False(OpeningOperation.GetWindowPlaceDir(Instance(111)));
             Assert.True(OpeningOperation.GetWindowPlaceDir(Instance(112)));

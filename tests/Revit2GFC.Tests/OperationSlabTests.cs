@@ -1,4 +1,5 @@
 using System.Linq;
+using Autodesk.Revit.DB;
 using Revit2GFCModel;
 using Revit2GFCOperation;
 using Xunit;
@@ -47,6 +48,10 @@ namespace Revit2GFC.Tests
             Assert.Equal(3.048, FaceUtils.GetTopElev(data.Get(120)), 6);
             Assert.True(FaceUtils.JudgeSurfaceAndFloorIntersect(data.Get(121), new[] { data.Get(120) }));
             Assert.False(FaceUtils.JudgeSurfaceAndFloorIntersect(data.Get(122), new[] { data.Get(120) }));
+            // Finish 121 over slab 120, each placed by its own transform: moved apart, and both turned half round.
+            Assert.False(FaceUtils.JudgeSurfaceAndFloorProject(data.Get(121), Transform.Identity, data.Get(120), Transform.CreateTranslation(new XYZ(30, 0, 0))));
+            Transform turned = Transform.CreateRotationAtPoint(XYZ.BasisZ, System.Math.PI, new XYZ(10, 10, 0));
+            Assert.True(FaceUtils.JudgeSurfaceAndFloorProject(data.Get(121), turned, data.Get(120), turned));
         }
     }
 }

@@ -77,5 +77,21 @@ namespace Revit2GFC.Tests
             Assert.Equal(14, hole.InsertPt.X, 6);
             Assert.Equal(2, hole.InsertPt.Z, 6);
         }
+
+        [Fact]
+        public void PolygonUtilsCountsBothCrossingsOfAnArcEdge()
+        {
+            // A 10 ft square whose right side bulges out in a half circle; the first ray from (11, 11)
+            // crosses the arc twice, the one from (12, 5) once.
+            var edges = new List<Curve>
+            {
+                Line.CreateBound(new XYZ(0, 0, 0), new XYZ(10, 0, 0)),
+                Arc.Create(new XYZ(10, 0, 0), new XYZ(10, 10, 0), new XYZ(15, 5, 0)),
+                Line.CreateBound(new XYZ(10, 10, 0), new XYZ(0, 10, 0)),
+                Line.CreateBound(new XYZ(0, 10, 0), new XYZ(0, 0, 0)),
+            };
+            Assert.False(PolygonUtils.IsInside(new XYZ(11, 11, 0), edges));
+            Assert.True(PolygonUtils.IsInside(new XYZ(12, 5, 0), edges));
+        }
     }
 }

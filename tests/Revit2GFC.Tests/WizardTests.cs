@@ -114,6 +114,10 @@ namespace Revit2GFC.Tests
             Step3 reopened = Show(new Step3());
             Assert.Equal("200", Find<TextBox>(reopened, "txtFloorSetting").Text);
             Assert.True(Find<CheckBox>(reopened, "chkBreakByFloor").Checked);
+            // The GQI product's page 0 shows the saved link choice (state image 1, checked) and leaves the stored project info.
+            TreeNode link = Find<TreeView>(Show(new Step0_SYBENEX()), "m_linkRevittree").Nodes[0].Nodes[0];
+            Assert.Equal(1, link.StateImageIndex);
+            Assert.Equal("住宅楼", RevitModel.Current().ProjectInfoSettingTable["ProjectName"]);
         }
 
         /// <summary>Shows a page in a form of its own, as the wizard's content panel shows it.</summary>

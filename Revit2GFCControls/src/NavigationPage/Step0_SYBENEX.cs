@@ -55,9 +55,8 @@ namespace Revit2GFCControls.NavigationPage
         {
             TreeNode root = InitData();
 
-            // The table is cleared just before it is read, so the ReadProjectInfo branch never
-            // runs here. Link nodes always come from InitProjectInfo.
-            RevitModel.Current().ProjectInfoSettingTable.Clear();
+            // The table holds the project info stored in the document: saved link choices are
+            // read back, and without them the link nodes come from InitProjectInfo.
             IDictionary<string, string> projDict = RevitModel.Current().ProjectInfoSettingTable;
             if (projDict != null && projDict.Count != 0)
             {
@@ -66,10 +65,10 @@ namespace Revit2GFCControls.NavigationPage
             else
             {
                 InitProjectInfo(root);
+                // Without saved choices every link starts unchecked, whatever AddNodeEx set above.
+                m_linkRevittree.UnCheckAll();
             }
             m_linkRevittree.ExpandAll();
-            // Every link starts unchecked, whatever AddNodeEx set above.
-            m_linkRevittree.UnCheckAll();
         }
 
         private void FloorGrid_Scroll(object sender, ScrollEventArgs e)

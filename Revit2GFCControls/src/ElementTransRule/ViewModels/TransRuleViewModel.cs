@@ -306,11 +306,11 @@ namespace Revit2GFCControls.ElementTransRule.ViewModels
                 // collect in it before it is stored.
                 var keywords = new Dictionary<string, bool>();
                 // The lookup runs against the baseline read from Keywords.xml, not against the
-                // model's current table.
+                // model's current table. A type missing from the baseline has all its pairs new.
                 SubKeywordConfig orginalConfig = GetSubKeyword(subKeywordConfig.NORMERIXType, OriginalSubKeywords);
                 foreach (var pair in subKeywordConfig.Keywords)
                 {
-                    if (orginalConfig.Keywords.ContainsKey(pair.Key))
+                    if (orginalConfig != null && orginalConfig.Keywords.ContainsKey(pair.Key))
                     {
                         // Compares comma lists. With baseline "A,B" and edited "A,C", only C is
                         // recorded, as false. Removed words such as B are not recorded.
@@ -356,13 +356,13 @@ namespace Revit2GFCControls.ElementTransRule.ViewModels
                 "通头管件", "水管通头", "风管通头", "风管部件", "阀门法兰", "Pipe Accessories", "水管部件", "Valve_Flange",
                 "Air Duct Fittings", "Pipe Fittings", "Duct Component", "Pipe Accessory"
             };
-            foreach (var normerixKeyword in normerixKeywords)
+            // Before new words are added, previously user-added (editable) keywords are removed
+            // from each element entry, once for all changed types, so that words added for one
+            // type are not stripped again while the next is processed.
+            if (normerixKeywords.Count > 0)
             {
-                var simpleNormerixType = ElementTransformator.GetSimpleNormerixTypeName(normerixKeyword.Key);
                 foreach (var keywordConfig in RevitModel.Current().KeywordTable)
                 {
-                    // Before new words are added, previously user-added (editable) keywords are
-                    // removed from each element entry. This repeats for every changed type.
                     foreach (var item in keywordConfig.EditWords)
                     {
                         if (keywordConfig.Keywords.Contains(item))
@@ -370,7 +370,14 @@ namespace Revit2GFCControls.ElementTransRule.ViewModels
                             keywordConfig.Keywords.Remove(item);
                         }
                     }
+                }
+            }
 
+            foreach (var normerixKeyword in normerixKeywords)
+            {
+                var simpleNormerixType = ElementTransformator.GetSimpleNormerixTypeName(normerixKeyword.Key);
+                foreach (var keywordConfig in RevitModel.Current().KeywordTable)
+                {
                     if (normalSubKeywords.Contains(simpleNormerixType))
                     {
                         var revitSimpleNormerix = ElementTransformator.GetSimpleNormerixTypeName(keywordConfig.NORMERIXType);
@@ -648,17 +655,25 @@ namespace Revit2GFCControls.ElementTransRule.ViewModels
         }
 
         /// <summary>
-        /// Replaces all three model tables with the contents of the file. They are cleared first,
-        /// so if the load or parse throws, the tables are left empty or partly filled.
+        /// Replaces all three model tables with the contents of the file. A file that is missing
+        /// or cannot be loaded leaves the tables as they were.
         /// </summary>
         private void ReadXml(String filePath)
         {
+            XmlDocument doc = new XmlDocument();
+            try
+            {
+                doc.Load(filePath);
+            }
+            catch (Exception)
+            {
+                return;
+            }
+
             RevitModel.Current().ProfessionKeywordTable.Clear();
             RevitModel.Current().SubKeywordTable.Clear();
             RevitModel.Current().KeywordTable.Clear();
 
-            XmlDocument doc = new XmlDocument();
-            doc.Load(filePath);
             XmlNodeList elementKeywordNodes = doc.SelectNodes("KeywordConfig/ElementKeyword/KeyNode");
             if (elementKeywordNodes != null && elementKeywordNodes.Count > 0)
             {
@@ -829,7 +844,7 @@ namespace Revit2GFCControls.ElementTransRule.ViewModels
             fileFullPath = fileFullPath + @"\Keywords.xml";
             if (!File.Exists(fileFullPath))
                 fileFullPath = Global.Current().WorkPath + @"\Keywords.xml";
-            // If neither file exists, the tables are already cleared before the load fails.
+            // If neither file exists, the load fails and the tables stay as they were.
             ReadXml(fileFullPath);
             UpdataViewModel();
         }

@@ -215,14 +215,15 @@ namespace Revit2GFCControls.ElementTransRule.ViewModels
         }
 
         /// <summary>
-        /// The table is cleared before loading, so a file that fails to parse leaves it empty or
-        /// partly filled, with the error swallowed.
+        /// The file is read into a table of its own, which replaces the model's table only once
+        /// the whole file is read, so a file that fails to load or parse leaves the table as it
+        /// was, with the error swallowed.
         /// </summary>
         private void ReadXml(string filePath)
         {
             try
             {
-                RevitModel.Current().KeywordTableGTJ.Clear();
+                Dictionary<string, HashSet<KeywordConfig>> table = new Dictionary<string, HashSet<KeywordConfig>>();
 
                 System.Xml.XmlDocument xmldoc = new System.Xml.XmlDocument();
                 // A null resolver stops the loader from fetching external DTDs or entities named
@@ -282,13 +283,18 @@ namespace Revit2GFCControls.ElementTransRule.ViewModels
                             }
                             // A repeated Type value is skipped, so the first occurrence in the
                             // file wins.
-                            if (RevitModel.Current().KeywordTableGTJ.ContainsKey(elemgq.Attributes["value"].Value))
+                            if (table.ContainsKey(elemgq.Attributes["value"].Value))
                             {
                                 continue;
                             }
-                            RevitModel.Current().KeywordTableGTJ.Add(elemgq.Attributes["value"].Value, keywordconfigs);
+                            table.Add(elemgq.Attributes["value"].Value, keywordconfigs);
                         }
                     }
+                }
+                RevitModel.Current().KeywordTableGTJ.Clear();
+                foreach (var item in table)
+                {
+                    RevitModel.Current().KeywordTableGTJ.Add(item.Key, item.Value);
                 }
             }
             catch (Exception)
