@@ -111,6 +111,7 @@ namespace Revit2GFC.Tests
             {
                 Global.Current().Init(HostFixture.AddinDir);
                 model.KeywordTable.Clear();
+                Directory.Delete(work, true);
             }
         }
 
